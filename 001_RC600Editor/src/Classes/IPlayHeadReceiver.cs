@@ -1,0 +1,10 @@
+namespace RC600_Editor.Classes
+{
+    internal interface IPlayHeadReceiver
+    {
+        /// <summary>
+        /// The position arrives as long ticks, unlike the timer's millisecond doubles.
+        /// </summary>
+        void OnPlayHeadUpdate(long ticks);
+    }
+}

@@ -1,0 +1,11 @@
+using Microsoft.Maui.Controls;
+using RC600_Editor.Classes;
+
+namespace RC600_Editor.Views;
+
+public partial class WavStudioPage : ContentView, IHostedView
+{
+    private sealed partial class HelperModel
+    {
+    }
+}

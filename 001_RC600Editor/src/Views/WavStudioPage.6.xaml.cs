@@ -1,0 +1,13 @@
+using Microsoft.Maui.Controls;
+using RC600_Editor.Classes;
+
+namespace RC600_Editor.Views
+{
+    public partial class WavStudioPage : ContentView, IHostedView
+    {
+        private sealed partial class ho
+        {
+            public ho() { }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using RC600_Editor.Classes;
+
+namespace RC600_Editor.Views;
+
+public partial class WavStudioPage : ContentView, IHostedView
+{
+    private sealed partial class hp;
+}
