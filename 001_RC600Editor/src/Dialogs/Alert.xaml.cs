@@ -2,14 +2,121 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using Syncfusion.Maui.Buttons;
 using Syncfusion.Maui.Core;
+using System.Threading.Tasks;
 
 namespace RC600_Editor.Dialogs;
 
+/// <summary>
+/// Represents a common alert dialog which can be shows a message prompt with accept and decline buttons.
+/// </summary>
 public partial class Alert : Syncfusion.Maui.Popup.SfPopup
 {
+    private bool _showAcceptButton = true;
+    private bool _showDeclineButton = true;
+    private Brush _backgroundBrush;
+    private double _acceptButtonStrokeThickness;
+    private double _declineButtonStrokeThickness;
+    private SfButton _acceptButton;
+    private SfButton _declineButton;
+
+    public bool ShowAcceptButton
+    {
+        get => _showAcceptButton;
+        set
+        {
+            _showAcceptButton = value;
+            OnPropertyChanged(nameof(ShowAcceptButton));
+        }
+    }
+    public bool ShowDeclineButton
+    {
+        get => _showDeclineButton;
+        set
+        {
+            _showDeclineButton = value;
+            OnPropertyChanged(nameof(ShowDeclineButton));
+        }
+    }
+    public Brush BackgroundBrush
+    {
+        get => _backgroundBrush;
+        set
+        {
+            _backgroundBrush = value;
+            OnPropertyChanged(nameof(BackgroundBrush));
+        }
+    }
+    public double AcceptButtonStrokeThickness
+    {
+        get => _acceptButtonStrokeThickness;
+        set
+        {
+            _acceptButtonStrokeThickness = value;
+            OnPropertyChanged(nameof(AcceptButtonStrokeThickness));
+        }
+    }
+    public double DeclineButtonStrokeThickness
+    {
+        get => _declineButtonStrokeThickness;
+        set
+        {
+            _declineButtonStrokeThickness = value;
+            OnPropertyChanged(nameof(DeclineButtonStrokeThickness));
+        }
+    }
+
+    /// <summary>
+    /// True once accepted, false when declined or closed any other way.
+    /// </summary>
+    public Task<bool> Result => m_tcs.Task;
+
     public Alert()
     {
         InitializeComponent();
+        m_tcs = new TaskCompletionSource<bool>();
+        AcceptCommand = new Command(() =>
+        {
+            m_tcs.TrySetResult(true);
+            IsOpen = false;
+        });
+        DeclineCommand = new Command(() =>
+        {
+            m_tcs.TrySetResult(false);
+            IsOpen = false;
+        });
+        Closed += (s, e) => m_tcs.TrySetResult(false);
+    }
+
+    private void AcceptButton_Loaded(object sender, System.EventArgs e)
+    {
+        _acceptButton = sender as SfButton;
+        if (ShowAcceptButton) _acceptButton?.Focus();
+    }
+
+    private void DeclineButton_Loaded(object sender, System.EventArgs e)
+    {
+        _declineButton = sender as SfButton;
+    }
+
+    private void AcceptButton_Focused(object sender, FocusEventArgs e)
+    {
+        // A focused button gets a 3-unit outline, and losing focus sets it back to 0.
+        AcceptButtonStrokeThickness = 3;
+    }
+
+    private void AcceptButton_Unfocused(object sender, FocusEventArgs e)
+    {
+        AcceptButtonStrokeThickness = 0;
+    }
+
+    private void DeclineButton_Focused(object sender, FocusEventArgs e)
+    {
+        DeclineButtonStrokeThickness = 3;
+    }
+
+    private void DeclineButton_Unfocused(object sender, FocusEventArgs e)
+    {
+        DeclineButtonStrokeThickness = 0;
     }
 
     private void InitializeComponent()
@@ -51,9 +158,9 @@ public partial class Alert : Syncfusion.Maui.Popup.SfPopup
         acceptStyle.Setters.Add(new Setter { Property = VisualStateManager.VisualStateGroupsProperty, Value = CreateButtonStates() });
         Resources.Add("AcceptButtonStyle", acceptStyle);
 
-        HeaderTemplate = new DataTemplate(CreateHeaderView);
-        ContentTemplate = new DataTemplate(CreateContentView);
-        FooterTemplate = new DataTemplate(CreateFooterView);
+        HeaderTemplate = CreateHeaderTemplate();
+        ContentTemplate = CreateMessageTemplate();
+        FooterTemplate = CreateFooterTemplate();
     }
 
     /// <summary>
@@ -89,6 +196,143 @@ public partial class Alert : Syncfusion.Maui.Popup.SfPopup
         {
             return value;
         }
+        return null;
+    }
+
+    private DataTemplate CreateHeaderTemplate()
+    {
+        return new DataTemplate(() =>
+        {
+            var grid = new Grid();
+            var label = new Label();
+
+            // Bound to the popup itself, so title changes reach the header.
+            label.SetBinding(Label.TextProperty, new Binding(nameof(HeaderTitle), source: this));
+
+            object style = null;
+            // The popup's own resources win over the application's; if neither defines the
+            // key, the style stays null and the label keeps default styling.
+            if (!Resources.TryGetValue("PopupHeaderLabelStyle", out style))
+                Application.Current?.Resources.TryGetValue("PopupHeaderLabelStyle", out style);
+            label.Style = style as Style;
+
+            // Set after the style, so these values override any alignment or wrapping the
+            // style sets.
+            label.HorizontalTextAlignment = TextAlignment.Center;
+            label.VerticalTextAlignment = TextAlignment.Center;
+            label.LineBreakMode = LineBreakMode.WordWrap;
+
+            grid.Children.Add(label);
+            return grid;
+        });
+    }
+
+    private DataTemplate CreateMessageTemplate()
+    {
+      // Each use of the template builds a fresh grid and label.
+      return new DataTemplate(
+        () =>
+        {
+          var grid = new Grid
+          {
+            RowDefinitions = new RowDefinitionCollection(new RowDefinition(GridLength.Auto)),
+            Padding        = new Thickness(24d, 0d),
+          };
+
+          var label = new Label
+          {
+            LineBreakMode           = LineBreakMode.WordWrap,
+            HorizontalTextAlignment = TextAlignment.Center,
+            LineHeight              = 1.2,
+          };
+          // Binding to this dialog rather than the template's context keeps the text following
+          // Message.
+          label.SetBinding(Label.TextProperty, new Binding(nameof(this.Message), source: this));
+
+          // The page's own resources are checked first, so a local style overrides the
+          // application-wide one; if neither has the key, the label keeps default styling.
+          if (this.Resources.TryGetValue("PopupContentLabelStyle", out var style)
+              || (Application.Current?.Resources.TryGetValue("PopupContentLabelStyle", out style) ?? false))
+          {
+            label.Style = style as Style;
+          }
+
+          grid.Children.Add(label);
+          return grid;
+        });
+    }
+
+    // Variables ------------------------------------
+    private readonly TaskCompletionSource<bool>? m_tcs;
+
+    // Templates ------------------------------------
+    /// <summary>
+    /// Creates the footer template holding the accept and decline buttons.
+    /// </summary>
+    private DataTemplate CreateFooterTemplate()
+    {
+        // The factory runs once per footer instance, so every button, binding and event
+        // handler here is created fresh each time the popup materialises its footer.
+        return new DataTemplate(() =>
+        {
+            var footer = new Grid { Padding = new Thickness(0) };
+            // A missing resource yields null, leaving the footer without a background rather
+            // than failing.
+            footer.SetValue(VisualElement.BackgroundColorProperty, FindStaticResource("BlackOpacityPoint01"));
+
+            var buttons = new HorizontalStackLayout
+            {
+                HorizontalOptions = LayoutOptions.Center,
+                Spacing = 6,
+                Padding = new Thickness(0)
+            };
+
+            var acceptButton = new SfButton();
+            // Bindings use this dialog as source rather than the footer's binding context, so
+            // the dialog's own properties drive text, visibility, command and outline.
+            acceptButton.SetBinding(VisualElement.IsVisibleProperty, new Binding(nameof(ShowAcceptButton), source: this));
+            // The style is set before the bound values apply, so a style setter for the same
+            // property would lose to the binding.
+            acceptButton.SetValue(VisualElement.StyleProperty, FindStaticResource("AcceptButtonStyle"));
+            acceptButton.SetBinding(SfButton.TextProperty, new Binding(nameof(AcceptButtonText), source: this));
+            acceptButton.SetBinding(SfButton.CommandProperty, new Binding(nameof(AcceptCommand), source: this));
+            acceptButton.SetBinding(SfButton.StrokeThicknessProperty, new Binding(nameof(AcceptButtonStrokeThickness), source: this));
+            acceptButton.Loaded += AcceptButton_Loaded;
+            acceptButton.Focused += AcceptButton_Focused;
+            acceptButton.Unfocused += AcceptButton_Unfocused;
+            buttons.Children.Add(acceptButton);
+
+            var declineButton = new SfButton();
+            declineButton.SetBinding(VisualElement.IsVisibleProperty, new Binding(nameof(ShowDeclineButton), source: this));
+            declineButton.SetValue(VisualElement.StyleProperty, FindStaticResource("DeclineButtonStyle"));
+            declineButton.SetBinding(SfButton.TextProperty, new Binding(nameof(DeclineButtonText), source: this));
+            declineButton.SetBinding(SfButton.CommandProperty, new Binding(nameof(DeclineCommand), source: this));
+            declineButton.SetBinding(SfButton.StrokeThicknessProperty, new Binding(nameof(DeclineButtonStrokeThickness), source: this));
+            declineButton.Loaded += DeclineButton_Loaded;
+            declineButton.Focused += DeclineButton_Focused;
+            declineButton.Unfocused += DeclineButton_Unfocused;
+            buttons.Children.Add(declineButton);
+
+            footer.Children.Add(buttons);
+            return footer;
+        });
+    }
+
+    /// <summary>
+    /// Looks up a resource in the dialog's resources first, then in the application's resources.
+    /// </summary>
+    private object? FindStaticResource(string key)
+    {
+        // Dialog-level resources win over application resources with the same key.
+        if (Resources.TryGetValue(key, out var value))
+            return value;
+
+        // Application.Current can be null outside a running application, so it is checked
+        // before use.
+        if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
+            return value;
+
+        // Callers receive null for an unknown key, which clears the property they set with it.
         return null;
     }
 }
