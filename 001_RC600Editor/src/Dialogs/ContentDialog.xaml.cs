@@ -1,9 +1,14 @@
+using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
-using Microsoft.UI.Xaml.Input;
 using Syncfusion.Maui.Buttons;
 using Syncfusion.Maui.Popup;
+using Grid = Microsoft.Maui.Controls.Grid;
+using Button = Syncfusion.Maui.Buttons.SfButton;
+#if WINDOWS
+using Microsoft.UI.Xaml.Input;
 using Windows.System;
+#endif
 
 namespace RC600_Editor.Dialogs;
 
@@ -14,6 +19,7 @@ namespace RC600_Editor.Dialogs;
 /// Initializes a new instance of the <see cref="ContentDialog"/> class.
 /// </remarks>
 [XamlFilePath("Dialogs\\ContentDialog.xaml")]
+[ContentProperty("DialogContent")]
 public partial class ContentDialog : SfPopup
 {
     /// <summary>
@@ -66,11 +72,15 @@ public partial class ContentDialog : SfPopup
     private double _declineButtonStrokeThickness;
     private SfButton _acceptButton;
     private SfButton _declineButton;
+#if WINDOWS
     private Microsoft.UI.Xaml.Window _nativeWindow;
+#endif
 
     public ContentDialog()
     {
         InitializeComponent();
+        HeaderTemplate = new DataTemplate(new vm { root = this }.LoadDataTemplate);
+        FooterTemplate = CreateFooterTemplate();
 
         AcceptCommand = new Command(() =>
         {
@@ -110,12 +120,14 @@ public partial class ContentDialog : SfPopup
             _acceptButton?.Focus();
         }
 
+#if WINDOWS
         if (_acceptButton?.Handler?.PlatformView is Microsoft.UI.Xaml.FrameworkElement fe)
         {
             // The system focus rectangle is turned off because the stroke thickness set on focus
             // serves as the highlight.
             fe.UseSystemFocusVisuals = false;
         }
+#endif
     }
 
     private void DeclineButton_Loaded(object sender, EventArgs e)
@@ -126,12 +138,15 @@ public partial class ContentDialog : SfPopup
             _declineButton?.Focus();
         }
 
+#if WINDOWS
         if (_declineButton?.Handler?.PlatformView is Microsoft.UI.Xaml.FrameworkElement fe)
         {
             fe.UseSystemFocusVisuals = false;
         }
+#endif
     }
 
+#if WINDOWS
     protected override void OnPropertyChanged(string? propertyName = null)
     {
         base.OnPropertyChanged(propertyName);
@@ -212,6 +227,7 @@ public partial class ContentDialog : SfPopup
             }
         }
     }
+#endif
 
     private void AcceptButton_Focused(object sender, FocusEventArgs e)
     {
@@ -233,4 +249,102 @@ public partial class ContentDialog : SfPopup
     {
         DeclineButtonStrokeThickness = 0;
     }
+
+    /// <summary>
+    /// Registered with a null default and one-way binding, so the popup shows bound content but
+    /// never writes back.
+    /// </summary>
+    public static readonly BindableProperty DialogContentProperty = BindableProperty.Create("DialogContent", typeof(object), typeof(ContentDialog), null, BindingMode.OneWay);
+
+    private sealed partial class vm
+    {
+        internal ContentDialog root;
+
+        /// <summary>
+        /// Builds a fresh label-in-grid tree on every call, so each header instance gets its own
+        /// controls rather than sharing one across templates.
+        /// </summary>
+        internal object LoadDataTemplate()
+        {
+            global::Microsoft.Maui.Controls.Label label = new global::Microsoft.Maui.Controls.Label();
+            global::Microsoft.Maui.Controls.Grid grid = new global::Microsoft.Maui.Controls.Grid();
+            // The binding source is root, so the title follows the dialog's HeaderTitle rather
+            // than whatever BindingContext the header receives.
+            label.SetBinding(Microsoft.Maui.Controls.Label.TextProperty, new Binding(nameof(ContentDialog.HeaderTitle), source: root));
+            // A dynamic resource re-resolves when PopupHeaderLabelStyle is replaced, such as on a
+            // theme change.
+            label.SetDynamicResource(Microsoft.Maui.Controls.VisualElement.StyleProperty, "PopupHeaderLabelStyle");
+            label.SetValue(Microsoft.Maui.Controls.Label.HorizontalTextAlignmentProperty, Microsoft.Maui.TextAlignment.Center);
+            label.SetValue(Microsoft.Maui.Controls.Label.VerticalTextAlignmentProperty, Microsoft.Maui.TextAlignment.Center);
+            label.SetValue(Microsoft.Maui.Controls.Label.LineBreakModeProperty, Microsoft.Maui.LineBreakMode.WordWrap);
+            grid.Children.Add(label);
+            return grid;
+        }
+    }
+
+    #region 页脚模板
+
+    /// <summary>
+    /// Builds the footer for the popup: a centred row holding the accept and decline buttons, each
+    /// bound to this dialog's own properties.
+    /// </summary>
+    private DataTemplate CreateFooterTemplate()
+    {
+        // The factory runs each time the template is applied, so every footer gets new buttons
+        // with their own bindings and handlers.
+        return new DataTemplate(() =>
+        {
+            var footer = new Grid { Padding = new Thickness(0) };
+            footer.SetValue(VisualElement.BackgroundColorProperty, FindStaticResource("BlackOpacityPoint01"));
+
+            var buttons = new HorizontalStackLayout
+            {
+                HorizontalOptions = LayoutOptions.Center,
+                Spacing = 6d,
+                Padding = new Thickness(0)
+            };
+
+            var acceptButton = new Button();
+            // Bindings use this dialog as their source, not the footer's BindingContext, so they
+            // keep working whatever context the popup gives its footer.
+            acceptButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("ShowAcceptButton", source: this));
+            acceptButton.SetValue(VisualElement.StyleProperty, FindStaticResource("AcceptButtonStyle"));
+            acceptButton.SetBinding(Button.TextProperty, new Binding("AcceptButtonText", source: this));
+            acceptButton.SetBinding(Button.CommandProperty, new Binding("AcceptCommand", source: this));
+            acceptButton.SetBinding(Button.StrokeThicknessProperty, new Binding("AcceptButtonStrokeThickness", source: this));
+            acceptButton.Loaded += AcceptButton_Loaded;
+            acceptButton.Focused += AcceptButton_Focused;
+            acceptButton.Unfocused += AcceptButton_Unfocused;
+            buttons.Children.Add(acceptButton);
+
+            var declineButton = new Button();
+            declineButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("ShowDeclineButton", source: this));
+            declineButton.SetValue(VisualElement.StyleProperty, FindStaticResource("DeclineButtonStyle"));
+            declineButton.SetBinding(Button.TextProperty, new Binding("DeclineButtonText", source: this));
+            declineButton.SetBinding(Button.CommandProperty, new Binding("DeclineCommand", source: this));
+            declineButton.SetBinding(Button.StrokeThicknessProperty, new Binding("DeclineButtonStrokeThickness", source: this));
+            declineButton.Loaded += DeclineButton_Loaded;
+            declineButton.Focused += DeclineButton_Focused;
+            declineButton.Unfocused += DeclineButton_Unfocused;
+            buttons.Children.Add(declineButton);
+
+            footer.Children.Add(buttons);
+            return footer;
+        });
+    }
+
+    /// <summary>
+    /// Looks in the dialog's resources first, then the application's. Returns null when neither has
+    /// the key, so the style or background is then set to null.
+    /// </summary>
+    private object FindStaticResource(string key)
+    {
+        if (Resources.TryGetValue(key, out var value))
+            return value;
+        if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
+            return value;
+        return null;
+    }
+
+    #endregion
 }

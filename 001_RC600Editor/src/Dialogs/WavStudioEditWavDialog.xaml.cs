@@ -4,8 +4,15 @@ using RC600_Editor.ViewModels;
 using Syncfusion.Maui.Buttons;
 using Syncfusion.Maui.Popup;
 using System.IO;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Graphics;
+using RC600_Editor.Converters;
+using Color = Microsoft.Maui.Graphics.Color;
 using System.Windows.Input;
+#if WINDOWS
 using WinRT.Interop;
+#endif
 
 namespace RC600_Editor.Dialogs;
 
@@ -18,7 +25,9 @@ public partial class WavStudioEditWavDialog : SfPopup
     private SfButton _declineButton;
     private double _acceptButtonStrokeThickness;
     private double _declineButtonStrokeThickness;
+#if WINDOWS
     private Microsoft.UI.Xaml.Window _nativeWindow;
+#endif
 
 
     public WavStudioEditWavDialog()
@@ -322,11 +331,13 @@ public partial class WavStudioEditWavDialog : SfPopup
     {
         _acceptButton = sender as SfButton;
 
+#if WINDOWS
         // Disable the system focus visuals
         if (_acceptButton?.Handler?.PlatformView is Microsoft.UI.Xaml.FrameworkElement nativeElement)
         {
             nativeElement.UseSystemFocusVisuals = false;
         }
+#endif
     }
 
     private void DeclineButton_Loaded(object sender, EventArgs e)
@@ -336,13 +347,16 @@ public partial class WavStudioEditWavDialog : SfPopup
         _declineButton?.Focus();
 
 
+#if WINDOWS
         // Disable the system focus visuals
         if (_declineButton?.Handler?.PlatformView is Microsoft.UI.Xaml.FrameworkElement nativeElement)
         {
             nativeElement.UseSystemFocusVisuals = false;
         }
+#endif
     }
 
+#if WINDOWS
     // Attach/detach the native Window.Content.KeyDown handler as the popup
     // opens and closes.
     protected override void OnPropertyChanged(string? propertyName = null)
@@ -428,6 +442,7 @@ public partial class WavStudioEditWavDialog : SfPopup
             e.Handled = true;
         }
     }
+#endif
 
 
     private void AcceptButton_Focused(object sender, FocusEventArgs e)
@@ -450,5 +465,224 @@ public partial class WavStudioEditWavDialog : SfPopup
     private void DeclineButton_Unfocused(object sender, FocusEventArgs e)
     {
         DeclineButtonStrokeThickness = 0;
+    }
+
+    /// <summary>
+    /// Resource styles are added before the templates are assigned, since the templates refer
+    /// to them by key.
+    /// </summary>
+    private void InitializeComponent()
+    {
+        SetDynamicResource(StyleProperty, "PopupStyle");
+        MinimumWidthRequest = 600;
+        HeightRequest = 472;
+        FooterHeight = 60;
+
+        Resources.Add("tintConverter", new TintColourToBrushConverter());
+
+        var declineButtonStyle = new Style(typeof(SfButton));
+        declineButtonStyle.Setters.Add(new Setter { Property = IsVisibleProperty, Value = new Binding(nameof(ShowDeclineButton), source: this) });
+        declineButtonStyle.Setters.Add(new Setter { Property = SfButton.TextProperty, Value = new Binding(nameof(DeclineButtonText), source: this) });
+        declineButtonStyle.Setters.Add(new Setter { Property = SfButton.CommandProperty, Value = new Binding(nameof(DeclineCommand), source: this) });
+        declineButtonStyle.Setters.Add(new Setter { Property = SfButton.CornerRadiusProperty, Value = new CornerRadius(6) });
+        declineButtonStyle.Setters.Add(new Setter { Property = HeightRequestProperty, Value = 40d });
+        declineButtonStyle.Setters.Add(new Setter { Property = MinimumWidthRequestProperty, Value = 126d });
+        declineButtonStyle.Setters.Add(new Setter { Property = SfButton.BackgroundProperty, Value = new SolidColorBrush(Colors.White) });
+        declineButtonStyle.Setters.Add(new Setter { Property = SfButton.TextColorProperty, Value = FindStaticResource("Gray700") });
+        declineButtonStyle.Setters.Add(new Setter { Property = SfButton.FontSizeProperty, Value = 12d });
+        declineButtonStyle.Setters.Add(new Setter { Property = SfButton.FontFamilyProperty, Value = "Roboto-Medium" });
+        declineButtonStyle.Setters.Add(new Setter { Property = VisualStateManager.VisualStateGroupsProperty, Value = CreateButtonStateGroups() });
+        Resources.Add("DeclineButtonStyle", declineButtonStyle);
+
+        var acceptButtonStyle = new Style(typeof(SfButton));
+        acceptButtonStyle.Setters.Add(new Setter { Property = IsVisibleProperty, Value = new Binding(nameof(ShowAcceptButton), source: this) });
+        acceptButtonStyle.Setters.Add(new Setter { Property = SfButton.TextProperty, Value = new Binding(nameof(AcceptButtonText), source: this) });
+        acceptButtonStyle.Setters.Add(new Setter { Property = SfButton.CommandProperty, Value = new Binding(nameof(AcceptCommand), source: this) });
+        acceptButtonStyle.Setters.Add(new Setter { Property = SfButton.CornerRadiusProperty, Value = new CornerRadius(6) });
+        acceptButtonStyle.Setters.Add(new Setter { Property = HeightRequestProperty, Value = 40d });
+        acceptButtonStyle.Setters.Add(new Setter { Property = MinimumWidthRequestProperty, Value = 126d });
+        acceptButtonStyle.Setters.Add(new Setter { Property = SfButton.BackgroundProperty, Value = new Microsoft.Maui.Controls.Internals.DynamicResource("BackgroundBrush") });
+        acceptButtonStyle.Setters.Add(new Setter { Property = SfButton.TextColorProperty, Value = Colors.White });
+        acceptButtonStyle.Setters.Add(new Setter { Property = SfButton.FontSizeProperty, Value = 12d });
+        acceptButtonStyle.Setters.Add(new Setter { Property = SfButton.FontFamilyProperty, Value = "Roboto-Medium" });
+        acceptButtonStyle.Setters.Add(new Setter { Property = VisualStateManager.VisualStateGroupsProperty, Value = CreateButtonStateGroups() });
+        Resources.Add("AcceptButtonStyle", acceptButtonStyle);
+
+        var contentLabelStyle = new Style(typeof(Label));
+        contentLabelStyle.Setters.Add(new Setter { Property = IsVisibleProperty, Value = new Binding(nameof(ShowMessage), source: this) });
+        contentLabelStyle.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = Color.FromArgb("#49454E") });
+        contentLabelStyle.Setters.Add(new Setter { Property = Label.FontFamilyProperty, Value = "Roboto-Regular" });
+        contentLabelStyle.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = 14d });
+        contentLabelStyle.Setters.Add(new Setter { Property = Label.CharacterSpacingProperty, Value = 0.24 });
+        Resources.Add("PopupContentLabelStyle", contentLabelStyle);
+
+        var headerLabelStyle = new Style(typeof(Label));
+        headerLabelStyle.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = Color.FromArgb("#1C1B1F") });
+        headerLabelStyle.Setters.Add(new Setter { Property = Label.FontFamilyProperty, Value = "Roboto-Regular" });
+        headerLabelStyle.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = 24d });
+        headerLabelStyle.Setters.Add(new Setter { Property = Label.CharacterSpacingProperty, Value = 0.15 });
+        Resources.Add("PopupHeaderLabelStyle", headerLabelStyle);
+
+        var helpLabelStyle = new Style(typeof(Label));
+        helpLabelStyle.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = Color.FromArgb("#49454E") });
+        helpLabelStyle.Setters.Add(new Setter { Property = Label.FontFamilyProperty, Value = "Roboto-Regular" });
+        helpLabelStyle.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = 16d });
+        helpLabelStyle.Setters.Add(new Setter { Property = Label.CharacterSpacingProperty, Value = 0.24 });
+        Resources.Add("HelpLabelStyle", helpLabelStyle);
+
+        var checkStyle = new Style(typeof(SfCheckBox));
+        checkStyle.Setters.Add(new Setter { Property = SfCheckBox.TickColorProperty, Value = Colors.GhostWhite });
+        checkStyle.Setters.Add(new Setter { Property = SfCheckBox.CheckedColorProperty, Value = FindStaticResource("Primary") });
+        checkStyle.Setters.Add(new Setter { Property = SfCheckBox.UncheckedColorProperty, Value = FindStaticResource("Primary") });
+        checkStyle.Setters.Add(new Setter { Property = SfCheckBox.StrokeThicknessProperty, Value = 1d });
+        checkStyle.Setters.Add(new Setter { Property = SfCheckBox.CornerRadiusProperty, Value = new CornerRadius(5) });
+        checkStyle.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.Start });
+        checkStyle.Setters.Add(new Setter { Property = SfCheckBox.FlowDirectionProperty, Value = FlowDirection.RightToLeft });
+        Resources.Add("CheckStyle", checkStyle);
+
+        ContentTemplate = new DataTemplate(LoadContentTemplate);
+        FooterTemplate = CreateFooterTemplate();
+    }
+
+    /// <summary>
+    /// Called once per button style, so each style gets its own group list instead of sharing
+    /// one instance.
+    /// </summary>
+    VisualStateGroupList CreateButtonStateGroups()
+    {
+        var commonStates = new VisualStateGroup { Name = "CommonStates" };
+        commonStates.States.Add(new VisualState { Name = "Normal" });
+        commonStates.States.Add(new VisualState { Name = "Disabled" });
+        commonStates.States.Add(new VisualState { Name = "PointerOver" });
+
+        // Only this state sets colours and stroke; the other three states carry no setters.
+        var hovered = new VisualState { Name = "Hovered" };
+        hovered.Setters.Add(new Setter { Property = SfButton.TextColorProperty, Value = FindStaticResource("Gray700") });
+        hovered.Setters.Add(new Setter { Property = SfButton.BackgroundProperty, Value = Brush.LightGoldenrodYellow });
+        hovered.Setters.Add(new Setter { Property = SfButton.StrokeProperty, Value = FindStaticResource("PrimaryDark") });
+        hovered.Setters.Add(new Setter { Property = SfButton.StrokeThicknessProperty, Value = 2d });
+        commonStates.States.Add(hovered);
+
+        var groups = new VisualStateGroupList();
+        groups.Add(commonStates);
+        return groups;
+    }
+
+    /// <summary>
+    /// The content: the header title above the message.
+    /// </summary>
+    private object LoadContentTemplate()
+    {
+        var headerLabel = new Label
+        {
+            Style = FindStyle("PopupHeaderLabelStyle"),
+            HorizontalTextAlignment = TextAlignment.Center,
+            VerticalTextAlignment = TextAlignment.Center,
+            LineBreakMode = LineBreakMode.WordWrap
+        };
+        // The source is the dialog itself, so the text follows HeaderTitle whatever the
+        // BindingContext is.
+        headerLabel.SetBinding(Label.TextProperty, new Binding("HeaderTitle", source: this));
+
+        var messageLabel = new Label
+        {
+            LineBreakMode = LineBreakMode.WordWrap,
+            Style = FindStyle("PopupContentLabelStyle"),
+            HorizontalTextAlignment = TextAlignment.Center,
+            LineHeight = 1.2
+        };
+        Grid.SetRow(messageLabel, 0);
+        messageLabel.SetBinding(Label.TextProperty, new Binding("Message", source: this));
+
+        return new VerticalStackLayout
+        {
+            Children =
+            {
+                headerLabel,
+                messageLabel
+            }
+        };
+    }
+
+    /// <summary>
+    /// Looks in the popup's own resources first, then the application's. Returns null when the key
+    /// is absent or the value isn't a Style, so the label keeps its default look.
+    /// </summary>
+    private Style? FindStyle(string key)
+    {
+        if (Resources.TryGetValue(key, out var local))
+            return local as Style;
+        if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out var global))
+            return global as Style;
+        return null;
+    }
+
+    /// <summary>
+    /// Builds the button bar with the accept and decline buttons.
+    /// </summary>
+    private DataTemplate CreateFooterTemplate()
+    {
+        // The factory runs once per footer the popup creates, so each run builds fresh buttons and
+        // subscribes the handlers again on those new instances.
+        return new DataTemplate(() =>
+        {
+            var grid = new Grid
+            {
+                Padding = new Thickness(0)
+            };
+            // A missing key yields null, which leaves the background unset instead of throwing.
+            grid.SetValue(VisualElement.BackgroundColorProperty, FindStaticResource("BlackOpacityPoint01"));
+
+            var buttonStack = new HorizontalStackLayout
+            {
+                HorizontalOptions = LayoutOptions.Center,
+                Spacing = 6,
+                Padding = new Thickness(0)
+            };
+
+            var acceptButton = new SfButton();
+            // Bindings use this dialog as source, so the footer follows the dialog's own
+            // properties rather than whatever binding context the popup gives the template.
+            acceptButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("ShowAcceptButton", source: this));
+            acceptButton.SetValue(VisualElement.StyleProperty, FindStaticResource("AcceptButtonStyle"));
+            acceptButton.SetBinding(SfButton.TextProperty, new Binding("AcceptButtonText", source: this));
+            acceptButton.SetBinding(SfButton.CommandProperty, new Binding("AcceptCommand", source: this));
+            acceptButton.SetBinding(SfButton.StrokeThicknessProperty, new Binding("AcceptButtonStrokeThickness", source: this));
+            acceptButton.Loaded += AcceptButton_Loaded;
+            acceptButton.Focused += AcceptButton_Focused;
+            acceptButton.Unfocused += AcceptButton_Unfocused;
+            buttonStack.Children.Add(acceptButton);
+
+            var declineButton = new SfButton();
+            declineButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("ShowDeclineButton", source: this));
+            // Style is set before Text, Command and StrokeThickness bindings only by order here;
+            // bound values take precedence over style setters either way.
+            declineButton.SetValue(VisualElement.StyleProperty, FindStaticResource("DeclineButtonStyle"));
+            declineButton.SetBinding(SfButton.TextProperty, new Binding("DeclineButtonText", source: this));
+            declineButton.SetBinding(SfButton.CommandProperty, new Binding("DeclineCommand", source: this));
+            declineButton.SetBinding(SfButton.StrokeThicknessProperty, new Binding("DeclineButtonStrokeThickness", source: this));
+            declineButton.Loaded += DeclineButton_Loaded;
+            declineButton.Focused += DeclineButton_Focused;
+            declineButton.Unfocused += DeclineButton_Unfocused;
+            buttonStack.Children.Add(declineButton);
+
+            grid.Children.Add(buttonStack);
+            return grid;
+        });
+    }
+
+    /// <summary>
+    /// Looks up a resource in the dialog's resources, then in the application's.
+    /// </summary>
+    private object? FindStaticResource(string key)
+    {
+        if (Resources.TryGetValue(key, out var value))
+            return value;
+
+        // The null-conditional compare treats a missing application as not found.
+        if (Application.Current?.Resources.TryGetValue(key, out value) == true)
+            return value;
+
+        return null;
     }
 }

@@ -964,6 +964,18 @@ namespace RC600_Editor.Resources.Languages {
             }
         }
         
+        internal static string Dialog_LocalBackup_Message {
+            get {
+                return ResourceManager.GetString("Dialog_LocalBackup_Message", resourceCulture);
+            }
+        }
+        
+        internal static string Dialog_Title_Restore {
+            get {
+                return ResourceManager.GetString("Dialog_Title_Restore", resourceCulture);
+            }
+        }
+        
         internal static string DOCS_OWNER_MANUAL_505 {
             get {
                 return ResourceManager.GetString("DOCS_OWNER_MANUAL_505", resourceCulture);
