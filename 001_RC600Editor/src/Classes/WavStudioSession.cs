@@ -301,7 +301,7 @@ namespace RC600_Editor.Classes
         {
             try
             {
-                string? fileName = await DialogService.PickWavFileAsync();
+                string? fileName = await DialogService.ShowWavFilePickerAsync();
                 // Only wav, mp3 and m4a files that exist are imported; the picked name is returned
                 // even when it is skipped.
                 if(fileName != null)

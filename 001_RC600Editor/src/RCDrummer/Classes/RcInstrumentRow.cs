@@ -686,7 +686,7 @@ namespace RC600_Editor.RCDrummer.Classes
             // row's note.
             if (instrumentCount > 1)
             {
-                DialogService.DisplayAlert("Paste Error", "Cannot paste notes with multiple instruments. Please copy notes with a single instrument.", "OK", false);
+                DialogService.DisplayAlert("Paste Error", "Cannot paste notes with multiple instruments. Please copy notes with a single instrument.", "OK");
                 return;
             }
 

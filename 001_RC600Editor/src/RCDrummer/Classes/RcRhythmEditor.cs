@@ -836,7 +836,7 @@ namespace RC600_Editor.RCDrummer.Classes
         private async void ImportMidi()
         {
             string prompt = LocalizationResourceManager.Instance.GetString("DRUMPAD_BROWSE_MIDI_DESCRIPTION");
-            var midiFile = await DialogService.PickMidiFileAsync(prompt);
+            var midiFile = await DialogService.ShowMidiFilePickerAsync(prompt);
             if (!string.IsNullOrWhiteSpace(midiFile) && File.Exists(midiFile))
             {
                 // Test file access permissions
@@ -1184,7 +1184,7 @@ namespace RC600_Editor.RCDrummer.Classes
         private async void BrowseForFile()
         {
             string prompt = LocalizationResourceManager.Instance.GetString("DRUMPAD_BROWSE_DESCRIPTION");
-            var rhythmFile = await DialogService.PickRc0FileAsync(prompt);
+            var rhythmFile = await DialogService.ShowRc0FilePickerAsync(prompt);
             if (!string.IsNullOrWhiteSpace(rhythmFile) && File.Exists(rhythmFile))
             {
 

@@ -27,7 +27,7 @@ public partial class DrumPadPage : ContentView {
 		try {
 			editor = new RcRhythmEditor();
 		} catch (System.Exception ex) {
-			_ = _dialogService.DisplayAlertAsync("Editor error", ex.Message, "OK");
+			_ = _dialogService.DisplayAlert("Editor error", ex.Message, "OK");
 			return;
 		}
 
