@@ -18,7 +18,6 @@ namespace RC600_Editor.Dialogs;
 /// <remarks>
 /// Initializes a new instance of the <see cref="ContentDialog"/> class.
 /// </remarks>
-[XamlFilePath("Dialogs\\ContentDialog.xaml")]
 [ContentProperty("DialogContent")]
 public partial class ContentDialog : SfPopup
 {
