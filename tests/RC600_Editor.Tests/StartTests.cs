@@ -1,7 +1,47 @@
+using MauiHost;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace RC600_Editor.Tests;
 
 public class StartTests
 {
+    /// <summary>Starts the program as the host does, its data in a folder of the tests' own.</summary>
+    internal static Window Start()
+    {
+        HostPlatform.Install(Path.Combine(Path.GetTempPath(), "rc600-tests"));
+        return HostPlatform.StartApp();
+    }
+
     [Fact]
-    public void AssemblyLoads() => Assert.Equal("RC600_Editor", typeof(RC600_Editor.Classes.AppVersionInfo).Assembly.GetName().Name);
+    public void StartOpensTheShellWithMainPage()
+    {
+        var window = Start();
+
+        var shell = Assert.IsType<AppShell>(window.Page);
+        Assert.Same(shell, HostPlatform.RunOnUi(() => Task.FromResult(Shell.Current)));
+        Assert.Same(MainPage.Instance, shell.CurrentPage);
+    }
+
+    [Fact]
+    public void HostShowsClicksEntersAnswersAndQuits()
+    {
+        var window = Start();
+        var shell = (AppShell)window.Page;
+        bool? accepted = null;
+        HostPlatform.RunOnUi(() =>
+        {
+            var entry = new Entry { StyleId = "name" };
+            var button = new Button { Text = "Go" };
+            button.Clicked += async (_, _) => accepted = await Shell.Current.DisplayAlertAsync("Sure?", entry.Text, "Yes", "No");
+            return shell.ShowViewAsync(new VerticalStackLayout { entry, button });
+        });
+
+        HostPlatform.Answers.Enqueue("Yes");
+        Assert.Contains("Entry #name Text=\"memory 1\"", HostPlatform.Execute("enter name memory 1"));
+        Assert.Contains("Button Text=\"Go\"", HostPlatform.Execute("click Go"));
+        Assert.True(accepted);
+
+        Assert.Equal("bye", HostPlatform.Execute("quit"));
+    }
 }
