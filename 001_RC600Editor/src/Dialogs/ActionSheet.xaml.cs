@@ -8,15 +8,12 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using System.Timers;
 using Syncfusion.Maui.Buttons;
-using Syncfusion.Maui.Core.Carousel;
 using Syncfusion.Maui.DataSource.Extensions;
-using Syncfusion.Maui.Expander;
 using Syncfusion.Maui.Inputs;
 using Syncfusion.Maui.ListView;
 using Syncfusion.Maui.Popup;
 using Syncfusion.Maui.Rotator;
 using Syncfusion.Maui.Sliders;
-using Syncfusion.Maui.TreeView;
 using Border = Microsoft.Maui.Controls.Border;
 using Button = Microsoft.Maui.Controls.Button;
 using Image = Microsoft.Maui.Controls.Image;
@@ -36,28 +33,6 @@ namespace RC600_Editor.Dialogs
             set
             {
                 _result = value;
-                OnPropertyChanged();
-            }
-        }
-
-        private bool _showDeclineButton = true;
-        public bool ShowDeclineButton
-        {
-            get => _showDeclineButton;
-            set
-            {
-                _showDeclineButton = value;
-                OnPropertyChanged();
-            }
-        }
-
-        private double _declineButtonStrokeThickness;
-        public double DeclineButtonStrokeThickness
-        {
-            get => _declineButtonStrokeThickness;
-            set
-            {
-                _declineButtonStrokeThickness = value;
                 OnPropertyChanged();
             }
         }

@@ -11,32 +11,10 @@ namespace RC600_Editor.Dialogs;
 /// </summary>
 public partial class Alert : Syncfusion.Maui.Popup.SfPopup
 {
-    private bool _showAcceptButton = true;
-    private bool _showDeclineButton = true;
     private Brush _backgroundBrush;
-    private double _acceptButtonStrokeThickness;
-    private double _declineButtonStrokeThickness;
     private SfButton _acceptButton;
     private SfButton _declineButton;
 
-    public bool ShowAcceptButton
-    {
-        get => _showAcceptButton;
-        set
-        {
-            _showAcceptButton = value;
-            OnPropertyChanged(nameof(ShowAcceptButton));
-        }
-    }
-    public bool ShowDeclineButton
-    {
-        get => _showDeclineButton;
-        set
-        {
-            _showDeclineButton = value;
-            OnPropertyChanged(nameof(ShowDeclineButton));
-        }
-    }
     public Brush BackgroundBrush
     {
         get => _backgroundBrush;
@@ -44,24 +22,6 @@ public partial class Alert : Syncfusion.Maui.Popup.SfPopup
         {
             _backgroundBrush = value;
             OnPropertyChanged(nameof(BackgroundBrush));
-        }
-    }
-    public double AcceptButtonStrokeThickness
-    {
-        get => _acceptButtonStrokeThickness;
-        set
-        {
-            _acceptButtonStrokeThickness = value;
-            OnPropertyChanged(nameof(AcceptButtonStrokeThickness));
-        }
-    }
-    public double DeclineButtonStrokeThickness
-    {
-        get => _declineButtonStrokeThickness;
-        set
-        {
-            _declineButtonStrokeThickness = value;
-            OnPropertyChanged(nameof(DeclineButtonStrokeThickness));
         }
     }
 
