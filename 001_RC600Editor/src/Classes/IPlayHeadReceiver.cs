@@ -1,6 +1,6 @@
 namespace RC600_Editor.Classes
 {
-    internal interface IPlayHeadReceiver
+    public interface IPlayHeadReceiver
     {
         /// <summary>
         /// The position arrives as long ticks, unlike the timer's millisecond doubles.

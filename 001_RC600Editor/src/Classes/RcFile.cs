@@ -15,37 +15,22 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using RC_Editor.Models;
-using RC600_Editor.Models;
-using SkiaSharp;
 using Math = System.Math;
-using MetroLog;
 using Microsoft.Maui.ApplicationModel;
 using RC600_Editor.Dialogs;
-using RC600_Editor.Messages;
-using RC600_Editor.Services.TimeStretch;
-using Syncfusion.Maui.DataGrid;
 using CommunityToolkit.Mvvm.Messaging;
 using RC600_Editor.ViewModels;
 using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Timers;
-using RC600_Editor.Controls;
-using RC600_Editor.Enums;
-using RC600_Editor.Helpers;
-using RC600_Editor.Services.Messages;
 using Timer = System.Timers.Timer;
 using System.Security.Cryptography;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.Storage;
-using CommunityToolkit.Maui.Alerts;
-using CommunityToolkit.Maui.Core;
-using Google.Apis.Services;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Maui.Platform;
-using Syncfusion.Maui.Core.Carousel;
 using System.IO.Compression;
 using static RC600_Editor.Classes.XmlHelper;
 
@@ -2900,7 +2885,7 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
                 await MainThread.InvokeOnMainThreadAsync(() =>
                 {
                     // need to invoke update on main thread
-                    var targets = AllRcValues.Where(v => v.ValueDef == vDef).ToList();
+                    var targets = AllValues.Where(v => v.ValueDef == vDef).ToList();
                     foreach (var target in targets)
                     {
                         // The same definition is assigned again so bindings pick up the renamed option

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using System.Xml.Linq;
 using Microsoft.Maui.Controls;
-using RC600_Editor.Helpers;
 
 namespace RC600_Editor.Classes;
 

@@ -9,7 +9,6 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Dispatching;
 using RC600_Editor.Services;
-using RC600_Editor.Utils;
 
 namespace RC600_Editor.Classes;
 

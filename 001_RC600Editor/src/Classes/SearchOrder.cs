@@ -1,4 +1,3 @@
-using Google.Apis.YouTube.v3;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Maui.Media;
 

@@ -1,4 +1,5 @@
 using RC600_Editor.RCDrummer.Classes;
+using RC600_Editor.Services;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -32,6 +33,23 @@ namespace RC600_Editor.Classes
         public static Exception? LastException { get; set; } = null;
 
         /// <summary>
+        /// The device id of the internal synthesizer, which plays through the sound card instead of
+        /// a port.
+        /// </summary>
+        private const int InternalDeviceId = -999;
+        private static MeltySynthMidiService? _synth;
+
+        /// <summary>
+        /// Set by StopMidi; the internal synthesizer loops the rhythm until it reads true here.
+        /// </summary>
+        private static bool stop;
+
+        /// <summary>
+        /// Told the internal synthesizer's play position while it plays.
+        /// </summary>
+        public static IPlayHeadReceiver? PlayHeadReceiver { get; set; }
+
+        /// <summary>
         /// Sets the MIDI device for drum rhythm playback
         /// </summary>
         public static async Task<bool> SetRhythmMidiDeviceAsync(int deviceId)
@@ -44,6 +62,16 @@ namespace RC600_Editor.Classes
                     // Only one port is kept open at a time. The previous port is closed before the
                     // device list is enumerated again.
                     DisconnectDevice();
+                }
+
+                if (deviceId == InternalDeviceId)
+                {
+                    _synth ??= new MeltySynthMidiService();
+                    DeviceId = deviceId;
+                    DeviceName = "Internal";
+                    IsAvailable = await _synth.InitializeAsync();
+                    if (!IsAvailable) LastException = _synth.LastException;
+                    return IsAvailable;
                 }
 
                 // Get device information
@@ -195,6 +223,13 @@ namespace RC600_Editor.Classes
         /// </summary>
         public static async Task PlayRhythmAsync(RcRhythmTrack rhythmTrack)
         {
+            if (rhythmTrack != null && IsAvailable && DeviceId == InternalDeviceId)
+            {
+                stop = false;
+                await _synth.PlayRhythmAsync(rhythmTrack);
+                return;
+            }
+
             if (rhythmTrack == null || !IsAvailable || rhythmMidiOutPort == null)
             {
                 return;
@@ -236,6 +271,30 @@ namespace RC600_Editor.Classes
             {
                 LastException = ex;
             }
+        }
+
+        /// <summary>
+        /// A track's sound font is loaded into the internal synthesizer when that plays the rhythm.
+        /// </summary>
+        public static Task OnTrackSoundFontChangedAsync(RcRhythmTrack rhythmTrack) =>
+            DeviceId == InternalDeviceId && _synth != null ? _synth.PrepareSoundFontAsync(rhythmTrack) : Task.CompletedTask;
+
+        /// <summary>
+        /// Sounds one drum note on the chosen output for a short while.
+        /// </summary>
+        public static async Task PlayNoteAsync(int note, int velocity)
+        {
+            if (!IsAvailable) return;
+            if (DeviceId == InternalDeviceId)
+            {
+                _synth.NoteOn(MidiChannel - 1, note, velocity);
+                await Task.Delay(200);
+                _synth.NoteOff(MidiChannel - 1, note);
+                return;
+            }
+            await SendMidiMessageAsync(CreateNoteOnMessage((byte)note, (byte)velocity, (byte)MidiChannel));
+            await Task.Delay(200);
+            await SendMidiMessageAsync(CreateNoteOffMessage((byte)note, (byte)velocity, (byte)MidiChannel));
         }
 
         /// <summary>
@@ -295,6 +354,8 @@ namespace RC600_Editor.Classes
         /// </summary>
         public static void StopMidi()
         {
+            stop = true;
+            _synth?.StopAllNotes();
             try
             {
                 if (IsDeviceReady())

@@ -1,7 +1,5 @@
 using CommunityToolkit.Maui.Core.Primitives;
-using MetroLog;
 using RC600_Editor.Classes;
-using RC600_Editor.Pages;
 using System.Linq;
 using System.Net.Http.Json;
 using System.Security.Principal;

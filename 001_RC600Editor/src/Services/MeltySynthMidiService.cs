@@ -376,7 +376,7 @@ namespace RC600_Editor.Services
                 // MidiFile reads from the stream's current position, so the stream is rewound
                 // first.
                 midiStream.Position = 0;
-                var midiFile = new MidiFile(midiStream, strictMode: false);
+                var midiFile = new NAudio.Midi.MidiFile(midiStream, strictMode: false);
 
                 var trackCount = midiFile.Events?.Count() ?? 0;
 
@@ -392,7 +392,7 @@ namespace RC600_Editor.Services
         /// <summary>
         /// Plays a MIDI file using MeltySynth synthesis
         /// </summary>
-        public async Task PlayMidiFileAsync(MidiFile midiFile)
+        public async Task PlayMidiFileAsync(NAudio.Midi.MidiFile midiFile)
         {
             EnsurePlayheadLatencyCompensation();
 
@@ -433,11 +433,11 @@ namespace RC600_Editor.Services
             // last note-on or note-off.
             long loopLengthTicks = noteEvents.Max(e => e.timeMs);
 
-            // Use reflection to find the static 'stop' field in MidiHelper for looping
-            var stopField = typeof(RC600_Editor.Classes.MidiHelper).GetField("stop", BindingFlags.Static | BindingFlags.NonPublic);
+            // Use reflection to find the static 'stop' field in WindowsMidiHelper for looping
+            var stopField = typeof(RC600_Editor.Classes.WindowsMidiHelper).GetField("stop", BindingFlags.Static | BindingFlags.NonPublic);
 
             // Get playhead receiver if available
-            var playHeadProp = typeof(RC600_Editor.Classes.MidiHelper).GetProperty("PlayHeadReceiver", BindingFlags.Static | BindingFlags.Public);
+            var playHeadProp = typeof(RC600_Editor.Classes.WindowsMidiHelper).GetProperty("PlayHeadReceiver", BindingFlags.Static | BindingFlags.Public);
             
             var stopwatch = Stopwatch.StartNew();
             long loopStartMs = 0;
@@ -484,7 +484,7 @@ namespace RC600_Editor.Services
             _ = Task.Run(UpdatePlayHeadLoop);
 
             // If the stop field cannot be found by reflection, this condition is false at once and
-            // the method returns without playing anything. Otherwise it runs until MidiHelper's
+            // the method returns without playing anything. Otherwise it runs until WindowsMidiHelper's
             // stop flag is true, so an awaiting caller does not complete before then.
             while (stopField != null && !(stopField.GetValue(null) is bool stop && stop))
             {

@@ -14,8 +14,8 @@ namespace RC600_Editor.Services
         public bool ShowOnlyRcDevices { get; set; } = true;
 
         // Keys for persistent storage
-        private const string PreferredDeviceKey = "PreferredMidiDevice";
-        private const string RhythmDeviceKey = "RhythmMidiDevice";
+        internal const string PreferredDeviceKey = "PreferredMidiDevice";
+        internal const string RhythmDeviceKey = "RhythmMidiDevice";
 
         public List<MidiDeviceInfo> GetAvailableOutputDevices()
         {
@@ -133,7 +133,7 @@ namespace RC600_Editor.Services
             _windowsService.SetSelectedRhythmDevice(device);
         }
 
-        private static bool IsRcDevice(string productName)
+        internal static bool IsRcDevice(string productName)
         {
             // Null or blank product names never count as supported loopers.
             if (string.IsNullOrWhiteSpace(productName)) return false;
@@ -150,7 +150,7 @@ namespace RC600_Editor.Services
         // Simple settings persistence using text files
         private static readonly string SettingsPath = Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "midi_settings.txt");
 
-        private static string GetSetting(string key)
+        internal static string GetSetting(string key)
         {
             try
             {
@@ -172,7 +172,7 @@ namespace RC600_Editor.Services
             }
         }
 
-        private static void SetSetting(string key, string value)
+        internal static void SetSetting(string key, string value)
         {
             try
             {

@@ -9,13 +9,9 @@ using Microsoft.Maui.ApplicationModel;
 using RC600_Editor.RCDrummer.Views;
 using Command = Microsoft.Maui.Controls.Command;
 using System.Linq;
-using Syncfusion.Maui.ListView;
 using RC600_Editor.Services;
 
-using static RC600_Editor.RCDrummer.RCDrummerGlobals;
-using RC600_Editor.Models;
 using Microsoft.Maui.Graphics;
-using Syncfusion.Maui.Core;
 
 namespace RC600_Editor.RCDrummer.Classes
 {

@@ -283,7 +283,7 @@ namespace RC600_Editor.RCDrummer.Classes
                         _selectedTrack = value;
                         OnPropertyChanged(nameof(SelectedTrack));
 
-                        try { MidiHelper.OnTrackSoundFontChangedAsync(_selectedTrack); } catch { }
+                        try { WindowsMidiHelper.OnTrackSoundFontChangedAsync(_selectedTrack); } catch { }
                         if (_selectedTrack != null && _selectedTrack.SelectedTrackPart == null)
                             _selectedTrack.SelectedTrackPart = _selectedTrack.TrackParts[0];
                         if (_selectedTrack != null && _selectedTrack.SelectedTrackPart != null)
@@ -315,7 +315,7 @@ namespace RC600_Editor.RCDrummer.Classes
         {
             try
             {
-                MidiHelper.StopMidi();
+                WindowsMidiHelper.StopMidi();
             }
             catch (Exception ex)
             {
@@ -394,9 +394,9 @@ namespace RC600_Editor.RCDrummer.Classes
                         return;
                     }
 
-                    // The service stores the device only after MidiHelper connects. On failure the
+                    // The service stores the device only after WindowsMidiHelper connects. On failure the
                     // selection is reverted to null.
-                    bool success = MidiHelper.SetRhythmMidiDevice(value.DeviceId);
+                    bool success = WindowsMidiHelper.SetRhythmMidiDeviceAsync(value.DeviceId).GetAwaiter().GetResult();
                     if (success)
                     {
                         // Device now saved automatically by service
@@ -407,7 +407,7 @@ namespace RC600_Editor.RCDrummer.Classes
                     else
                     {
                         // Connection failed, revert selection and notify user
-                        var errorMsg = MidiHelper.LastException?.Message ?? "Unknown error";
+                        var errorMsg = WindowsMidiHelper.LastException?.Message ?? "Unknown error";
                         // Matches on message text to recognise a device already in use by another
                         // application.
                         if (errorMsg.Contains("already in use"))
@@ -1468,7 +1468,7 @@ namespace RC600_Editor.RCDrummer.Classes
             {
                 Console.WriteLine($"*** PLAY TRACK: Playing '{SelectedTrack.TrackName}' to '{SelectedRhythmMidiDevice.Name}' ***");
                 _notificationService.SendNotificationMessage(NotifyMessageLevel.Information, $"Playing '{SelectedTrack.TrackName}' to '{SelectedRhythmMidiDevice.Name}'");
-                await MidiHelper.PlayRhythmAsync(SelectedTrack);
+                await WindowsMidiHelper.PlayRhythmAsync(SelectedTrack);
                 _notificationService.SendNotificationMessage(NotifyMessageLevel.Information, "Playback completed");
             }
             catch (Exception ex)
