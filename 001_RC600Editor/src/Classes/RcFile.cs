@@ -2061,25 +2061,17 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
             bool isBeingDragged = false;
             bool isBeingDraggedOver = false;
             bool isSelected = false;
-            // The path passed on is the part of sender.ValueXPath before its first '/'. If the
-            // path has no '/', IndexOf returns -1 and Substring throws.
-            var groupValue = GroupValue(
-                sender.ValueNode,
-                sender.ValueXPath.Substring(0, sender.ValueXPath.IndexOf('/')),
-                nodeName,
-                sender.FileName,
-                Xml,
-                MainElement,
-                IFxElement,
-                TFxElement,
-                RcDefParser);
+            // The node's values are built into the sender's group and section; the group value
+            // is the first of them.
+            await LoadNodeData(sender, nodeName, broadcastChange);
+            var groupValue = sender.ValueGroup?.Values.FirstOrDefault(v => v.ParentNodeName == nodeName);
 
             if (groupValue != null)
             {
                 // Drag and selection flags are saved and cleared before the group values are
                 // removed, then put back on the sender afterwards. This stops the view from acting
                 // on items while they are being removed.
-                oldIndex = GetOldIndex(sender);
+                oldIndex = sender.ValueGroup.Values.IndexOf(sender);
                 if (sender.IsBeingDragged)
                 {
                     isBeingDragged = sender.IsBeingDragged;
@@ -2097,33 +2089,32 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
                     isSelected = sender.IsSelected;
                     sender.IsSelected = false;
                 }
-                RemoveGroupValues(sender);
 
                 System.Diagnostics.Debug.WriteLine($"=== ADDING GROUP TO SECTION ===");
-                System.Diagnostics.Debug.WriteLine($"Group value: {groupValue.FileName} - {groupValue.PropertyName}");
-                System.Diagnostics.Debug.WriteLine($"Sender: {sender.FileName} - {sender.PropertyName}, SectionGroup: {sender.SectionGroup?.Name}, Section: {sender.Section?.Name}");
+                System.Diagnostics.Debug.WriteLine($"Group value: {FileName} - {groupValue.Key}");
+                System.Diagnostics.Debug.WriteLine($"Sender: {FileName} - {sender.Key}, SectionGroup: {sender.SectionGroupDisplayName}, Section: {sender.ValueSection?.Name}");
 
-                if (sender.SectionGroup != null && sender.Section != null)
+                if (sender.SectionGroupDisplayName != null && sender.ValueSection != null)
                 {
-                    System.Diagnostics.Debug.WriteLine($"Sender section has {sender.Section.Values.Count} total values, {sender.Section.ValueGroups.Count} groups");
-                    System.Diagnostics.Debug.WriteLine($"Sender group has {sender.Group?.Values.Count ?? 0} values");
+                    System.Diagnostics.Debug.WriteLine($"Sender section has {sender.ValueSection.Values.Count} total values, {sender.ValueSection.ValueGroups.Count} groups");
+                    System.Diagnostics.Debug.WriteLine($"Sender group has {sender.ValueGroup?.Values.Count ?? 0} values");
 
                     // Only add the group value to section.Values if the sender's group is NOT the only group.
                     // If the sender's group is the only group, it means the section was initialized with ungrouped values (group.Name=="")
                     // and those values are rendered directly inside the outer ListView Section template, NOT in the inner group ListView.
                     // In that case, adding the group value creates a 2nd type in the outer Section, causing Syncfusion's
                     // DataTemplateSelector to return null (because DataTypeToDataTemplateMappings has no mapping for the new type).
-                    var section = sender.Section;
-                    bool senderGroupIsOnlyGroup = section.ValueGroups.Count == 1 && sender.Group != null && section.ValueGroups[0] == sender.Group;
+                    var section = sender.ValueSection;
+                    bool senderGroupIsOnlyGroup = section.ValueGroups.Count == 1 && sender.ValueGroup != null && section.ValueGroups[0] == sender.ValueGroup;
 
                     if (!senderGroupIsOnlyGroup)
                     {
-                        section.Values.Add(groupValue);
-                        System.Diagnostics.Debug.WriteLine($"Added group {groupValue.PropertyName} to section.Values (section now has {section.Values.Count} items)");
+                        section.AddValue(groupValue);
+                        System.Diagnostics.Debug.WriteLine($"Added group {groupValue.Key} to section.Values (section now has {section.Values.Count} items)");
                     }
                     else
                     {
-                        System.Diagnostics.Debug.WriteLine($"Skipped adding group {groupValue.PropertyName} to section.Values — sender's group is the only group (ungrouped section values would create orphaned type entry)");
+                        System.Diagnostics.Debug.WriteLine($"Skipped adding group {groupValue.Key} to section.Values — sender's group is the only group (ungrouped section values would create orphaned type entry)");
                     }
 
                     // Add the group header to ValueGroups if not already present
@@ -2139,16 +2130,13 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
                             if (!section.ValueGroups.Any(g => g.Values.Contains(groupValue)))
                             {
                                 // Insert the new group value into ValueGroups
-                                section.ValueGroups.Add(new RcValueGroup 
-                                { 
-                                    Values = new ObservableCollection<RcValue> { groupValue }
-                                });
-                                System.Diagnostics.Debug.WriteLine($"Added group {groupValue.PropertyName} to ValueGroups (section now has {section.ValueGroups.Count} groups)");
+                                section.ValueGroups.Add(new RcValueGroup(nodeName, section.ValueGroups.Count, new List<RcValue> { groupValue }));
+                                System.Diagnostics.Debug.WriteLine($"Added group {groupValue.Key} to ValueGroups (section now has {section.ValueGroups.Count} groups)");
                             }
                         }
                         else
                         {
-                            System.Diagnostics.Debug.WriteLine($"Group {groupValue.PropertyName} already exists in ValueGroups");
+                            System.Diagnostics.Debug.WriteLine($"Group {groupValue.Key} already exists in ValueGroups");
                         }
                     }
 
@@ -2159,9 +2147,9 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
                         // Only add if not already present (avoid duplicates)
                         if (!favoritesGroup.Values.Contains(groupValue))
                         {
-                            groupValue.IsFavorite = true;
+                            groupValue.IsBasketValue = true;
                             favoritesGroup.Values.Add(groupValue);
-                            System.Diagnostics.Debug.WriteLine($"Added to Favorites: {groupValue.FileName} - {groupValue.PropertyName}");
+                            System.Diagnostics.Debug.WriteLine($"Added to Favorites: {FileName} - {groupValue.Key}");
                         }
                     }
                 }
@@ -2185,12 +2173,10 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
                     {
                         shouldRestoreSelection = true;
                         System.Diagnostics.Debug.WriteLine($"AddGroupValues: sender memory {IsMemoryFile} and selected={isSelected} Sending RestorSelectedMemoryMessage()");
-                        var msg = new RestoreSelectedMemoryMessage();
-                        // The selection is cleared and RestoreSelectedMemoryMessage is sent, so
-                        // the selected memory is selected again once the section layout has
-                        // changed.
+                        // The selection is cleared and set again, so the selected memory is
+                        // selected again once the section layout has changed.
                         RC600_Editor.Services.CommonObjectService.ConnectedDrive.SetSelectedMemoryLocation(Guid.Empty);
-                        MainPage.Instance.Send(msg);
+                        RC600_Editor.Services.CommonObjectService.ConnectedDrive.SetSelectedMemoryLocation(Id);
                     }
                 }
 
@@ -2199,15 +2185,14 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
                     foreach (var member in ConnectedDrive.MemoryList)
                     {
                         // The change is only pushed to other fully initialized memories that hold
-                        // a value with the same PropertyName from one of
-                        // Constants.NotEditableFileNames. Memories that are not loaded yet pick it
-                        // up when they are built.
+                        // the same system-controlled value. Memories that are not loaded yet pick
+                        // it up when they are built.
                         if (!member.IsFullyInitialized ||
                             member == this ||
                             member.SectionGroups == null ||
                             !member.SectionGroups.Any(sg => sg.Sections.Any(
-                                f => f.Values.Any(g => Constants.NotEditableFileNames.Contains(g.FileName) &&
-                                                       g.PropertyName == sender.PropertyName))))
+                                f => f.Values.Any(g => g.IsSystemControlled &&
+                                                       g.Key == sender.Key))))
                             continue;
 
                         if(shouldRestoreSelection)
@@ -2216,35 +2201,32 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
                         var x = (from sg in member.SectionGroups
                             from s in sg.Sections
                             from v in s.Values
-                            where Constants.NotEditableFileNames.Contains(v.FileName) && v.PropertyName == sender.PropertyName
+                            where v.IsSystemControlled && v.Key == sender.Key
                             select new { sg, s }).FirstOrDefault();
                         if (x == null) continue;
                         // The matching section is removed and then rebuilt by a non-broadcasting
                         // call, with false, so the spread stops after one level.
-                        var index = member.GetOldIndex(x.sg.Sections, x.s);
+                        var index = x.sg.Sections.IndexOf(x.s);
                         if (index < x.sg.Sections.Count)
                             x.sg.Sections.RemoveAt(index);
 
                         await member.AddFxGroupAsync(groupValue, nodeName, false);
-                        member.VisualLoad();
-                        member.VisualLoad();
+                        member.ReLoad();
                         if (!member.IsSystemFile) continue;
 
                         // The MIDI index is 1-based over memories that are initialized or have
                         // been selected. IndexOf gives -1 when the member is missing from that
                         // list, which would send 0.
-                        var vs = RC600_Editor.Services.CommonObjectService.ConnectedDrive.Memories
+                        var vs = RC600_Editor.Services.CommonObjectService.ConnectedDrive.MemoryList
                             .Where(m => (m.IsFullyInitialized || m.HasBeenSelected) && 
                                         m.SectionGroups != null)
                             .ToList();
 
-                        MainPage.SendMidi(@"\\cc000," + (1 + vs.IndexOf(member)) + "," + member.SelectedMidiProgramNumber);    
+                        MainPage.SendMidi(@"\\cc000," + (1 + vs.IndexOf(member)) + "," + member.MemoryId);    
                     }
                 }
 
-                sender.ChangeIsLinked(true);
-                ApplyUpdate();
-                System.Diagnostics.Debug.WriteLine("ApplyUpdate() complete");
+                System.Diagnostics.Debug.WriteLine("AddFxGroupAsync() complete");
             }
         }
 
@@ -2885,13 +2867,13 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
                 await MainThread.InvokeOnMainThreadAsync(() =>
                 {
                     // need to invoke update on main thread
-                    var targets = AllValues.Where(v => v.ValueDef == vDef).ToList();
+                    var targets = AllValues.Where(v => v.ValueDef.Name == vDef.Name).ToList();
                     foreach (var target in targets)
                     {
                         // The same definition is assigned again so bindings pick up the renamed option
                         // list, since its contents were changed in place.
                         target.ValueDef = vDef;
-                        target.DisplayValue = vDef.ValuePairs[target.Value];
+                        target.SelectedDisplayValue = vDef.ValuePairs[target.Value];
                     }
 
                 });
@@ -4028,9 +4010,9 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
                                         : TurdPolish(corruptXml, true);
 
              // 3. Extract clean fragments for each section from the factory source.
-             string memFrag = NodeJobCloth("<" + this._rootNodeName + " ", "</" + _rootNodeName + ">", ref polishedFactory);
-             string ifxFrag = NodeJobCloth($"<{IFxNodeName} ", $"</{IFxNodeName}>", ref polishedFactory);
-             string tfxFrag = NodeJobCloth($"<{TFxNodeName} ", $"</{TFxNodeName}>", ref polishedFactory);
+             string memFrag = XmlHelper.GetFragment(polishedFactory, "<" + this._rootNodeName + " ", "</" + _rootNodeName + ">");
+             string ifxFrag = XmlHelper.GetFragment(polishedFactory, $"<{IFxNodeName} ", $"</{IFxNodeName}>");
+             string tfxFrag = XmlHelper.GetFragment(polishedFactory, $"<{TFxNodeName} ", $"</{TFxNodeName}>");
 
              if (string.IsNullOrWhiteSpace(memFrag) || string.IsNullOrWhiteSpace(ifxFrag) || string.IsNullOrWhiteSpace(tfxFrag))
              {
@@ -4448,7 +4430,7 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
 
                 // Runs only after the UI-thread removal has finished, so old and new values never sit
                 // side by side.
-                await AddFxGroupAsync(sender, fxNode).ConfigureAwait(false);
+                await AddFxGroupAsync(sender, fxNode, false).ConfigureAwait(false);
             } catch (Exception e)
             {
                 SendNotificationMessage(NotifyMessageLevel.Warning, MemoryName + ": Error in LoadFxValues:" + e.Message);
@@ -5758,6 +5740,13 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
             });
         }
 
+        /// <summary>Whether the fragment parses as one XML element.</summary>
+        private static bool IsParsableFragment(string fragment)
+        {
+            try { XElement.Parse(fragment); return true; }
+            catch (XmlException) { return false; }
+        }
+
         // Heals a corrupt memory location XML by rebuilding from factory MEMORYXX.xml, using the
         // corrupt file's mem/ifx/tfx tags where they are parseable, and patching the id= attributes.
         public static async Task<string?> HealMemoryFileXmlAsync(string corruptXml, string fileName)
@@ -5790,11 +5779,11 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
                 {
                     if (polishedCorrupt != null)
                     {
-                        var corruptFragment = GetFragmentFromSource(polishedCorrupt, open, close);
+                        var corruptFragment = XmlHelper.GetFragment(polishedCorrupt, open, close);
                         // XElement.Parse matches whole-element boundaries — prevents substring tag injection.
                         if (corruptFragment != null && IsParsableFragment(corruptFragment)) return corruptFragment;
                     }
-                    return GetFragmentFromSource(polishedFactory, open, close);
+                    return XmlHelper.GetFragment(polishedFactory, open, close);
                 }
 
                 var memFrag = Extract("<mem ", "</mem>");

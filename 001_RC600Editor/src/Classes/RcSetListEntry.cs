@@ -32,13 +32,13 @@ public class RcSetListEntry : INotifyPropertyChanged, IRcFile
 
     /// <summary>
     /// Returns true when the XML structure of this file has been validated.
-    /// Set asynchronously after instantiation by <see cref="Services.RcFile.ValidateMemoryFileAsync"/>.
+    /// Set asynchronously after instantiation by <see cref="RcFile.ValidateMemoryFileAsync"/>.
     /// </summary>
     public bool HasValidXml { get; set; } = false;
 
     /// <summary>
     /// Returns true when the file exhibited corrupt XML during validation.
-    /// Set asynchronously after instantiation by <see cref="Services.RcFile.ValidateMemoryFileAsync"/>.
+    /// Set asynchronously after instantiation by <see cref="RcFile.ValidateMemoryFileAsync"/>.
     /// </summary>
     public bool HadCorruptXml { get; set; } = false;
 
@@ -70,7 +70,7 @@ public class RcSetListEntry : INotifyPropertyChanged, IRcFile
         InitCommands();
         GetName();
         // Kick off async XML validation (fire and forget)
-        Services.RcFile.ValidateMemoryFileAsync(this);
+        RcFile.ValidateMemoryFileAsync(this);
     }
 
     public bool IsMemoryFile { get; } = true;

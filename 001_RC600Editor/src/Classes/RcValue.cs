@@ -322,6 +322,11 @@ public class RcValue : INotifyPropertyChanged, IDisposable
 
     public bool IsBitwise { get; internal set; }
 
+    /// <summary>View state of the value while its group is swapped (AddFxGroupAsync keeps it).</summary>
+    public bool IsBeingDragged { get; set; }
+    public bool IsBeingDraggedOver { get; set; }
+    public bool IsSelected { get; set; }
+
     public bool IsDirty
     {
         get => _isDirty;

@@ -12,6 +12,19 @@ namespace RC600_Editor.Classes;
 /// </summary>
 public struct RcValueDef
 {
+    /// <summary>A definition made in code from its value pairs: the range runs over their keys.</summary>
+    public RcValueDef(string name, Dictionary<int, string> valuePairs, int defaultValue)
+    {
+        Name = name;
+        ValuePairs = valuePairs;
+        Tags = [];
+        MinValue = valuePairs.Keys.Min();
+        MaxValue = valuePairs.Keys.Max();
+        DefaultValue = defaultValue;
+        IsBitwise = false;
+        oob = null;
+    }
+
     public RcValueDef(XElement el)
     {
         MinValue = 0;

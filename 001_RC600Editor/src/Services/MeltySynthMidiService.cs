@@ -376,7 +376,7 @@ namespace RC600_Editor.Services
                 // MidiFile reads from the stream's current position, so the stream is rewound
                 // first.
                 midiStream.Position = 0;
-                var midiFile = new NAudio.Midi.MidiFile(midiStream, strictMode: false);
+                var midiFile = new NAudio.Midi.MidiFile(midiStream, false);
 
                 var trackCount = midiFile.Events?.Count() ?? 0;
 

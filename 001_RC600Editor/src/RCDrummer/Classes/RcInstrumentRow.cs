@@ -9,6 +9,7 @@ using Microsoft.Maui.ApplicationModel;
 using RC600_Editor.RCDrummer.Views;
 using Command = Microsoft.Maui.Controls.Command;
 using System.Linq;
+using RC600_Editor.Classes;
 using RC600_Editor.Services;
 
 using Microsoft.Maui.Graphics;

@@ -1300,7 +1300,7 @@ namespace RC600_Editor.RCDrummer.Classes
                 {
                     Page = new ContentPage
                     {
-                        Content = new DrumPadPage(),
+                        Content = new DrumPadPage(CommonObjectService.GetService<IDialogService>()),
                     }
                 };
 

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows.Input;
+using RC600_Editor.Classes;
 using RC600_Editor.Services;
 
 namespace RC600_Editor.RCDrummer.Classes;
