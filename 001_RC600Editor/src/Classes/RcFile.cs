@@ -6851,8 +6851,8 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
                         // Looks in the group first, then the whole section, so a value already shown
                         // elsewhere in the section is moved rather than duplicated.
                         RcValue canonicalValue =
-                            nv.ValueGroup.Values.FirstOrDefault(existing => RcFile.MatchesNodeValueIdentity(existing, nv))
-                            ?? nv.ValueSection.AllValues.FirstOrDefault(existing => RcFile.MatchesNodeValueIdentity(existing, nv));
+                            nv.ValueGroup.Values.FirstOrDefault(existing => RcFile.NodeEquals(existing, nv))
+                            ?? nv.ValueSection.AllValues.FirstOrDefault(existing => RcFile.NodeEquals(existing, nv));
 
                         if (canonicalValue == null)
                         {
@@ -6891,10 +6891,10 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
                         // ValueGroup/ValueSection and must be evicted here before returning.
                         var orphans = nv.ValueGroup.Values
                             .Where(existing => !ReferenceEquals(existing, canonicalValue) &&
-                                   MatchesNodeValueIdentity(existing, nv))
+                                   NodeEquals(existing, nv))
                             .ToList();
                         foreach (var existing in nv.ValueSection.AllValues.Where(existing => !ReferenceEquals(existing, canonicalValue) &&
-                                                                                              MatchesNodeValueIdentity(existing, nv))
+                                                                                              NodeEquals(existing, nv))
                                                                           .ToList())
                         {
                             // A value present in both lists is added once so it is unregistered and

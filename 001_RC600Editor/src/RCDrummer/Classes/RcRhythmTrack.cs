@@ -206,7 +206,6 @@ public class RcRhythmTrack : INotifyPropertyChanged
         var data = (byte[])TrackData.Clone();
         var name = new byte[RcRhythmEditor.rhythmFileTrackNameSize];
         var nameBytes = Encoding.ASCII.GetBytes(_trackName ?? string.Empty);
-        Array.Fill(name, (byte)' ');
         Array.Copy(nameBytes, name, Math.Min(name.Length, nameBytes.Length));
         Array.Copy(name, 0, data, NameOffset, name.Length);
         BitConverter.GetBytes((short)Volume).CopyTo(data, VolumeOffset);
@@ -230,7 +229,7 @@ public class RcRhythmTrack : INotifyPropertyChanged
             notes.RemoveAll(n => n.Position >= from && n.Position < to);
             notes.AddRange(part.Notes.Where(n => n.PlayPosition < to - from).Select(n => (from + n.PlayPosition, n.Note, n.Velocity)));
         }
-        notes = notes.OrderBy(n => n.Position).ThenBy(n => n.Note).ToList();
+        notes = notes.OrderBy(n => n.Position).ToList();
 
         var noteBytes = RcRhythmEditor.rhythmFileTrackSize - RcRhythmEditor.rhythmFileTrackHeaderSize;
         if (notes.Count * 4 > noteBytes)
