@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Reflection;
 using Color = Syncfusion.Drawing.Color;
 using Application = Microsoft.Maui.Controls.Application;
+using IRange = Syncfusion.XlsIO.IRange;
 
 
 namespace RC600_Editor.Classes
