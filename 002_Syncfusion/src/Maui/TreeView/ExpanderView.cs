@@ -1,3 +1,4 @@
+using PointerEventArgs = Syncfusion.Maui.Core.Internals.PointerEventArgs;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Graphics;
 using Syncfusion.Maui.Core;

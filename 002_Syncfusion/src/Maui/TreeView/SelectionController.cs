@@ -79,7 +79,7 @@ namespace Syncfusion.Maui.TreeView
 					}
 					else if (!isExpanderView && itemInfo!.Node.HasChildNodes && TreeView.ExpandActionTarget == TreeViewExpandActionTarget.Node)
 					{
-						if (TreeView.RippleColor.Color != Colors.Transparent)
+						if ((TreeView.RippleColor as SolidColorBrush)?.Color != Colors.Transparent)
 						{
 							// Waits for the ripple to finish before expanding, so the animation is
 							// not cut off by the relayout. The wait is skipped when the ripple is
@@ -95,7 +95,7 @@ namespace Syncfusion.Maui.TreeView
 					{
 						return;
 					}
-					else if (itemInfo!.ItemType == TreeViewItemType.Node && TreeView.SelectionGesture == SelectionGesture.Tap)
+					else if (itemInfo!.ItemType == TreeViewItemType.Node && TreeView.SelectionGesture == TreeViewTouchGesture.Tap)
 					{
 						this.ProcessSelection(itemInfo);
 					}

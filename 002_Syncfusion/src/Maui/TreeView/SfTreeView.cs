@@ -22,8 +22,10 @@ using ScrollView = Microsoft.Maui.Controls.ScrollView;
 using ThemeElement = Syncfusion.Maui.Themes.ThemeElement;
 using System.Runtime.CompilerServices;
 using Microsoft.Maui.Devices;
+#if WINUI
 using Syncfusion.Maui.Core.Platform;
 using Microsoft.UI.Xaml;
+#endif
 using IView = Microsoft.Maui.IView;
 
 namespace Syncfusion.Maui.TreeView
@@ -3028,12 +3030,12 @@ namespace Syncfusion.Maui.TreeView
         {
             if (this.Handler != null && this.Handler.PlatformView != null)
             {
+#if WINUI
                 if (this.Handler.PlatformView is LayoutPanelExt panelExt)
                 {
-#if WINUI                  
                     panelExt.SizeChanged += OnNativeTreeViewSizeChanged;
-#endif
                 }
+#endif
             }
 
             base.OnHandlerChanged();
@@ -3477,9 +3479,7 @@ namespace Syncfusion.Maui.TreeView
             {
                 if (Microsoft.Maui.Controls.Application.Current != null && this.Dispatcher.IsDispatchRequired)
                 {
-                    this.Dispatcher.Dispatch(() => ((System.Action)(() => { this.SelectedItemsCollectionChanged(sender, e); })
-                    )
-                    );
+                    this.Dispatcher.Dispatch(() => { this.SelectedItemsCollectionChanged(sender, e); });
                     return;
                 }
 
@@ -3576,12 +3576,12 @@ namespace Syncfusion.Maui.TreeView
             this.TreeNodeContainer?.UnWireEvents();
             if (this.Handler != null && this.Handler.PlatformView != null)
             {
+#if WINUI
                 if (this.Handler.PlatformView is LayoutPanelExt panelExt)
                 {
-#if WINUI                  
                     panelExt.SizeChanged -= OnNativeTreeViewSizeChanged;
-#endif
                 }
+#endif
             }
         }
 
@@ -3605,7 +3605,7 @@ namespace Syncfusion.Maui.TreeView
 
         private void SetRTL()
         {
-            if (((IVisualElementController)this).EffectiveFlowDirection.IsRightToLeft())
+            if (((IVisualElementController)this).EffectiveFlowDirection.HasFlag(EffectiveFlowDirection.RightToLeft))
             {
                 IsRTL = true;
             }

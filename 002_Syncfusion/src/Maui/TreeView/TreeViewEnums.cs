@@ -53,7 +53,12 @@ namespace Syncfusion.Maui.TreeView
         /// <summary>
         /// Indicates that the node will expand or collapse when tapping anywhere on the node.
         /// </summary>
-        Node
+        Node,
+
+        /// <summary>
+        /// Indicates that no tap expands or collapses the node.
+        /// </summary>
+        None
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using PointerEventArgs = Syncfusion.Maui.Core.Internals.PointerEventArgs;
 using Microsoft.Maui;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Dispatching;
@@ -112,10 +113,12 @@ namespace Syncfusion.Maui.TreeView
                 return;
             }
 
+#if WINUI
             if ((TreeViewItemInfo?.TreeView) != null)
             {
                 (((IView)(TreeViewItemInfo.TreeView)).Handler?.PlatformView as Core.Platform.LayoutPanelExt)?.Focus(FocusState.Programmatic);
             }
+#endif
 
             var treeNodeView = TreeViewItemInfo?.TreeNodeView;
             if (IsExpanderView)
@@ -267,7 +270,7 @@ namespace Syncfusion.Maui.TreeView
                 this.ProcessDragDropInteraction(e);
             }
 
-            if (args!.ExpandActionTarget == ExpandActionTarget.None)
+            if (args!.ExpandActionTarget == TreeViewExpandActionTarget.None)
             {
                 return;
             }
@@ -469,16 +472,19 @@ namespace Syncfusion.Maui.TreeView
         {
             ContentView? contentView = this.TreeViewItemInfo?.TreeNodeView?.ContentView;
 
-            FrameworkElement? parent = this.ToPlatform(this.Handler?.MauiContext);
-            FrameworkElement? element = contentView?.ToPlatform(contentView.Handler?.MauiContext);
             double[] xy = new double[2];
 #if WINUI
+            FrameworkElement? parent = this.ToPlatform(this.Handler?.MauiContext);
+            FrameworkElement? element = contentView?.ToPlatform(contentView.Handler?.MauiContext);
             Microsoft.UI.Xaml.Media.GeneralTransform gt = element!.TransformToVisual(parent);
-#endif
             var point = gt.TransformPoint(new Windows.Foundation.Point(0, 0));
             xy[0] = point.X;
             point = gt.TransformPoint(new Windows.Foundation.Point(0, 0));
             xy[1] = point.Y;
+#else
+            // The content view's place in this item: the node view's offset plus its own.
+            xy[0] = (this.TreeViewItemInfo?.TreeNodeView?.X ?? 0) + (contentView?.X ?? 0);
+#endif
 
             if (tapPoint.X >= xy[0])
             {
@@ -544,6 +550,34 @@ namespace Syncfusion.Maui.TreeView
         }
 
 
+
+        /// <summary>
+        /// A mouse held down on the item for the long-press time starts a drag, as a long press
+        /// does on touch.
+        /// </summary>
+        [UnconditionalSuppressMessage("Trimming", "IL2026:Members annotated with 'RequiresUnreferencedCodeAttribute' require dynamic access otherwise can break functionality when trimming application code", Justification = "<Pending>")]
+        private void ProcessDragDrop(PointerActions action)
+        {
+            if (action == PointerActions.Pressed)
+            {
+                IsHoldingTriggered = false;
+                LongPressTimer.Tick -= OnLongPressTimerTick;
+                LongPressTimer.Tick += OnLongPressTimerTick;
+                LongPressTimer.Start();
+            }
+            else if (action != PointerActions.Moved)
+            {
+                LongPressTimer.Stop();
+            }
+        }
+
+        [UnconditionalSuppressMessage("Trimming", "IL2026:Members annotated with 'RequiresUnreferencedCodeAttribute' require dynamic access otherwise can break functionality when trimming application code", Justification = "<Pending>")]
+        private void OnLongPressTimerTick(object? sender, EventArgs e)
+        {
+            LongPressTimer.Stop();
+            IsHoldingTriggered = true;
+            TreeViewItemInfo?.TreeView?.DragAndDropController?.HandleTouchInteraction(TreeViewItemInfo, GestureStatus.Started, new Point(downX, downY), RawPoints);
+        }
 
         #region Item Rendering
 

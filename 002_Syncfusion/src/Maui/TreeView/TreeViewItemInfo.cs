@@ -241,7 +241,7 @@ namespace Syncfusion.Maui.TreeView
             }
 
             // Checkbox descriptions are needed only when a checkbox mode is active.
-            if (this.TreeView.CheckBoxMode != TreeViewCheckBoxMode.None)
+            if (this.TreeView.CheckBoxMode != TreeNodeCheckBoxMode.None)
             {
                 if (this.TreeNodeView?.CheckBoxView != null)
                 {

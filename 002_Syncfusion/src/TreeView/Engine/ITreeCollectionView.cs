@@ -107,7 +107,12 @@ namespace Syncfusion.TreeView.Engine
         /// <summary>
         /// The notification source is the content.
         /// </summary>
-        Content
+        Content,
+
+        /// <summary>
+        /// The notification source is the node's child item source.
+        /// </summary>
+        ChildItemSource
     }
 
     /// <summary>
