@@ -74,7 +74,9 @@ public class TreeViewTests
         Assert.Equal("Music,Rock,Jazz,Pictures", Rows(tree));
         Assert.Equal(1, tree.Nodes[0].ChildNodes[1].Level);
 
-        tree.CollapseNode(tree.Nodes[0]);
+        // A tap on the row's expander collapses it again.
+        var nodeView = ((IVisualTreeElement)Row(tree, "Music")).GetVisualChildren().Single();
+        ((IVisualTreeElement)nodeView).GetVisualChildren().OfType<ITapGestureListener>().Single().OnTap(new TapEventArgs(new Point(10, 10)));
         Assert.Equal("Music,Pictures", Rows(tree));
 
         tree.ExpandAll();

@@ -119,6 +119,19 @@ namespace Syncfusion.Maui.TreeView
             }
         }
 
+        /// <summary>
+        /// A row view that is replaced (taken out of its item) stops following its node.
+        /// </summary>
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            if (Parent == null && node != null)
+            {
+                node.PropertyChanged -= OnNodePropertyChanged;
+                node = null;
+            }
+        }
+
         protected override ILayoutManager CreateLayoutManager()
         {
             return this;
