@@ -180,7 +180,7 @@ namespace Syncfusion.TreeView.Engine
 
         /// <summary>
         /// Sets a parent checked when all its children are, unchecked when none is, and
-        /// indeterminate otherwise.
+        /// indeterminate otherwise; its ancestors follow in turn.
         /// </summary>
         internal void UpdateIsCheckedBasedOnChildNodes(TreeViewNode parentNode)
         {
@@ -194,6 +194,7 @@ namespace Syncfusion.TreeView.Engine
             parentNode.SetIsChecked(state, false);
             SuspendPropertyChangeProcess = suspended;
             UpdateCheckedItems(parentNode);
+            UpdateIsCheckedBasedOnChildNodes(parentNode.ParentNode);
         }
 
         /// <summary>
@@ -201,8 +202,7 @@ namespace Syncfusion.TreeView.Engine
         /// </summary>
         internal void UpdateParentNodesBasedonChildIsCheckedChanged(TreeViewNode node, bool? isChecked, bool canUpdateCheckedItems)
         {
-            for (var parent = node.ParentNode; parent != null; parent = parent.ParentNode)
-                UpdateIsCheckedBasedOnChildNodes(parent);
+            UpdateIsCheckedBasedOnChildNodes(node.ParentNode);
         }
 
         internal virtual void Nodes_PropertyChanged(TreeViewNode node, PropertyChangeNotificationSource notificationSource, PropertyChangedEventArgs e)
