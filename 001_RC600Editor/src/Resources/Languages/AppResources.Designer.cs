@@ -862,9 +862,21 @@ namespace RC600_Editor.Resources.Languages {
             }
         }
         
+        internal static string Bmp {
+            get {
+                return ResourceManager.GetString("Bmp", resourceCulture);
+            }
+        }
+        
         internal static string BUSY_INDICATOR_DEFAULT_TEXT {
             get {
                 return ResourceManager.GetString("BUSY_INDICATOR_DEFAULT_TEXT", resourceCulture);
+            }
+        }
+        
+        internal static string Cancel {
+            get {
+                return ResourceManager.GetString("Cancel", resourceCulture);
             }
         }
         
@@ -961,6 +973,18 @@ namespace RC600_Editor.Resources.Languages {
         internal static string DEMO_MODE {
             get {
                 return ResourceManager.GetString("DEMO_MODE", resourceCulture);
+            }
+        }
+        
+        internal static string Dialog_LocalBackup_Message {
+            get {
+                return ResourceManager.GetString("Dialog_LocalBackup_Message", resourceCulture);
+            }
+        }
+        
+        internal static string Dialog_Title_Restore {
+            get {
+                return ResourceManager.GetString("Dialog_Title_Restore", resourceCulture);
             }
         }
         
@@ -1981,6 +2005,12 @@ namespace RC600_Editor.Resources.Languages {
         internal static string MENU_SCREENS {
             get {
                 return ResourceManager.GetString("MENU_SCREENS", resourceCulture);
+            }
+        }
+        
+        internal static string Ok {
+            get {
+                return ResourceManager.GetString("Ok", resourceCulture);
             }
         }
         
