@@ -862,21 +862,9 @@ namespace RC600_Editor.Resources.Languages {
             }
         }
         
-        internal static string Bmp {
-            get {
-                return ResourceManager.GetString("Bmp", resourceCulture);
-            }
-        }
-        
         internal static string BUSY_INDICATOR_DEFAULT_TEXT {
             get {
                 return ResourceManager.GetString("BUSY_INDICATOR_DEFAULT_TEXT", resourceCulture);
-            }
-        }
-        
-        internal static string Cancel {
-            get {
-                return ResourceManager.GetString("Cancel", resourceCulture);
             }
         }
         
@@ -2005,12 +1993,6 @@ namespace RC600_Editor.Resources.Languages {
         internal static string MENU_SCREENS {
             get {
                 return ResourceManager.GetString("MENU_SCREENS", resourceCulture);
-            }
-        }
-        
-        internal static string Ok {
-            get {
-                return ResourceManager.GetString("Ok", resourceCulture);
             }
         }
         
