@@ -8,7 +8,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using System.Timers;
 using Syncfusion.Maui.Buttons;
-using Syncfusion.Maui.DataSource.Extensions;
 using Syncfusion.Maui.Inputs;
 using Syncfusion.Maui.ListView;
 using Syncfusion.Maui.Popup;
