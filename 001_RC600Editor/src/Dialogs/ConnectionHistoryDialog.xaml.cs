@@ -403,6 +403,7 @@ public partial class ConnectionHistoryDialog : SfPopup
 
         var removeButton = new ImageButton
         {
+            StyleId = "remove",
             Margin = new Thickness(12, 0, 0, 0),
             BackgroundColor = FindResource("Primary") as Color,
             HeightRequest = 28,

@@ -127,6 +127,31 @@ public partial class MemoryPickerDialog : SfPopup
 		Hide();
 	}
 
+	void Button_Clicked(object sender, System.EventArgs e)
+	{
+		// The clicked chip's memory becomes the selection, and its name fills the entry.
+		if (sender is BindableObject { BindingContext: RcFile rc })
+		{
+			SelectedLocation = rc;
+			PromptEntry.Text = rc.Description;
+		}
+	}
+
+	void DeclineButton_Loaded(object sender, System.EventArgs e)
+	{
+		(sender as SfButton)?.Focus();
+	}
+
+	void DeclineButton_Focused(object sender, FocusEventArgs e)
+	{
+		DeclineButtonStrokeThickness = 3;
+	}
+
+	void DeclineButton_Unfocused(object sender, FocusEventArgs e)
+	{
+		DeclineButtonStrokeThickness = 0;
+	}
+
 	/// <summary>
 	/// Recents is replaced by a new list, not edited in place, so raising the change notification
 	/// makes the bound list view reload it.
@@ -245,7 +270,7 @@ public partial class MemoryPickerDialog : SfPopup
 			listViewLocations.SetBinding(SfListView.ItemsSourceProperty, new Binding(nameof(Locations), source: this));
 			listViewLocations.SetBinding(SfListView.SelectedItemProperty, new Binding(nameof(SelectedLocation), source: this));
 			listViewLocations.Loaded += listViewLocations_Loaded;
-			listViewLocations.ItemTemplate = CreateLocationItemTemplate();
+			listViewLocations.ItemTemplate = CreateMemoryChipTemplate();
 			listsGrid.Add(listViewLocations, 0, 1);
 
 			var separator = new BoxView
@@ -279,7 +304,7 @@ public partial class MemoryPickerDialog : SfPopup
 			};
 			listViewRecents.SetBinding(SfListView.ItemsSourceProperty, new Binding(nameof(Recents), source: this));
 			listViewRecents.SelectionMode = Syncfusion.Maui.ListView.SelectionMode.Extended;
-			listViewRecents.ItemTemplate = CreateRecentItemTemplate();
+			listViewRecents.ItemTemplate = CreateFileChipTemplate();
 			listsGrid.Add(listViewRecents, 2, 1);
 
 			grid.Add(listsGrid, 0, 1);
