@@ -13,7 +13,10 @@ public static partial class HostPlatform
     private static readonly object InstallLock = new();
     private static UiThread _ui;
     private static Window _window;
-    private static TaskCompletionSource<string> _pendingPick, _pendingAnswer;
+    private static Pending _pendingPick, _pendingAnswer;
+
+    /// <summary>A question the program waits on, and how to answer it.</summary>
+    private sealed record Pending(string Question, TaskCompletionSource<string> Answer);
 
     /// <summary>Answers for the next pickers (a path; empty cancels).</summary>
     public static ConcurrentQueue<string> Picks { get; } = new();
@@ -81,26 +84,23 @@ public static partial class HostPlatform
         }
     }
 
-    internal static void Print(string line)
-    {
-        lock (Opened) Console.WriteLine(line);
-    }
+    internal static void Print(string line) => Console.WriteLine(line);
 
     /// <summary>Waits for a typed answer, or takes a queued one.</summary>
     internal static Task<string> Ask(ConcurrentQueue<string> queued, string question)
     {
         if (queued.TryDequeue(out var answer)) return Task.FromResult(answer);
         Print(question);
-        var pending = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+        var pending = new Pending(question, new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously));
         if (queued == Picks) _pendingPick = pending; else _pendingAnswer = pending;
-        return pending.Task;
+        return pending.Answer.Task;
     }
 
-    private static void Reply(ref TaskCompletionSource<string> pending, ConcurrentQueue<string> queued, string answer)
+    private static void Reply(ref Pending pending, ConcurrentQueue<string> queued, string answer)
     {
         var waiting = Interlocked.Exchange(ref pending, null);
         if (waiting is null) queued.Enqueue(answer);
-        else waiting.SetResult(answer);
+        else waiting.Answer.SetResult(answer);
     }
 
     /// <summary>Runs one typed line; returns the screen afterwards (or what the line asked for).</summary>
@@ -142,8 +142,9 @@ public static partial class HostPlatform
         return Show();
     }
 
-    public static string Show() => RunOnUi(() => Task.FromResult(Screen.Render(_window,
-        (_pendingAnswer is null ? "" : "[waiting for: answer]\n") + (_pendingPick is null ? "" : "[waiting for: pick]\n"))));
+    public static string Show() => RunOnUi(() => Task.FromResult(
+        string.Concat(new[] { _pendingAnswer, _pendingPick }.Where(p => p != null).Select(p => "waiting: " + p.Question + "\n"))
+        + Screen.Render(_window)));
 
     /// <summary>Answers the program's alerts, action sheets and prompts through MAUI's keyed alert services.</summary>
     private sealed class HostServices(IServiceProvider inner) : IServiceProvider, IKeyedServiceProvider

@@ -9,9 +9,9 @@ internal static class Screen
 {
     private static readonly string[] Shown = { "Title", "Text", "Value", "IsChecked", "IsToggled", "IsSelected", "SelectedItem" };
 
-    public static string Render(Window window, string status)
+    public static string Render(Window window)
     {
-        var text = new StringBuilder(status);
+        var text = new StringBuilder();
         Write(text, window.Page, 0);
         foreach (var modal in window.Navigation.ModalStack)
         {
