@@ -42,7 +42,7 @@ internal static class Screen
     }
 
     private static IEnumerable<Element> Children(Element element) =>
-        element is Shell shell && shell.CurrentPage is { } page
+        element is Shell shell && (shell.CurrentItem?.CurrentItem?.CurrentItem as IShellContentController)?.Page is { } page
             ? new[] { page }
             : ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>();
 
