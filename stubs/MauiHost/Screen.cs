@@ -7,7 +7,7 @@ namespace MauiHost;
 
 internal static class Screen
 {
-    private static readonly string[] Shown = { "Title", "Text", "Value", "IsChecked", "IsToggled", "IsSelected", "SelectedItem" };
+    private static readonly string[] Shown = { "Title", "Text", "FormattedText", "Value", "IsChecked", "IsToggled", "IsSelected", "SelectedItem" };
 
     public static string Render(Window window)
     {
@@ -34,7 +34,7 @@ internal static class Screen
         }
         if (element is VisualElement { IsEnabled: false }) text.Append(" [disabled]");
         text.AppendLine();
-        if (element is ItemsView or ListView)
+        if (IsList(element))
             foreach (var item in Items(element))
                 text.Append(' ', depth * 2 + 2).Append("- ").Append(item).AppendLine();
         foreach (var child in Children(element))
@@ -45,6 +45,10 @@ internal static class Screen
         element is Shell shell && (shell.CurrentItem?.CurrentItem?.CurrentItem as IShellContentController)?.Page is { } page
             ? new[] { page }
             : ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>();
+
+    /// <summary>A list whose items the host shows and selects by their text (templates are not realised here).</summary>
+    private static bool IsList(Element element) =>
+        element.GetType().GetProperty("ItemsSource") is not null && element.GetType().GetProperty("SelectedItem") is not null;
 
     private static IEnumerable<object> Items(Element list) =>
         (list.GetType().GetProperty("ItemsSource")?.GetValue(list) as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>();
@@ -64,7 +68,7 @@ internal static class Screen
 
     public static void Click(Window window, string name)
     {
-        var list = All(window).FirstOrDefault(e => e is ItemsView or ListView && Items(e).Any(i => i?.ToString() == name));
+        var list = All(window).FirstOrDefault(e => IsList(e) && Items(e).Any(i => i?.ToString() == name));
         if (list is not null)
         {
             list.GetType().GetProperty("SelectedItem")!.SetValue(list, Items(list).First(i => i?.ToString() == name));
