@@ -9,7 +9,6 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Dispatching;
 using RC600_Editor.Services;
-using RC600_Editor.Utils;
 
 namespace RC600_Editor.Classes;
 
@@ -322,6 +321,11 @@ public class RcValue : INotifyPropertyChanged, IDisposable
     public int InitialValue { get; }
 
     public bool IsBitwise { get; internal set; }
+
+    /// <summary>View state of the value while its group is swapped (AddFxGroupAsync keeps it).</summary>
+    public bool IsBeingDragged { get; set; }
+    public bool IsBeingDraggedOver { get; set; }
+    public bool IsSelected { get; set; }
 
     public bool IsDirty
     {

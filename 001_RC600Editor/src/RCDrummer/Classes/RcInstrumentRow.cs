@@ -9,13 +9,10 @@ using Microsoft.Maui.ApplicationModel;
 using RC600_Editor.RCDrummer.Views;
 using Command = Microsoft.Maui.Controls.Command;
 using System.Linq;
-using Syncfusion.Maui.ListView;
+using RC600_Editor.Classes;
 using RC600_Editor.Services;
 
-using static RC600_Editor.RCDrummer.RCDrummerGlobals;
-using RC600_Editor.Models;
 using Microsoft.Maui.Graphics;
-using Syncfusion.Maui.Core;
 
 namespace RC600_Editor.RCDrummer.Classes
 {
@@ -686,7 +683,7 @@ namespace RC600_Editor.RCDrummer.Classes
             // row's note.
             if (instrumentCount > 1)
             {
-                DialogService.DisplayAlert("Paste Error", "Cannot paste notes with multiple instruments. Please copy notes with a single instrument.", "OK", false);
+                DialogService.DisplayAlert("Paste Error", "Cannot paste notes with multiple instruments. Please copy notes with a single instrument.", "OK");
                 return;
             }
 
