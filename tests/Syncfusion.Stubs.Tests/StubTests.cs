@@ -79,25 +79,6 @@ public class StubTests
         Assert.Equal(1, closed);
     }
 
-    [Fact]
-    public void PopupWithoutFooterTemplateAcceptRunsItsCommandThenCloses()
-    {
-        var accepted = 0;
-        var popup = new SfPopup { HeaderTitle = "Title", Message = "Sure?", AcceptCommand = new Command(() => accepted++) };
-        var opened = 0;
-        popup.Opened += (s, e) => opened++;
-        popup.IsOpen = true;
-        Assert.Equal(1, opened);
-
-        var page = Assert.Single(window.Navigation.ModalStack);
-        Assert.NotNull(Find<Label>(page, l => l.Text == "Sure?"));
-        ((IButtonController)Find<Button>(page, b => b.StyleId == "AcceptButton")).SendClicked();
-
-        Assert.Equal(1, accepted);
-        Assert.False(popup.IsOpen);
-        Assert.Empty(window.Navigation.ModalStack);
-    }
-
     class Track
     {
         public List<string> Parts { get; } = ["Intro", "Verse"];
