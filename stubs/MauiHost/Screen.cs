@@ -7,11 +7,11 @@ namespace MauiHost;
 
 internal static class Screen
 {
-    private static readonly string[] Shown = { "Title", "Text", "Value", "IsChecked", "IsToggled", "IsSelected", "SelectedItem" };
+    private static readonly string[] Shown = { "Title", "Text", "FormattedText", "Value", "IsChecked", "IsToggled", "IsSelected", "SelectedItem" };
 
-    public static string Render(Window window, string status)
+    public static string Render(Window window)
     {
-        var text = new StringBuilder(status);
+        var text = new StringBuilder();
         Write(text, window.Page, 0);
         foreach (var modal in window.Navigation.ModalStack)
         {
@@ -34,7 +34,7 @@ internal static class Screen
         }
         if (element is VisualElement { IsEnabled: false }) text.Append(" [disabled]");
         text.AppendLine();
-        if (element is ItemsView or ListView)
+        if (IsList(element))
             foreach (var item in Items(element))
                 text.Append(' ', depth * 2 + 2).Append("- ").Append(item).AppendLine();
         foreach (var child in Children(element))
@@ -42,9 +42,13 @@ internal static class Screen
     }
 
     private static IEnumerable<Element> Children(Element element) =>
-        element is Shell shell && shell.CurrentPage is { } page
+        element is Shell shell && (shell.CurrentItem?.CurrentItem?.CurrentItem as IShellContentController)?.Page is { } page
             ? new[] { page }
             : ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>();
+
+    /// <summary>A list whose items the host shows and selects by their text (templates are not realised here).</summary>
+    private static bool IsList(Element element) =>
+        element.GetType().GetProperty("ItemsSource") is not null && element.GetType().GetProperty("SelectedItem") is not null;
 
     private static IEnumerable<object> Items(Element list) =>
         (list.GetType().GetProperty("ItemsSource")?.GetValue(list) as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>();
@@ -64,8 +68,9 @@ internal static class Screen
 
     public static void Click(Window window, string name)
     {
-        var list = All(window).FirstOrDefault(e => e is ItemsView or ListView && Items(e).Any(i => i?.ToString() == name));
-        if (list is not null)
+        // A button a list's row shows is clicked as itself; otherwise the row is selected.
+        var list = All(window).FirstOrDefault(e => IsList(e) && Items(e).Any(i => i?.ToString() == name));
+        if (list is not null && !All(window).Any(e => e is IButtonController && e.GetType().GetProperty("Text")?.GetValue(e) as string == name))
         {
             list.GetType().GetProperty("SelectedItem")!.SetValue(list, Items(list).First(i => i?.ToString() == name));
             return;
