@@ -61,20 +61,22 @@ internal static class Screen
         return window.Navigation.ModalStack.Reverse().Append(window.Page).SelectMany(Walk);
     }
 
-    private static Element Find(Window window, string name) =>
+    private static Element Find(Window window, string name, bool required = true) =>
         All(window).FirstOrDefault(e => e.StyleId == name)
         ?? All(window).FirstOrDefault(e => e.GetType().GetProperty("Text")?.GetValue(e) as string == name)
-        ?? throw new InvalidOperationException($"Nothing named or showing '{name}' is on the screen.");
+        ?? (required ? throw new InvalidOperationException($"Nothing named or showing '{name}' is on the screen.") : null);
 
     public static void Click(Window window, string name)
     {
-        var list = All(window).FirstOrDefault(e => IsList(e) && Items(e).Any(i => i?.ToString() == name));
+        // What shows the text is clicked; a list row whose template shows nothing of it is selected by its item.
+        var shown = Find(window, name, required: false);
+        var list = shown is null ? All(window).FirstOrDefault(e => IsList(e) && Items(e).Any(i => i?.ToString() == name)) : null;
         if (list is not null)
         {
             list.GetType().GetProperty("SelectedItem")!.SetValue(list, Items(list).First(i => i?.ToString() == name));
             return;
         }
-        for (var element = Find(window, name); element is not null; element = element.Parent)
+        for (var element = shown ?? Find(window, name); element is not null; element = element.Parent)
         {
             switch (element)
             {
