@@ -55,3 +55,9 @@ public class MidiControlChangeMessage : IMidiMessage
     public MidiControlChangeMessage(byte channel, byte controller, byte controlValue) => RawData = new[] { (byte)(0xB0 | channel), controller, controlValue };
     public byte[] RawData { get; }
 }
+
+public class MidiProgramChangeMessage : IMidiMessage
+{
+    public MidiProgramChangeMessage(byte channel, byte program) => RawData = new[] { (byte)(0xC0 | channel), program };
+    public byte[] RawData { get; }
+}

@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Runtime.CompilerServices;
+using CommunityToolkit.Mvvm.ComponentModel;
 using RC600_Editor.Classes;
 using RC600_Editor.Dialogs;
 using RC600_Editor.RCDrummer.Classes;
