@@ -1,5 +1,7 @@
 using CommunityToolkit.Mvvm.Messaging;
+using RC600_Editor.Classes;
 using RC600_Editor.ViewModels;
+using Windows.Devices.Midi;
 
 namespace RC600_Editor;
 
@@ -19,5 +21,18 @@ public class MainPage : ContentPage
     public void Send<TMessage>(TMessage message) where TMessage : class
     {
         WeakReferenceMessenger.Default.Send(message);
+    }
+
+    /// <summary>
+    /// Sends a MIDI command written as text to the rhythm's MIDI output: "\\cc&lt;controller&gt;,&lt;value&gt;[,&lt;program&gt;]"
+    /// is a control change, followed by a program change when a program is given.
+    /// </summary>
+    public static void SendMidi(string command)
+    {
+        var parts = command.TrimStart('\\').Substring(2).Split(',');
+        var channel = (byte)(WindowsMidiHelper.MidiChannel - 1);
+        _ = WindowsMidiHelper.SendMidiMessageAsync(new MidiControlChangeMessage(channel, byte.Parse(parts[0]), byte.Parse(parts[1])));
+        if (parts.Length > 2)
+            _ = WindowsMidiHelper.SendMidiMessageAsync(new MidiProgramChangeMessage(channel, byte.Parse(parts[2])));
     }
 }

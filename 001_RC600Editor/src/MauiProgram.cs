@@ -1,4 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
+using RC600_Editor.RCDrummer.Classes;
 using RC600_Editor.Services;
 using RC600_Editor.ViewModels;
 
@@ -18,9 +19,21 @@ public static class MauiProgram
         builder.Services.AddSingleton<MainViewModel>();
         builder.Services.AddSingleton<IActivityIndicatorService, ActivityIndicatorService>();
         builder.Services.AddSingleton<IDialogService, DialogService>();
+        builder.Services.AddSingleton<INotificationService, NotificationService>();
+        builder.Services.AddSingleton<ILicensingService, LicensingService>();
+        builder.Services.AddSingleton<IHardwareConnectionService, HardwareConnectionService>();
+        builder.Services.AddSingleton<IMidiDeviceService, MidiDeviceService>();
+        builder.Services.AddSingleton<RcRhythmEditor>();
         builder.Services.AddSingleton<MainPage>();
         builder.Services.AddSingleton<AppShell>();
 
-        return builder.Build();
+        var app = builder.Build();
+        // The model reaches the services and the shared view model through CommonObjectService.
+        var services = app.Services;
+        CommonObjectService.Initialize(services, services.GetRequiredService<IHardwareConnectionService>(),
+            services.GetRequiredService<INotificationService>(), services.GetRequiredService<IActivityIndicatorService>(),
+            services.GetRequiredService<ILicensingService>(), services.GetRequiredService<IDialogService>());
+        CommonObjectService.ViewModel = services.GetRequiredService<MainViewModel>();
+        return app;
     }
 }
