@@ -123,6 +123,19 @@ public class ModelTests : IClassFixture<ConnectedFolder>
     }
 
     [Fact]
+    public void ChangingAnFxTypeSwapsItsParameterGroup()
+    {
+        var memory = _folder.Select(6);
+        var fxType = memory.AllValues.First(v => v.RootNodeName == "ifx" && v.ParentNodeName == "AA" && v.Name == "C");
+        HostPlatform.RunOnUi(() => { fxType.Value = 1; return Task.CompletedTask; });
+        ConnectedFolder.Until(() => fxType.ValueGroup.Values.Any(v => v.ParentNodeName == "AA_REVERSE_REVERB"));
+
+        HostPlatform.RunOnUi(() => { fxType.Value = 0; return Task.CompletedTask; });
+        ConnectedFolder.Until(() => fxType.ValueGroup.Values.Any(v => v.ParentNodeName == "AA_LPF"));
+        Assert.DoesNotContain(fxType.ValueGroup.Values, v => v.ParentNodeName == "AA_REVERSE_REVERB");
+    }
+
+    [Fact]
     public void RevertDropsAChange()
     {
         var memory = _folder.Select(4);

@@ -46,8 +46,8 @@ public class TaskTrackViewModel : TaskSectionViewModelBase
 
     public void Attach(RcFile rcFile)
     {
-        Memory = rcFile;
-        PopulateValues();
+        if (Memory == rcFile) PopulateValues();
+        else Memory = rcFile;
     }
 
     public RcValue ReverseRcValue { get => _reverseRcValue; private set => SetProperty(ref _reverseRcValue, value); }
