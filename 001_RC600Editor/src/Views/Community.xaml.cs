@@ -55,4 +55,106 @@ public partial class Community : ContentView
 
         return header;
     }
+
+  private sealed partial class MemberHeaderTemplate {
+    /// <summary>Loads the member header (display name + resource count)</summary>
+    /// <returns>The member header object</returns>
+    internal object LoadDataTemplate() {
+      HorizontalStackLayout header = new HorizontalStackLayout {
+        VerticalOptions = LayoutOptions.Center,
+        HorizontalOptions = LayoutOptions.Center
+      };
+      // Rebinds the header to the selected member so both labels inherit it as context and update
+      // when the selection changes. The inherited context must be a CommunitySession.
+      header.SetBinding(BindableObject.BindingContextProperty, static (CommunitySession session) => session.SelectedCommunityMember);
+
+      Label nameLabel = new Label {
+        TextColor = Colors.GhostWhite,
+        FontSize = 16,
+        FontAttributes = FontAttributes.Bold,
+        VerticalOptions = LayoutOptions.Center,
+        HorizontalOptions = LayoutOptions.Center
+      };
+      nameLabel.SetBinding(Label.TextProperty, static (CommunityMember member) => member.DisplayName);
+      header.Children.Add(nameLabel);
+
+      Label countLabel = new Label {
+        TextColor = Colors.GhostWhite,
+        FontSize = 16,
+        FontAttributes = FontAttributes.Bold,
+        VerticalOptions = LayoutOptions.Center,
+        HorizontalOptions = LayoutOptions.Center
+      };
+      // The leading space separates the count from the name, since the stack sets no spacing. A
+      // count of 3 shows " (3)".
+      countLabel.SetBinding(Label.TextProperty, static (CommunityMember member) => member.ResourceCount, stringFormat: " ({0})");
+      header.Children.Add(countLabel);
+
+      return header;
+    }
+  }
+
+    /// <summary>
+    /// Builds the row shown for each community resource: a selection box,
+    /// the preview image, the name, the short caption and the item number.
+    /// </summary>
+    private static DataTemplate CreateResourceTemplate()
+    {
+        // The factory runs once per row, so every row gets its own controls; bindings resolve
+        // against that row's CommunityResource through the inherited BindingContext.
+        return new DataTemplate(() =>
+        {
+            var selected = new CheckBox { VerticalOptions = LayoutOptions.Center };
+            // Two-way so ticking the box writes IsSelected back to the resource entry, not
+            // just reflects it.
+            selected.SetBinding(CheckBox.IsCheckedProperty, nameof(CommunityResource.IsSelected), BindingMode.TwoWay);
+
+            var image = new Image { WidthRequest = 48, HeightRequest = 48, Aspect = Aspect.AspectFit };
+            image.SetBinding(Image.SourceProperty, nameof(CommunityResource.Image));
+
+            var name = new Label { FontAttributes = FontAttributes.Bold };
+            name.SetBinding(Label.TextProperty, nameof(CommunityResource.Name));
+
+            var caption = new Label { FontSize = 12 };
+            caption.SetBinding(Label.TextProperty, nameof(CommunityResource.ShortDescription));
+
+            var itemNumber = new Label { VerticalOptions = LayoutOptions.Center };
+            itemNumber.SetBinding(Label.TextProperty, nameof(CommunityResource.ItemNumber));
+
+            var grid = new Grid
+            {
+                Padding = 4,
+                ColumnSpacing = 8,
+                ColumnDefinitions =
+                {
+                    new ColumnDefinition(GridLength.Auto),
+                    new ColumnDefinition(GridLength.Auto),
+                    new ColumnDefinition(GridLength.Star),
+                    new ColumnDefinition(GridLength.Auto)
+                },
+                RowDefinitions =
+                {
+                    new RowDefinition(GridLength.Auto),
+                    new RowDefinition(GridLength.Auto)
+                }
+            };
+
+            // Grid.Add takes column first, then row.
+            grid.Add(selected, 0, 0);
+            // Spanning both rows centres the box against the name and caption stacked in
+            // column 2.
+            Grid.SetRowSpan(selected, 2);
+            grid.Add(image, 1, 0);
+            Grid.SetRowSpan(image, 2);
+            // Only the Star column takes the leftover width, so long names and captions wrap
+            // or clip here while the other columns keep their size.
+            grid.Add(name, 2, 0);
+            grid.Add(caption, 2, 1);
+            // Spans both rows so the item number sits vertically centred at the right edge.
+            grid.Add(itemNumber, 3, 0);
+            Grid.SetRowSpan(itemNumber, 2);
+
+            return grid;
+        });
+    }
 }

@@ -1,3 +1,6 @@
+using System.Linq;
+using System.Reflection;
+using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using RC600_Editor.Classes;
 
@@ -5,6 +8,136 @@ namespace RC600_Editor.Views;
 
 public partial class MemoryManagerPage : ContentView, IHostedView
 {
+    public MemoryManagerPage()
+    {
+        InitializeComponent();
+
+        // Отложенная инициализация - привязки настраиваются по событию Loaded,
+        // когда все именованные элементы уже созданы
+        this.Loaded += (s, e) => WireAllPedalCheckboxes();
+    }
+
+
+    private void WireAllPedalCheckboxes()
+    {
+        // Any failure to locate or load the settings is only logged, leaving the view shown
+        // without bindings instead of crashing the host.
+        try
+        {
+            string settingsPath = PathManager.GetMemoryManagerSettingsPath();
+            var settings = MemoryManagerSettings.Load(settingsPath);
+            this.BindingContext = settings;
+
+            SettingsManager.DebugLog($"[MemMgr] BindingContext set: type={settings.GetType().Name}, M1p1={settings.Mode1_Pedal1}, cfg={settings.ConfigFilePath}");
+
+            // Универсальный метод: находит элемент и биндит его свойство к свойству настроек через reflection
+            void Bind(string name, string targetProperty, string path, BindingMode mode)
+            {
+                // Errors are caught per control so one failed binding never stops the remaining
+                // ones from being wired.
+                try
+                {
+                    // FindByName returns null for names absent from the XAML name scope; that case
+                    // is logged and skipped rather than thrown.
+                    var control = this.FindByName(name) as BindableObject;
+                    if (control is null)
+                    {
+                        SettingsManager.DebugLog($"[MemMgr] [{name}] NOT FOUND via FindByName");
+                        return;
+                    }
+
+                    // Найдём BindableProperty целевого свойства через reflection
+                    var type = control.GetType();
+                    // Bindable properties are exposed as public static fields named
+                    // "<Name>Property", so the target is found by that naming convention;
+                    // FlattenHierarchy lets fields declared on a base type such as BindableObject
+                    // or VisualElement be found too.
+                    var propertyField = type.GetField(targetProperty + "Property", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
+                    // A missing field, or one whose value is not a BindableProperty, is only
+                    // logged and skipped, so one mistyped name leaves that control unbound without
+                    // aborting the rest.
+                    if (propertyField?.GetValue(null) is not BindableProperty property)
+                    {
+                        SettingsManager.DebugLog($"[MemMgr] [{name}] no {targetProperty} property (type={type.Name})");
+                        return;
+                    }
+
+                    // Источник привязки - BindingContext (настройки)
+                    control.SetBinding(property, new Binding(path, mode));
+                    SettingsManager.DebugLog($"[MemMgr] [{name}] BOUND OK (prop={targetProperty}, path={path})");
+                }
+                catch (Exception ex)
+                {
+                    SettingsManager.DebugLog($"[MemMgr] [{name}] BIND ERROR: {ex.GetType().Name}: {ex.Message}");
+                }
+            }
+
+            // TwoWay so ticking a box writes straight back into the settings object, not just
+            // displays it.
+            void BindPedal(string name, string path) => Bind(name, "IsChecked", path, BindingMode.TwoWay);
+            // Default mode lets the Command property choose its own direction, which is
+            // source-to-target for a command.
+            void BindCommand(string name, string path) => Bind(name, "Command", path, BindingMode.Default);
+
+            // This runs after BindingContext is assigned, so the path-only bindings resolve
+            // against the settings object, which descendants inherit.
+            foreach (var label in this.GetVisualTreeDescendants().OfType<Label>())
+            {
+                // Labels with a colour set explicitly keep it; only unset labels follow
+                // LabelTextColor. IsSet also reports true for an existing binding, so a second
+                // Loaded event does not rebind these labels.
+                if (!label.IsSet(Label.TextColorProperty))
+                    label.SetBinding(Label.TextColorProperty, new Binding(nameof(MemoryManagerSettings.LabelTextColor)));
+            }
+
+            BindPedal("chkMode1Pedal1", nameof(MemoryManagerSettings.Mode1_Pedal1));
+            BindPedal("chkMode1Pedal2", nameof(MemoryManagerSettings.Mode1_Pedal2));
+            BindPedal("chkMode1Pedal3", nameof(MemoryManagerSettings.Mode1_Pedal3));
+            BindPedal("chkMode1Pedal4", nameof(MemoryManagerSettings.Mode1_Pedal4));
+            BindPedal("chkMode1Pedal5", nameof(MemoryManagerSettings.Mode1_Pedal5));
+            BindPedal("chkMode1Pedal6", nameof(MemoryManagerSettings.Mode1_Pedal6));
+            BindPedal("chkMode1Pedal7", nameof(MemoryManagerSettings.Mode1_Pedal7));
+            BindPedal("chkMode1Pedal8", nameof(MemoryManagerSettings.Mode1_Pedal8));
+            BindPedal("chkMode1Pedal9", nameof(MemoryManagerSettings.Mode1_Pedal9));
+            BindCommand("chkMode1PedalsAll", nameof(MemoryManagerSettings.ToggleAllmode1PedalsCommand));
+
+            BindPedal("chkMode2Pedal1", nameof(MemoryManagerSettings.Mode2_Pedal1));
+            BindPedal("chkMode2Pedal2", nameof(MemoryManagerSettings.Mode2_Pedal2));
+            BindPedal("chkMode2Pedal3", nameof(MemoryManagerSettings.Mode2_Pedal3));
+            BindPedal("chkMode2Pedal4", nameof(MemoryManagerSettings.Mode2_Pedal4));
+            BindPedal("chkMode2Pedal5", nameof(MemoryManagerSettings.Mode2_Pedal5));
+            BindPedal("chkMode2Pedal6", nameof(MemoryManagerSettings.Mode2_Pedal6));
+            BindPedal("chkMode2Pedal7", nameof(MemoryManagerSettings.Mode2_Pedal7));
+            BindPedal("chkMode2Pedal8", nameof(MemoryManagerSettings.Mode2_Pedal8));
+            BindPedal("chkMode2Pedal9", nameof(MemoryManagerSettings.Mode2_Pedal9));
+            BindCommand("chkMode2PedalsAll", nameof(MemoryManagerSettings.ToggleAllmode2PedalsCommand));
+
+            BindPedal("chkMode3Pedal1", nameof(MemoryManagerSettings.Mode3_Pedal1));
+            BindPedal("chkMode3Pedal2", nameof(MemoryManagerSettings.Mode3_Pedal2));
+            BindPedal("chkMode3Pedal3", nameof(MemoryManagerSettings.Mode3_Pedal3));
+            BindPedal("chkMode3Pedal4", nameof(MemoryManagerSettings.Mode3_Pedal4));
+            BindPedal("chkMode3Pedal5", nameof(MemoryManagerSettings.Mode3_Pedal5));
+            BindPedal("chkMode3Pedal6", nameof(MemoryManagerSettings.Mode3_Pedal6));
+            BindPedal("chkMode3Pedal7", nameof(MemoryManagerSettings.Mode3_Pedal7));
+            BindPedal("chkMode3Pedal8", nameof(MemoryManagerSettings.Mode3_Pedal8));
+            BindPedal("chkMode3Pedal9", nameof(MemoryManagerSettings.Mode3_Pedal9));
+            BindCommand("chkMode3PedalsAll", nameof(MemoryManagerSettings.ToggleAllmode3PedalsCommand));
+
+            BindPedal("chkExt1Pedal1", nameof(MemoryManagerSettings.Ext_Pedal1));
+            BindPedal("chkExt1Pedal2", nameof(MemoryManagerSettings.Ext_Pedal2));
+            BindPedal("chkExt1Pedal3", nameof(MemoryManagerSettings.Ext_Pedal3));
+            BindPedal("chkExt1Pedal4", nameof(MemoryManagerSettings.Ext_Pedal4));
+            // External pedals have four switches plus one expression pedal, unlike the nine per
+            // mode.
+            BindPedal("chkExt1ExpPedal1", nameof(MemoryManagerSettings.Ext_ExpPedal1));
+            SettingsManager.DebugLog($"[MemMgr] All checkbox bindings done");
+        }
+        catch (Exception ex)
+        {
+            SettingsManager.DebugLog($"[MemMgr] WireAllCheckboxes ERROR: {ex.GetType().Name}: {ex.Message}");
+        }
+    }
+
     /// <summary>
     /// Builds the tick grid in code rather than XAML. None of the bindings name a source, so they
     /// resolve against the inherited BindingContext, which must expose the MemoryManagerSettings

@@ -4,8 +4,17 @@ using CommunityToolkit.Mvvm.Input;
 
 namespace RC600_Editor.Views;
 
+/// <summary>
+/// Reusable Task Mixer view.
+/// </summary>
 public partial class TaskViewSectionMixer : ContentView
 {
+    public TaskViewSectionMixer()
+    {
+        // Loads the XAML tree; named elements are null before this call.
+        InitializeComponent();
+    }
+
     #region ICommands
 
     #region Inputs section

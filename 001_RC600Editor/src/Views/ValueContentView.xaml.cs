@@ -9,5 +9,12 @@ namespace RC600_Editor.Views
         /// Plain property, not bindable; later changes send no notification to bindings.
         /// </summary>
         public Color Stroke { get; set; }
+
+        private sealed partial class gp
+        {
+            public gp()
+            {
+            }
+        }
     }
 }

@@ -8,8 +8,8 @@ using MetroLog;
 using RC600_Editor.Classes;
 
 namespace RC600_Editor.Views {
-    public partial class RouteMapView : Grid {
-        public RouteMapView() {
+    public partial class RouteMapItemView : Grid {
+        public RouteMapItemView() {
             InitializeComponent();
             BindRouteItem();
             Loaded += OnLoaded;

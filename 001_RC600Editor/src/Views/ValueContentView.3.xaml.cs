@@ -1,7 +1,0 @@
-using Microsoft.Maui.Controls;
-
-namespace RC600_Editor.Views;
-
-public partial class ValueContentView : ContentView
-{
-}
