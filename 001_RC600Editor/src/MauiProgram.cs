@@ -1,6 +1,7 @@
 using Microsoft.Extensions.DependencyInjection;
 using RC600_Editor.Services;
 using RC600_Editor.ViewModels;
+using RC600_Editor.Views;
 
 namespace RC600_Editor;
 
@@ -19,6 +20,14 @@ public static class MauiProgram
         builder.Services.AddSingleton<IActivityIndicatorService, ActivityIndicatorService>();
         builder.Services.AddSingleton<MainPage>();
         builder.Services.AddSingleton<AppShell>();
+
+        // The routed views (NavigationService resolves them by type).
+        builder.Services.AddSingleton<SystemPage>();
+        builder.Services.AddSingleton<AudioPage>();
+        builder.Services.AddSingleton<VideoPage>();
+        builder.Services.AddSingleton<AboutPage>();
+        builder.Services.AddSingleton<SettingsView>();
+        builder.Services.AddSingleton<SettingsProView>();
 
         return builder.Build();
     }

@@ -27,6 +27,8 @@ namespace RC600_Editor.Services
             { "WavStudioPage", typeof(WavStudioPage) },
             { "CommunityPage", typeof(Community) },
             { "SettingsPage", typeof(SettingsPage) },
+            { "SettingsView", typeof(SettingsView) },
+            { "SettingsProView", typeof(SettingsProView) },
             { "LogView", typeof(LogView) },
             { "WhatsNew", typeof(WhatsNew) },
             { "Video", typeof(VideoPage) },

@@ -2,11 +2,6 @@ using System.ComponentModel;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.ApplicationModel;
 using RC600_Editor.Classes;
-using RC600_Editor.Data;
-using RC600_Editor.Data.Model;
-using RC600_Editor.Data.Model.Enum;
-using RC600_Editor.Hardware;
-using RC600_Editor.Managers;
 using RC600_Editor.Services;
 using RC600_Editor.ViewModels;
 using Syncfusion.Maui.Core;
@@ -14,15 +9,11 @@ using Syncfusion.Maui.Inputs;
 
 #if WINDOWS
 using global::Windows.Media.Core;
-#else
-using Plugin.Maui.Audio;
 #endif
 
 namespace RC600_Editor.Views;
 
 using RC600_Editor.Behaviors;
-using RC600_Editor.Strings;
-using Syncfusion.Maui.TabView;
 
 public partial class HomePage : ContentView
 {
@@ -441,8 +432,18 @@ public partial class HomePage : ContentView
         MainViewModel.BypassIsTrue = loadUserFiles1.IsChecked;
     }
 
+    /// <summary>The template of the home page's tiles.</summary>
+    public DataTemplate TileTemplate => new(() => new db { root = this }.LoadDataTemplate());
+
+    // A tile under the pointer is lit up.
+    private void OnPointerEntered(object sender, PointerEventArgs e) => ((VisualElement)sender).Opacity = 0.8;
+    private void OnPointerExited(object sender, PointerEventArgs e) => ((VisualElement)sender).Opacity = 1;
+    private void OnPointerMoved(object sender, PointerEventArgs e) => OnPointerEntered(sender, e);
+
     private sealed partial class db
     {
+        internal HomePage root;
+
         /// <summary>
         /// Builds one home screen tile: a clickable bordered card with a faded image,
         /// a bold title, a divider line and a description.

@@ -138,6 +138,13 @@ public partial class MemoryManagerPage : ContentView, IHostedView
         }
     }
 
+    /// <summary>Shows the code-built sections the first time the page is shown.</summary>
+    public Task OnActivatedAsync()
+    {
+        memoryManagerSections.Content ??= BuildMemoryManagerSections();
+        return Task.CompletedTask;
+    }
+
     /// <summary>
     /// Builds the tick grid in code rather than XAML. None of the bindings name a source, so they
     /// resolve against the inherited BindingContext, which must expose the MemoryManagerSettings

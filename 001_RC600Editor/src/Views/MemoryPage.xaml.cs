@@ -36,11 +36,18 @@ public partial class MemoryPage : ContentView, IHostedView
 
 
 
+    /// <summary>The list scrolls to the selected memory when the page is shown.</summary>
+    public Task OnActivatedAsync()
+    {
+        memoryCollectionContentView.ScrollToSelected();
+        return Task.CompletedTask;
+    }
+
     /// <summary>
     /// Builds the row for one memory: checkbox, memory number, unsaved-changes dot, then the name
     /// filling the remaining width. Each row binds to an RcFile.
     /// </summary>
-    private static DataTemplate CreateMemoryItemTemplate()
+    internal static DataTemplate CreateMemoryItemTemplate()
 
     {
 

@@ -5,6 +5,25 @@ namespace RC600_Editor.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ValueContentView : ContentView
     {
+        public ValueContentView() => InitializeComponent();
+
+        // Which editors show; the styles of the views that hold it (BoolEditor, SliderEditor, ...) set them.
+        public static readonly BindableProperty ShowLabelProperty = BindableProperty.Create(nameof(ShowLabel), typeof(bool), typeof(ValueContentView), true);
+        public static readonly BindableProperty ShowBoolEditorProperty = BindableProperty.Create(nameof(ShowBoolEditor), typeof(bool), typeof(ValueContentView), false);
+        public static readonly BindableProperty ShowSliderProperty = BindableProperty.Create(nameof(ShowSlider), typeof(bool), typeof(ValueContentView), false);
+        public static readonly BindableProperty ShowComboboxProperty = BindableProperty.Create(nameof(ShowCombobox), typeof(bool), typeof(ValueContentView), true);
+        public static readonly BindableProperty ShowSegmentEditorProperty = BindableProperty.Create(nameof(ShowSegmentEditor), typeof(bool), typeof(ValueContentView), false);
+        public static readonly BindableProperty ShowIncrementButtonsProperty = BindableProperty.Create(nameof(ShowIncrementButtons), typeof(bool), typeof(ValueContentView), false);
+        public static readonly BindableProperty ShowAdditionalButtonsProperty = BindableProperty.Create(nameof(ShowAdditionalButtons), typeof(bool), typeof(ValueContentView), false);
+
+        public bool ShowLabel { get => (bool)GetValue(ShowLabelProperty); set => SetValue(ShowLabelProperty, value); }
+        public bool ShowBoolEditor { get => (bool)GetValue(ShowBoolEditorProperty); set => SetValue(ShowBoolEditorProperty, value); }
+        public bool ShowSlider { get => (bool)GetValue(ShowSliderProperty); set => SetValue(ShowSliderProperty, value); }
+        public bool ShowCombobox { get => (bool)GetValue(ShowComboboxProperty); set => SetValue(ShowComboboxProperty, value); }
+        public bool ShowSegmentEditor { get => (bool)GetValue(ShowSegmentEditorProperty); set => SetValue(ShowSegmentEditorProperty, value); }
+        public bool ShowIncrementButtons { get => (bool)GetValue(ShowIncrementButtonsProperty); set => SetValue(ShowIncrementButtonsProperty, value); }
+        public bool ShowAdditionalButtons { get => (bool)GetValue(ShowAdditionalButtonsProperty); set => SetValue(ShowAdditionalButtonsProperty, value); }
+
         /// <summary>
         /// Plain property, not bindable; later changes send no notification to bindings.
         /// </summary>

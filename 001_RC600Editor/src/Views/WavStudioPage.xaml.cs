@@ -21,6 +21,8 @@ public partial class WavStudioPage : ContentView, IHostedView
 	public WavStudioPage()
 	{
 		InitializeComponent();
+		paletteList.ItemTemplate = CreatePaletteItemTemplate();
+		slotList.ItemTemplate = CreateSlotItemTemplate();
 		// Handlers are wired after InitializeComponent so the named elements they use already
 		// exist when Loaded or Unloaded fires.
 		Loaded += WavStudioPage_Loaded;
