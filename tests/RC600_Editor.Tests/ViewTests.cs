@@ -12,7 +12,7 @@ public class ViewTests
     private static object Named(Element view, string name) => view.FindByName(name) ?? throw new Xunit.Sdk.XunitException($"{view.GetType().Name} has no '{name}'");
 
     [Fact]
-    public void RoutedViewsInflateWithTheirNamedControls()
+    public void ViewsInflateWithTheirNamedControls()
     {
         var window = StartTests.Start();
         Assert.IsType<Button>(Named(Resolve<SystemPage>(window), "saveButton"));
@@ -22,6 +22,9 @@ public class ViewTests
         Assert.IsType<Label>(Named(Resolve<AboutPage>(window), "currentVersion"));
         Assert.IsType<CheckBox>(Named(Resolve<SettingsView>(window), "useProView"));
         Assert.IsType<CheckBox>(Named(Resolve<SettingsProView>(window), "toggleTheme"));
+        Assert.IsType<CollectionView>(Named(HostPlatform.RunOnUi(() => Task.FromResult(new SetListContentView())), "setListItems"));
+        Assert.IsType<CollectionView>(Named(HostPlatform.RunOnUi(() => Task.FromResult(new WavContentView())), "wavList"));
+        Assert.IsType<WavContentView>(HostPlatform.RunOnUi(() => Task.FromResult(new TaskViewSectionLoopWavs())).Content);
     }
 
     [Fact]

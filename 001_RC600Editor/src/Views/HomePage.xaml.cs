@@ -31,9 +31,9 @@ public partial class HomePage : ContentView
         MainViewModel = mainViewModel;
         BindingContext = mainViewModel;
         // Set before InitializeComponent so XAML bindings that read GrayColor see the theme value
-        // on the first pass; the cast throws if the Shell resources lack "GrayColor".
+        // on the first pass; the cast throws if the application resources lack "GrayColor".
         MainViewModel.NotificationClosed += MainViewModel_NotificationClosed;
-        MainViewModel.GrayColor = (Color)Shell.Current.Resources["GrayColor"];
+        MainViewModel.GrayColor = (Color)Application.Current.Resources["GrayColor"];
         InitializeComponent();
         // Runs after InitializeComponent because RotatorView only exists once the XAML has been
         // loaded.

@@ -229,6 +229,11 @@ public partial class WavStudioPage : ContentView, IHostedView
 	#region IHostedView
 
 	/// <summary>
+	/// Nothing to start here: the studio sets itself up when it is loaded.
+	/// </summary>
+	public Task OnActivatedAsync() => Task.CompletedTask;
+
+	/// <summary>
 	/// Updates the hosted content when the shell language changes.
 	/// </summary>
 	/// <param name="direction">Current shell flow direction.</param>
