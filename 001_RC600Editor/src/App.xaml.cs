@@ -1,4 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
+using RC600_Editor.ViewModels;
 
 namespace RC600_Editor;
 
@@ -6,9 +7,13 @@ public partial class App : Application
 {
     private readonly IServiceProvider _services;
 
+    /// <summary>The program's view model, for the views that reach it statically.</summary>
+    public static MainViewModel DataContext { get; private set; }
+
     public App(IServiceProvider services)
     {
         _services = services;
+        DataContext = services.GetRequiredService<MainViewModel>();
         InitializeComponent();
     }
 

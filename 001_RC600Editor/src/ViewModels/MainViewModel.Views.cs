@@ -25,6 +25,10 @@ public partial class MainViewModel
     [ObservableProperty]
     private bool _bypassIsTrue;
 
+    /// <summary>The mixer task view's values of the selected memory.</summary>
+    [ObservableProperty]
+    private TaskMixerViewModel _taskMixerViewModel = new();
+
     public bool UseProView { get => GetSetting(false); set => SetSetting(value); }
     public bool UseEditView { get => GetSetting(false); set => SetSetting(value); }
 

@@ -30,10 +30,10 @@ public partial class TaskViewSectionMixer : ContentView
         // is repeated in every command below.
         if (App.DataContext.TaskMixerViewModel?.InputsEqInst2RCutHi != null)
         {
-            // The lambda returns the view model property by reference, so the knob writes the new
-            // value straight back into it. EqImpedanceOnly is passed in addition, unlike the other
-            // knobs here.
-            view.UpdateCurrentKnobValue(() => ref App.DataContext.TaskMixerViewModel!.InputsEqInst2RCutHi!, EqImpedanceOnly!);
+            // The lambda reads the view model property when the knob turns, so the knob changes the
+            // value the view model holds at that time. EqImpedanceOnly is passed in addition, unlike
+            // the other knobs here.
+            view.UpdateCurrentKnobValue(() => App.DataContext.TaskMixerViewModel!.InputsEqInst2RCutHi!, EqImpedanceOnly!);
         }
     }
 
@@ -42,7 +42,7 @@ public partial class TaskViewSectionMixer : ContentView
     {
         if (App.DataContext.TaskMixerViewModel?.InputsInst2RightLevelRcValue != null)
         {
-            view.UpdateCurrentKnobValue(() => ref App.DataContext.TaskMixerViewModel!.InputsInst2RightLevelRcValue!);
+            view.UpdateCurrentKnobValue(() => App.DataContext.TaskMixerViewModel!.InputsInst2RightLevelRcValue!);
         }
     }
 
@@ -51,7 +51,7 @@ public partial class TaskViewSectionMixer : ContentView
     {
         if (App.DataContext.TaskMixerViewModel?.InputsInst2RightMuteRcValue != null)
         {
-            view.UpdateCurrentKnobValue(() => ref App.DataContext.TaskMixerViewModel!.InputsInst2RightMuteRcValue!);
+            view.UpdateCurrentKnobValue(() => App.DataContext.TaskMixerViewModel!.InputsInst2RightMuteRcValue!);
         }
     }
 
@@ -64,7 +64,7 @@ public partial class TaskViewSectionMixer : ContentView
     {
         if (App.DataContext.TaskMixerViewModel?.TracksTrack1LevelRcValue != null)
         {
-            view.UpdateCurrentKnobValue(() => ref App.DataContext.TaskMixerViewModel!.TracksTrack1LevelRcValue!);
+            view.UpdateCurrentKnobValue(() => App.DataContext.TaskMixerViewModel!.TracksTrack1LevelRcValue!);
         }
     }
 
@@ -73,7 +73,7 @@ public partial class TaskViewSectionMixer : ContentView
     {
         if (App.DataContext.TaskMixerViewModel?.TracksTrack2LevelRcValue != null)
         {
-            view.UpdateCurrentKnobValue(() => ref App.DataContext.TaskMixerViewModel!.TracksTrack2LevelRcValue!);
+            view.UpdateCurrentKnobValue(() => App.DataContext.TaskMixerViewModel!.TracksTrack2LevelRcValue!);
         }
     }
 
@@ -82,7 +82,7 @@ public partial class TaskViewSectionMixer : ContentView
     {
         if (App.DataContext.TaskMixerViewModel?.TracksTrack3LevelRcValue != null)
         {
-            view.UpdateCurrentKnobValue(() => ref App.DataContext.TaskMixerViewModel!.TracksTrack3LevelRcValue!);
+            view.UpdateCurrentKnobValue(() => App.DataContext.TaskMixerViewModel!.TracksTrack3LevelRcValue!);
         }
     }
 
@@ -91,7 +91,7 @@ public partial class TaskViewSectionMixer : ContentView
     {
         if (App.DataContext.TaskMixerViewModel?.TracksTrack4LevelRcValue != null)
         {
-            view.UpdateCurrentKnobValue(() => ref App.DataContext.TaskMixerViewModel!.TracksTrack4LevelRcValue!);
+            view.UpdateCurrentKnobValue(() => App.DataContext.TaskMixerViewModel!.TracksTrack4LevelRcValue!);
         }
     }
 
@@ -100,7 +100,7 @@ public partial class TaskViewSectionMixer : ContentView
     {
         if (App.DataContext.TaskMixerViewModel?.TracksTrack5LevelRcValue != null)
         {
-            view.UpdateCurrentKnobValue(() => ref App.DataContext.TaskMixerViewModel!.TracksTrack5LevelRcValue!);
+            view.UpdateCurrentKnobValue(() => App.DataContext.TaskMixerViewModel!.TracksTrack5LevelRcValue!);
         }
     }
 
@@ -111,7 +111,7 @@ public partial class TaskViewSectionMixer : ContentView
         // true. A false or null view model drops it the same way.
         if (App.DataContext.TaskMixerViewModel?.HasSixTrack == true && App.DataContext.TaskMixerViewModel?.TracksTrack6LevelRcValue != null)
         {
-            view.UpdateCurrentKnobValue(() => ref App.DataContext.TaskMixerViewModel!.TracksTrack6LevelRcValue!);
+            view.UpdateCurrentKnobValue(() => App.DataContext.TaskMixerViewModel!.TracksTrack6LevelRcValue!);
         }
     }
 
@@ -124,7 +124,7 @@ public partial class TaskViewSectionMixer : ContentView
     {
         if (App.DataContext.TaskMixerViewModel?.OutMainLeftLevelRcValue != null)
         {
-            view.UpdateCurrentKnobValue(() => ref App.DataContext.TaskMixerViewModel!.OutMainLeftLevelRcValue!);
+            view.UpdateCurrentKnobValue(() => App.DataContext.TaskMixerViewModel!.OutMainLeftLevelRcValue!);
         }
     }
 
@@ -135,7 +135,7 @@ public partial class TaskViewSectionMixer : ContentView
         // null value, leaves the value as it is.
         if (App.DataContext.TaskMixerViewModel?.OutMainRightLevelRcValue?.IsVisible == true && App.DataContext.TaskMixerViewModel?.OutMainRightLevelRcValue != null)
         {
-            view.UpdateCurrentKnobValue(() => ref App.DataContext.TaskMixerViewModel!.OutMainRightLevelRcValue!);
+            view.UpdateCurrentKnobValue(() => App.DataContext.TaskMixerViewModel!.OutMainRightLevelRcValue!);
         }
     }
     #endregion
