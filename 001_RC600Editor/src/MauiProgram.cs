@@ -28,6 +28,9 @@ public static class MauiProgram
         builder.Services.AddSingleton<AboutPage>();
         builder.Services.AddSingleton<SettingsView>();
         builder.Services.AddSingleton<SettingsProView>();
+        builder.Services.AddSingleton<SettingsPage>();
+        builder.Services.AddSingleton<WhatsNew>();
+        builder.Services.AddSingleton<Help>();
 
         return builder.Build();
     }

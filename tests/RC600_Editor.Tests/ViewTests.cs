@@ -22,6 +22,9 @@ public class ViewTests
         Assert.IsType<Label>(Named(Resolve<AboutPage>(window), "currentVersion"));
         Assert.IsType<CheckBox>(Named(Resolve<SettingsView>(window), "useProView"));
         Assert.IsType<CheckBox>(Named(Resolve<SettingsProView>(window), "toggleTheme"));
+        Assert.IsType<WebView>(Named(Resolve<WhatsNew>(window), "webView"));
+        Assert.IsType<WebView>(Named(Resolve<Help>(window), "webView"));
+        Assert.IsType<SettingsPage>(Resolve<SettingsPage>(window));
         Assert.IsType<CollectionView>(Named(HostPlatform.RunOnUi(() => Task.FromResult(new SetListContentView())), "setListItems"));
         Assert.IsType<CollectionView>(Named(HostPlatform.RunOnUi(() => Task.FromResult(new WavContentView())), "wavList"));
         Assert.IsType<WavContentView>(HostPlatform.RunOnUi(() => Task.FromResult(new TaskViewSectionLoopWavs())).Content);
