@@ -24,9 +24,9 @@ public class ViewTests
         Assert.IsType<CheckBox>(Named(Resolve<SettingsProView>(window), "toggleTheme"));
         Assert.IsType<WebView>(Named(Resolve<WhatsNew>(window), "webView"));
         Assert.IsType<WebView>(Named(Resolve<Help>(window), "webView"));
-        Assert.IsType<SettingsPage>(Resolve<SettingsPage>(window));
         Assert.IsType<CollectionView>(Named(HostPlatform.RunOnUi(() => Task.FromResult(new SetListContentView())), "setListItems"));
         Assert.IsType<CollectionView>(Named(HostPlatform.RunOnUi(() => Task.FromResult(new WavContentView())), "wavList"));
+        Assert.NotNull(HostPlatform.RunOnUi(() => Task.FromResult(new NotConnectedView())).Content);
         Assert.IsType<WavContentView>(HostPlatform.RunOnUi(() => Task.FromResult(new TaskViewSectionLoopWavs())).Content);
     }
 
