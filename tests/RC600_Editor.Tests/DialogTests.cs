@@ -1,6 +1,8 @@
 using MauiHost;
+using RC600_Editor.Classes;
 using RC600_Editor.Dialogs;
 using RC600_Editor.Services;
+using RC600_Editor.ViewModels;
 
 namespace RC600_Editor.Tests;
 
@@ -61,5 +63,54 @@ public class DialogTests
         Assert.Contains("Tracks: 12", closed.Shown);
         Assert.Contains("Rhythm File Information", closed.Shown);
         Assert.False(closed.Answer);
+    }
+
+    /// <summary>As RcFile asks a track's tempo: a suggested row chosen and accepted, or an empty entry that can't be.</summary>
+    [Fact]
+    public void BpmPickerGivesTheChosenRowOrNothing()
+    {
+        StartTests.Start();
+        var path = Path.Combine(Path.GetTempPath(), "rc600-bpm-2s.wav");
+        using (var wav = new NAudio.Wave.WaveFileWriter(path, new NAudio.Wave.WaveFormat(44100, 16, 2)))
+            wav.Write(new byte[44100 * 4 * 2], 0, 44100 * 4 * 2);
+        BpmPickerDialog dialog = null;
+        Task<bool> Open() => HostPlatform.RunOnUi(() =>
+        {
+            dialog = new BpmPickerDialog { HeaderTitle = "Loop1", Tempo = 100, BindingContext = new WavInfo(path), MemoryTimeSignature = new TimeSignature(4, 4) };
+            return Task.FromResult(DialogService.ShowPopupAsync(dialog).ContinueWith(t => true));
+        });
+
+        var chosen = Open();
+        HostPlatform.Execute("click 120 bpm for 1 measures (4/4)");
+        HostPlatform.Execute("click ACCEPT");
+        Assert.True(chosen.Wait(5000));
+        Assert.Equal(120, dialog.ManualBpm);
+        Assert.Equal(120, Assert.IsType<BpmInfo>(dialog.SelectedItem).Bpm);
+
+        var declined = Open();
+        Assert.DoesNotContain("ACCEPT", HostPlatform.Execute("enter 100.0"));
+        HostPlatform.Execute("click Cancel");
+        Assert.True(declined.Wait(5000));
+        Assert.Equal(-1, dialog.ManualBpm);
+    }
+
+    /// <summary>J3: a row click returns its path, remove takes a path out, and the list lasts to the next start.</summary>
+    [Fact]
+    public void ConnectionHistoryRowIsChosenOrRemovedAndKept()
+    {
+        var vm = StartTests.Start().Handler.MauiContext.Services.GetRequiredService<MainViewModel>();
+        vm.ConnectionHistory.Clear();
+        vm.ConnectionHistory.Add("/media/RC600");
+        vm.ConnectionHistory.Add("/backups/set1");
+
+        ConnectionHistoryDialog dialog = null;
+        var shown = HostPlatform.RunOnUi(() => Task.FromResult(DialogService.ShowPopupAsync(dialog = new ConnectionHistoryDialog())));
+        HostPlatform.Execute("click remove");
+        Assert.Equal(new[] { "/backups/set1" }, vm.ConnectionHistory);
+        HostPlatform.Execute("click /backups/set1");
+        Assert.True(shown.Wait(5000));
+        Assert.Equal("/backups/set1", dialog.Result);
+
+        Assert.Equal(new[] { "/backups/set1" }, StartTests.Start().Handler.MauiContext.Services.GetRequiredService<MainViewModel>().ConnectionHistory);
     }
 }
