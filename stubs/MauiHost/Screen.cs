@@ -68,8 +68,10 @@ internal static class Screen
 
     public static void Click(Window window, string name)
     {
-        // What shows the text is clicked; a list row whose template shows nothing of it is selected by its item.
-        var shown = Find(window, name, required: false);
+        // What shows the text is clicked (a button before a label with the same text); a list row whose template
+        // shows nothing of it is selected by its item.
+        var shown = All(window).FirstOrDefault(e => e is IButtonController && e.GetType().GetProperty("Text")?.GetValue(e) as string == name)
+            ?? Find(window, name, required: false);
         var list = shown is null ? All(window).FirstOrDefault(e => IsList(e) && Items(e).Any(i => i?.ToString() == name)) : null;
         if (list is not null)
         {

@@ -113,4 +113,27 @@ public class DialogTests
 
         Assert.Equal(new[] { "/backups/set1" }, StartTests.Start().Handler.MauiContext.Services.GetRequiredService<MainViewModel>().ConnectionHistory);
     }
+
+    /// <summary>The restore-options dialog offers Restore only once both folders exist, and hands its options on.</summary>
+    [Fact]
+    public void RestoreOptionsNeedBothFoldersAndAreHandedOn()
+    {
+        var source = Directory.CreateTempSubdirectory("rc600-src").FullName;
+        var target = Directory.CreateTempSubdirectory("rc600-dst").FullName;
+        WavStudioEditWavDialog dialog = null;
+        var declined = Answer(async () =>
+        {
+            await DialogService.ShowPopupAsync(dialog = new WavStudioEditWavDialog { SourceFolder = source });
+            return dialog.Result;
+        }, "click Cancel");
+        Assert.DoesNotContain("SfButton Text=\"Restore\"", declined.Shown);
+        Assert.False(declined.Answer);
+
+        Assert.True(Answer(async () =>
+        {
+            await DialogService.ShowPopupAsync(dialog = new WavStudioEditWavDialog { SourceFolder = source, TargetFolder = target });
+            return dialog.Result;
+        }, "click Restore").Answer);
+        Assert.Equal((source, target), (dialog.Options.SourceFolder, dialog.Options.TargetFolder));
+    }
 }
