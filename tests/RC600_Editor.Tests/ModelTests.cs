@@ -84,7 +84,10 @@ public class ModelTests : IClassFixture<ConnectedFolder>
         Assert.NotNull(_folder.Drive.SystemFile);
         Assert.True(File.Exists(Path.Combine(_folder.Data, "EDITOR.RCE")));
         Assert.Equal("RC-600", _folder.Connection.HardwareName);
-        Assert.True(_folder.Services.GetRequiredService<MainViewModel>().IsConnected);
+        var viewModel = _folder.Services.GetRequiredService<MainViewModel>();
+        Assert.True(viewModel.IsConnected);
+        // The rhythm file's user tracks become the memories' user rhythm patterns.
+        Assert.Equal(["ROCK BEAT", "SHUFFLE", "HALF TIME"], viewModel.UserRhythmPatterns);
         // The A/B rule: the copy with the higher count is the one loaded.
         Assert.EndsWith("MEMORY001A.RC0", _folder.Memory(1).FileName);
         Assert.EndsWith("MEMORY007B.RC0", _folder.Memory(7).FileName);
