@@ -1,8 +1,6 @@
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Layouts;
 using RC600_Editor.RCDrummer.Classes;
-using RC600_Editor.RCDrummer.Interfaces;
-using RC600_Editor.RCDrummer.Views.Components;
 using Syncfusion.Maui.Core;
 using Syncfusion.Maui.Popup;
 

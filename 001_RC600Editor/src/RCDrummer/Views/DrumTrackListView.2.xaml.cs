@@ -20,19 +20,6 @@ public partial class DrumTrackListView : ContentView
     bool _fromList;
 #endif
 
-    public class ListTrackRack
-    {
-        public string Category { get; set; }
-        public List<RcRhythmTrack> RcRhythmTrack { get; set; }
-
-        public ListTrackRack() { }
-        public ListTrackRack(string category, List<RcRhythmTrack> rcRhythm)
-        {
-            Category = category;
-            RcRhythmTrack = rcRhythm;
-        }
-    }
-
 #if ANDROID || WINDOWS
     const string cQueueRockOn = "RockOn";
     const string cQueueRockOnDr = "RockOnDr";
@@ -57,128 +44,11 @@ public partial class DrumTrackListView : ContentView
     double _showListTrackUpDownEndX = _showListTrackUpDownWitdh;
 #endif
 
-    int VerticalItemSpacing { get; }
     DrumsViewModel VwModel { get; set; }
 
     public DrumTracksViewModel VwListModel { get; set; }
 
-    public ObservableCollection<object> PackModelSelects { get; set; } = [];
-    public HashSet<RcRhythmTrack> PackModelSelectsView { get; set; } = [];
-
-    double DeviceWidth { get; set; }
-    bool IsDoubleColumn { get; set; }
-    bool IsLandscape { get; set; }
-    bool IsSelected { get; set; }
-
-    public Grid BasicGrid { get; set; }
     public BindingProperty MasterBindingProperty { get; set; } = new();
-
-    public DrumTrackListView()
-	{
-		InitializeComponent();
-	}
-
-    DataTemplate CreateRhythmTrackTemplate()
-    {
-        return new DataTemplate(() =>
-        {
-            var tapGesture = new TapGestureRecognizer();
-            tapGesture.Tapped += ListView_ItemTapped;
-
-            var itemBorder = new Border
-            {
-                Style = GetResource("ItemBorder") as Style
-            };
-            itemBorder.SetValue(CursorBehavior.CursorProperty, CursorIcon.Hand);
-            itemBorder.GestureRecognizers.Add(tapGesture);
-
-            var menu = new MenuFlyout();
-            menu.Add(CreateTrackMenuItem("DRUMPAD_SHIFT_UP", "ShiftTrackUpCommand", "up", null));
-            menu.Add(CreateTrackMenuItem("DRUMPAD_SHIFT_DOWN", "ShiftTrackDownCommand", "down", null));
-            menu.Add(new MenuFlyoutSeparator());
-            menu.Add(CreateTrackMenuItem("DRUMPAD_DELETE_TRACK", "DeleteTrackCommand", "delete", GetResource("PrimaryDark") as Color));
-            menu.Add(new MenuFlyoutSeparator());
-            menu.Add(CreateTrackMenuItem("DRUMPAD_COPY_TRACK", "CopyTrackCommand", "copy", null));
-            menu.Add(CreateTrackMenuItem("DRUMPAD_PASTE_TRACK", "PasteTrackCommand", "paste", null));
-            FlyoutBase.SetContextFlyout(itemBorder, menu);
-
-            var grid = new Grid
-            {
-                RowDefinitions = { new RowDefinition(GridLength.Star), new RowDefinition(GridLength.Star) }
-            };
-
-            var titleLayout = new HorizontalStackLayout { Spacing = 1 };
-
-            var trackNoLabel = new Label
-            {
-                Style = GetResource("TrackLabel") as Style,
-                FontSize = 12
-            };
-            trackNoLabel.SetBinding(Label.TextProperty, new Binding("TrackNo", stringFormat: "{0})"));
-            titleLayout.Children.Add(trackNoLabel);
-
-            var trackNameLabel = new Label
-            {
-                Style = GetResource("TrackLabel") as Style
-            };
-            trackNameLabel.SetBinding(Label.TextProperty, new Binding("TrackName"));
-            titleLayout.Children.Add(trackNameLabel);
-
-            grid.Children.Add(titleLayout);
-
-            var detailsLayout = new HorizontalStackLayout();
-            Grid.SetRow(detailsLayout, 1);
-
-            var detailsLabel = new Label
-            {
-                Style = GetResource("TrackLabelDetails") as Style
-            };
-            detailsLabel.SetBinding(Label.TextProperty, new Binding("TrackDetails"));
-            detailsLayout.Children.Add(detailsLabel);
-
-            grid.Children.Add(detailsLayout);
-
-            itemBorder.Content = grid;
-            return itemBorder;
-        });
-    }
-
-    MenuFlyoutItem CreateTrackMenuItem(string textKey, string commandPath, string glyphKey, Color color)
-    {
-        var icon = new FontImageSource
-        {
-            FontFamily = "FA",
-            Glyph = GetResource(glyphKey) as string
-        };
-
-        if (color != null)
-            icon.Color = color;
-        else
-            icon.SetAppThemeColor(FontImageSource.ColorProperty, GetResource("BlackOpacityPoint08") as Color, Colors.GhostWhite);
-
-        icon.Size = 22;
-
-        var menuItem = new MenuFlyoutItem();
-        menuItem.SetBinding(MenuItem.TextProperty, Translate(textKey));
-        menuItem.SetBinding(MenuItem.CommandProperty, new Binding(commandPath));
-        menuItem.SetBinding(MenuItem.CommandParameterProperty, new Binding("."));
-        menuItem.IconImageSource = icon;
-        return menuItem;
-    }
-
-    static BindingBase Translate(string name)
-        => ((IMarkupExtension<BindingBase>)new TranslateExtension { Name = name }).ProvideValue(null);
-
-    object GetResource(string key)
-    {
-        if (Resources != null && Resources.TryGetValue(key, out var value))
-            return value;
-
-        if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
-            return value;
-
-        return null;
-    }
 
     async void ListView_ItemTapped(System.Object sender, Microsoft.Maui.Controls.TappedEventArgs e)
     {
