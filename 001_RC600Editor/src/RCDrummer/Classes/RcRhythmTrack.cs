@@ -31,6 +31,7 @@ public class RcRhythmTrack : INotifyPropertyChanged
     private string _trackName;
     private int _trackNo;
     private bool _isDirty;
+    private bool _isInitialized;
     private bool _canSync;
     private bool _showSoundFonts;
     private string _soundFont = "default";
@@ -97,7 +98,12 @@ public class RcRhythmTrack : INotifyPropertyChanged
     public int Tempo { get; set; }
     public int TimeSignatureBeats { get; set; }
     public int TimeSignatureBar { get; set; }
-    public bool IsInitialized { get; set; }
+    /// <summary>Once loaded or made, edits of its parts mark the track dirty.</summary>
+    public bool IsInitialized
+    {
+        get => _isInitialized;
+        set { _isInitialized = value; foreach (var part in TrackParts) part.IsInitialized = value; }
+    }
     /// <summary>Set when loading had to mend the data, so that the editor writes it back.</summary>
     public bool SaveRequired { get; set; }
 

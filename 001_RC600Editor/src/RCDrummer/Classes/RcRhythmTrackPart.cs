@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using System.Windows.Input;
 using RC600_Editor.Classes;
 
 namespace RC600_Editor.RCDrummer.Classes;
@@ -11,24 +12,114 @@ namespace RC600_Editor.RCDrummer.Classes;
 /// first tick; the editor works on BeatRows (one row per instrument) and EditNotes, which
 /// CommitEdits hands back to Notes.
 /// </summary>
-public class RcRhythmTrackPart : INotifyPropertyChanged
+public class RcRhythmTrackPart : INotifyPropertyChanged, IPlayHeadReceiver
 {
     private bool _isDirty;
     private int _playTempo;
+    private int _bars;
+    private bool _isPlaying;
+    private long _playHeadPosition;
+    private int _selectionFromBeat;
+    private int _selectionToBeat;
+    private RcMidiNote _selectedNote;
 
     public RcRhythmTrackPart(RcRhythmTrack track, string partName, int startBar, int bars)
     {
         Track = track;
         PartName = partName;
         StartBar = startBar;
-        Bars = bars;
+        _bars = bars;
+        PlayCommand = new Command(Play);
+        AddNewInstrumentCommand = new Command(AddNewInstrument);
+        MetronomeCommand = new Command(ToggleMetronome);
+        CropCommand = new Command(async () => await Crop());
+        CopyCommand = new Command(Copy);
+        PasteCommand = new Command(async () => await Paste());
+        QuantizeCommand = new Command(async () => await Quantize());
+        ReloadCommand = new Command(async () => await Reload());
     }
 
     public RcRhythmTrack Track { get; }
     public string PartName { get; }
     /// <summary>The first bar of the part on the track's note stream (0-based).</summary>
     public int StartBar { get; set; }
-    public int Bars { get; set; }
+
+    /// <summary>
+    /// The part's length; a change moves the parts after it on the track's note stream, and they
+    /// are written again from their notes.
+    /// </summary>
+    public int Bars
+    {
+        get => _bars;
+        set
+        {
+            value = Math.Max(1, value);
+            if (value == _bars) return;
+            var shift = value - _bars;
+            _bars = value;
+            if (IsInitialized)
+            {
+                foreach (var later in Track.TrackParts.Skip(Track.TrackParts.IndexOf(this) + 1))
+                {
+                    later.StartBar += shift;
+                    later.IsDirty = true;
+                }
+                IsDirty = true;
+            }
+            OnPropertyChanged();
+            OnPropertyChanged(nameof(MaxRenderBars));
+        }
+    }
+
+    public bool CanChangeBars => !IsPlaying;
+
+    /// <summary>The grid's drawing: the width of a bar, the bars drawn and the first bar shown (1-based).</summary>
+    public float BarWidth => 384f;
+    public int MaxRenderBars => Bars;
+    public int BarWindowFrom { get; set; } = 1;
+    public bool FollowPlayHeadEnabled { get; set; }
+    public Brush PartBrush => Notes.Count > 0 ? Brush.SteelBlue : Brush.DimGray;
+
+    public RcMidiNote SelectedNote { get => _selectedNote; set { _selectedNote = value; OnPropertyChanged(); } }
+
+    public bool IsPlaying
+    {
+        get => _isPlaying;
+        private set { _isPlaying = value; OnPropertyChanged(); OnPropertyChanged(nameof(CanChangeBars)); }
+    }
+
+    /// <summary>The tick being played, told by the synthesizer while the part plays.</summary>
+    public int PlayHeadPosition => (int)_playHeadPosition;
+
+    public void OnPlayHeadUpdate(long ticks)
+    {
+        _playHeadPosition = ticks;
+        OnPropertyChanged(nameof(PlayHeadPosition));
+    }
+
+    /// <summary>The beats chosen on the grid's header (1-based, 0/0 for none); they set the range in ticks.</summary>
+    public int SelectionFromBeat
+    {
+        get => _selectionFromBeat;
+        set { _selectionFromBeat = value; SetRangeFromBeats(); OnPropertyChanged(); }
+    }
+
+    public int SelectionToBeat
+    {
+        get => _selectionToBeat;
+        set { _selectionToBeat = value; SetRangeFromBeats(); OnPropertyChanged(); }
+    }
+
+    public ICommand PlayCommand { get; }
+    public ICommand AddNewInstrumentCommand { get; }
+    public ICommand MetronomeCommand { get; }
+    public ICommand CropCommand { get; }
+    public ICommand CopyCommand { get; }
+    public ICommand PasteCommand { get; }
+    public ICommand QuantizeCommand { get; }
+    public ICommand ReloadCommand { get; }
+    public ICommand ImportMidiCommand => Track.ImportMidiCommand;
+    public ICommand ExportMidiCommand => Track.ExportMidiPartCommand;
 
     public int Tempo => Track.Tempo;
     public int TimeSignatureBeats => Track.TimeSignatureBeats;
@@ -86,8 +177,11 @@ public class RcRhythmTrackPart : INotifyPropertyChanged
         foreach (var note in Notes.Concat(EditNotes)) note.IsSelected = false;
     }
 
-    /// <summary>The MIDI made for playing is built from the notes on every play; nothing is kept.</summary>
-    public void InvalidateMidiCache() { }
+    /// <summary>The notes played and exported (EditNotes) are merged again from the rows.</summary>
+    public void InvalidateMidiCache()
+    {
+        if (IsInitialized && BeatRows.Count > 0) RefreshEditNotes();
+    }
 
     /// <summary>EditNotes from the rows (or from Notes while no rows are built), in play order.</summary>
     public Task RefreshEditNotes()
@@ -142,6 +236,128 @@ public class RcRhythmTrackPart : INotifyPropertyChanged
         if (EditNotes.Count == 0 && BeatRows.Count == 0) return;
         Notes.Clear();
         foreach (var note in EditNotes) Notes.Add(note.Clone());
+    }
+
+    /// <summary>Plays the part through the chosen MIDI output until stopped; while it plays, stops it.</summary>
+    private async void Play()
+    {
+        if (IsPlaying)
+        {
+            Stop();
+            return;
+        }
+        Track.SelectedTrackPart = this;
+        IsPlaying = true;
+        WindowsMidiHelper.PlayHeadReceiver = this;
+        try
+        {
+            await WindowsMidiHelper.PlayRhythmAsync(Track);
+        }
+        finally
+        {
+            IsPlaying = false;
+        }
+    }
+
+    public void Stop()
+    {
+        WindowsMidiHelper.StopMidi();
+        IsPlaying = false;
+    }
+
+    private void SetRangeFromBeats()
+    {
+        var on = _selectionFromBeat > 0 && _selectionToBeat >= _selectionFromBeat;
+        PlayRangeStart = on ? (_selectionFromBeat - 1) * TicksPerBeat : 0;
+        PlayRangeEnd = on ? _selectionToBeat * TicksPerBeat - 1 : 0;
+        OnPropertyChanged(nameof(HasRangeSelection));
+    }
+
+    /// <summary>A row for the first instrument that no row plays yet.</summary>
+    private void AddNewInstrument()
+    {
+        var note = Track.Instruments.Select(i => i.Note).FirstOrDefault(n => n != 0 && BeatRows.All(r => r.InstrumentNote != n));
+        if (note == 0) return;
+        BeatRows.Add(BuildRow(note, Enumerable.Empty<RcMidiNote>()));
+        MarkDirtyFromUi();
+    }
+
+    /// <summary>Adds a metronome row that clicks on every beat, or takes it away.</summary>
+    private void ToggleMetronome()
+    {
+        var metronome = BeatRows.FirstOrDefault(r => r.IsMetronome);
+        if (metronome != null)
+        {
+            _ = RemoveBeatRow(metronome);
+            return;
+        }
+        var beats = Bars * TicksPerBar / TicksPerBeat;
+        BeatRows.Add(BuildRow(0, Enumerable.Range(0, beats).Select(b =>
+            new RcMidiNote(0, 100, TicksPerBeat, (long)b * TicksPerBeat, b * TicksPerBeat / TicksPerBar + 1, b % TimeSignatureBeats + 1, 0))));
+        MarkDirtyFromUi();
+        InvalidateMidiCache();
+    }
+
+    /// <summary>
+    /// Keeps the chosen range's notes, moved to the part's start, and the bars they need; without a
+    /// range, ends the part after its last note's bar.
+    /// </summary>
+    public async Task Crop()
+    {
+        await RefreshEditNotes();
+        var from = HasRangeSelection ? PlayRangeStart : 0;
+        var to = HasRangeSelection ? PlayRangeEnd : (EditNotes.Count > 0 ? (int)EditNotes.Max(n => n.PlayPosition) : 0);
+        var kept = EditNotes.Where(n => n.PlayPosition >= from && n.PlayPosition <= to).Select(n => n.Clone()).ToList();
+        foreach (var note in kept) note.PlayPosition -= from;
+        EditNotes.Clear();
+        foreach (var note in kept) EditNotes.Add(note);
+        DeselectBeats();
+        _selectionFromBeat = _selectionToBeat = 0;
+        Bars = (to - from) / TicksPerBar + 1;
+        MarkDirtyFromUi();
+        BeatRows.Clear();
+        await RebuildBeatRowsAsync();
+    }
+
+    /// <summary>The chosen range's notes (or all) become the editor's copied beats.</summary>
+    private void Copy()
+    {
+        RcRhythmEditor.CopiedTrackPart = this;
+        RcRhythmEditor.CopiedPartBeatSelection = (HasRangeSelection ? FetchRange() : EditNotes.Count > 0 ? EditNotes : Notes).Select(n => n.Clone()).ToList();
+    }
+
+    /// <summary>Adds the copied beats at the chosen range's start (or the part's), each to its instrument's row.</summary>
+    public async Task Paste()
+    {
+        if (RcRhythmEditor.CopiedPartBeatSelection.Count == 0) return;
+        var offset = HasRangeSelection ? PlayRangeStart : 0;
+        foreach (var copied in RcRhythmEditor.CopiedPartBeatSelection.Where(n => n.PlayPosition + offset < Bars * TicksPerBar))
+        {
+            var row = BeatRows.FirstOrDefault(r => r.InstrumentNote == copied.Note);
+            if (row == null) BeatRows.Add(row = BuildRow(copied.Note, Enumerable.Empty<RcMidiNote>()));
+            var note = copied.Clone();
+            note.PlayPosition += offset;
+            row.Notes.Add(note);
+        }
+        MarkDirtyFromUi();
+        await RefreshEditNotes();
+    }
+
+    /// <summary>Snaps every row's notes to the grid's slots.</summary>
+    public async Task Quantize()
+    {
+        foreach (var row in BeatRows.ToList()) await row.Quantize();
+        await RefreshEditNotes();
+        await RebuildBeatRowsAsync();
+    }
+
+    /// <summary>Drops the edits since the part's notes were last taken in.</summary>
+    public async Task Reload()
+    {
+        BeatRows.Clear();
+        EditNotes.Clear();
+        await RebuildBeatRowsAsync();
+        IsDirty = false;
     }
 
     public void UpdateCommandsNotifyCanExecute()

@@ -1,6 +1,8 @@
 using System.Data;
 using RC600_Editor.RCDrummer.Classes;
+#if WINDOWS
 using Windows.System;
+#endif
 
 namespace RC600_Editor.RCDrummer.Views;
 
@@ -15,6 +17,7 @@ public partial class DrumTrackLayoutView : ContentView
 
     void OnLoaded(object sender, EventArgs e)
     {
+#if WINDOWS
         if (Application.Current?.Windows.FirstOrDefault()?.Handler?.PlatformView is Microsoft.UI.Xaml.Window w)
         {
             // Remove before adding so that a repeated Loaded event never attaches the handler
@@ -22,6 +25,7 @@ public partial class DrumTrackLayoutView : ContentView
             w.Content.KeyDown -= OnWindowKeyDown;
             w.Content.KeyDown += OnWindowKeyDown;
         }
+#endif
     }
 
     void OnUnloaded(object sender, EventArgs e) => DetachKeyHandler();
@@ -35,8 +39,10 @@ public partial class DrumTrackLayoutView : ContentView
             currentPart.Stop();
         }
 
+#if WINDOWS
         if (Application.Current?.Windows.FirstOrDefault()?.Handler?.PlatformView is Microsoft.UI.Xaml.Window w)
             w.Content.KeyDown -= OnWindowKeyDown;
+#endif
     }
 
     RcRhythmTrackPart GetSelectedPart()
@@ -45,6 +51,7 @@ public partial class DrumTrackLayoutView : ContentView
         return editor?.SelectedTrack?.SelectedTrackPart;
     }
 
+#if WINDOWS
     void OnWindowKeyDown(object sender, Microsoft.UI.Xaml.Input.KeyRoutedEventArgs e)
     {
         if (e.Key != VirtualKey.Space) return;
@@ -57,6 +64,7 @@ public partial class DrumTrackLayoutView : ContentView
         if (part?.PlayCommand?.CanExecute(null) == true)
             part.PlayCommand.Execute(null);
     }
+#endif
 
     private async void dataGrid_CellTapped(object sender, Syncfusion.Maui.DataGrid.DataGridCellTappedEventArgs e)
     {

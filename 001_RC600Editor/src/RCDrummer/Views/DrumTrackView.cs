@@ -366,7 +366,11 @@ namespace RC600_Editor.RCDrummer.Views
             {
                 // This reads the Win2D shared device limit. It throws where Win2D is not
                 // available, and the catch below handles that case.
+#if WINDOWS
                 int gpuMaxPixels = Microsoft.Graphics.Canvas.CanvasDevice.GetSharedDevice().MaximumBitmapSizeInPixels;
+#else
+                int gpuMaxPixels = MaxBitmapSize;
+#endif
                 double density = Microsoft.Maui.Devices.DeviceDisplay.MainDisplayInfo.Density;
 
                 // Ensure density is at least 1 to avoid division issues
