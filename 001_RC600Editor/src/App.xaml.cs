@@ -1,4 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
+using RC600_Editor.Services;
 using RC600_Editor.ViewModels;
 
 namespace RC600_Editor;
@@ -20,5 +21,16 @@ public partial class App : Application
     protected override Window CreateWindow(IActivationState activationState)
     {
         return new Window(_services.GetRequiredService<AppShell>());
+    }
+
+    /// <summary>
+    /// Runs once the window is created: loads the stored licence and checks it, so the program
+    /// starts in demo mode unless the check passes.
+    /// </summary>
+    protected override async void OnStart()
+    {
+        var licensing = _services.GetRequiredService<ILicensingService>();
+        await licensing.InitializeAsync();
+        await licensing.ValidateLicenseAsync();
     }
 }

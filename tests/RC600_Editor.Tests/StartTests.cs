@@ -1,4 +1,6 @@
 using MauiHost;
+using Microsoft.Extensions.DependencyInjection;
+using RC600_Editor.Services;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -21,6 +23,28 @@ public class StartTests
         var shell = Assert.IsType<AppShell>(window.Page);
         Assert.Same(shell, HostPlatform.RunOnUi(() => Task.FromResult(Shell.Current)));
         Assert.Same(MainPage.Instance, shell.CurrentPage);
+    }
+
+    [Fact]
+    public void StartLoadsTheStoredLicenceAndStaysInDemoMode()
+    {
+        HostPlatform.Install(Path.Combine(Path.GetTempPath(), "rc600-tests"));
+        HostPlatform.RunOnUi(async () =>
+        {
+            await SecureStorage.Default.SetAsync("license_key", "KEY-0001");
+            await SecureStorage.Default.SetAsync("user_email", "user@mail.example");
+        });
+        try
+        {
+            var licensing = Start().Handler.MauiContext.Services.GetRequiredService<ILicensingService>();
+
+            Assert.Equal("KEY-0001", licensing.LicenseKey);
+            Assert.True(licensing.IsDemoMode);
+        }
+        finally
+        {
+            HostPlatform.RunOnUi(() => Task.FromResult(SecureStorage.Default.Remove("license_key") && SecureStorage.Default.Remove("user_email")));
+        }
     }
 
     [Fact]
