@@ -7,11 +7,11 @@ namespace MauiHost;
 
 internal static class Screen
 {
-    private static readonly string[] Shown = { "Title", "Text", "Value", "IsChecked", "IsToggled", "IsSelected", "SelectedItem" };
+    private static readonly string[] Shown = { "Title", "Text", "FormattedText", "Value", "IsChecked", "IsToggled", "IsSelected", "SelectedItem" };
 
-    public static string Render(Window window, string status)
+    public static string Render(Window window)
     {
-        var text = new StringBuilder(status);
+        var text = new StringBuilder();
         Write(text, window.Page, 0);
         foreach (var modal in window.Navigation.ModalStack)
         {
@@ -34,7 +34,7 @@ internal static class Screen
         }
         if (element is VisualElement { IsEnabled: false }) text.Append(" [disabled]");
         text.AppendLine();
-        if (element is ItemsView or ListView)
+        if (IsList(element))
             foreach (var item in Items(element))
                 text.Append(' ', depth * 2 + 2).Append("- ").Append(item).AppendLine();
         foreach (var child in Children(element))
@@ -42,9 +42,13 @@ internal static class Screen
     }
 
     private static IEnumerable<Element> Children(Element element) =>
-        element is Shell shell && shell.CurrentPage is { } page
+        element is Shell shell && (shell.CurrentItem?.CurrentItem?.CurrentItem as IShellContentController)?.Page is { } page
             ? new[] { page }
             : ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>();
+
+    /// <summary>A list whose items the host shows and selects by their text (templates are not realised here).</summary>
+    private static bool IsList(Element element) =>
+        element.GetType().GetProperty("ItemsSource") is not null && element.GetType().GetProperty("SelectedItem") is not null;
 
     private static IEnumerable<object> Items(Element list) =>
         (list.GetType().GetProperty("ItemsSource")?.GetValue(list) as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>();
@@ -57,20 +61,22 @@ internal static class Screen
         return window.Navigation.ModalStack.Reverse().Append(window.Page).SelectMany(Walk);
     }
 
-    private static Element Find(Window window, string name) =>
+    private static Element Find(Window window, string name, bool required = true) =>
         All(window).FirstOrDefault(e => e.StyleId == name)
         ?? All(window).FirstOrDefault(e => e.GetType().GetProperty("Text")?.GetValue(e) as string == name)
-        ?? throw new InvalidOperationException($"Nothing named or showing '{name}' is on the screen.");
+        ?? (required ? throw new InvalidOperationException($"Nothing named or showing '{name}' is on the screen.") : null);
 
     public static void Click(Window window, string name)
     {
-        var list = All(window).FirstOrDefault(e => e is ItemsView or ListView && Items(e).Any(i => i?.ToString() == name));
+        // What shows the text is clicked; a list row whose template shows nothing of it is selected by its item.
+        var shown = Find(window, name, required: false);
+        var list = shown is null ? All(window).FirstOrDefault(e => IsList(e) && Items(e).Any(i => i?.ToString() == name)) : null;
         if (list is not null)
         {
             list.GetType().GetProperty("SelectedItem")!.SetValue(list, Items(list).First(i => i?.ToString() == name));
             return;
         }
-        for (var element = Find(window, name); element is not null; element = element.Parent)
+        for (var element = shown ?? Find(window, name); element is not null; element = element.Parent)
         {
             switch (element)
             {
