@@ -1,4 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
+using RC600_Editor.Services;
 using RC600_Editor.ViewModels;
 
 namespace RC600_Editor;
@@ -19,6 +20,9 @@ public partial class App : Application
 
     protected override Window CreateWindow(IActivationState activationState)
     {
-        return new Window(_services.GetRequiredService<AppShell>());
+        var window = new Window(_services.GetRequiredService<AppShell>());
+        // Once the window is there, the program starts on its home page.
+        window.Created += async (_, _) => await _services.GetRequiredService<INavigationService>().InitializeAsync();
+        return window;
     }
 }

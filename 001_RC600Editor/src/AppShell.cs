@@ -1,4 +1,5 @@
 using RC600_Editor.Classes;
+using RC600_Editor.Services;
 
 namespace RC600_Editor;
 
@@ -9,11 +10,13 @@ public class AppShell : Shell
 {
     private readonly MainPage _mainPage;
 
-    public AppShell(MainPage mainPage)
+    public AppShell(MainPage mainPage, INavigationService navigationService)
     {
         _mainPage = mainPage;
         FlyoutBehavior = FlyoutBehavior.Disabled;
         Items.Add(new ShellContent { Content = mainPage, Route = nameof(MainPage) });
+        // Each route navigated to shows its view.
+        navigationService.Navigated += async (_, _) => await ShowViewAsync(navigationService.CurrentView);
     }
 
     /// <summary>

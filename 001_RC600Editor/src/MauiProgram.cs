@@ -28,7 +28,16 @@ public static class MauiProgram
         builder.Services.AddSingleton<MainPage>();
         builder.Services.AddSingleton<AppShell>();
 
-        // The routed views (NavigationService resolves them by type).
+        // Navigation and the routed views (NavigationService resolves them by type).
+        builder.Services.AddSingleton<INavigationService, NavigationService>();
+        builder.Services.AddSingleton<HomePage>();
+        builder.Services.AddSingleton<MemoryPage>();
+        builder.Services.AddSingleton<MemoryManagerPage>();
+        builder.Services.AddSingleton<SetManagerPage>();
+        builder.Services.AddSingleton<RCDrummer.Views.DrumPadPage>();
+        builder.Services.AddSingleton<WavStudioPage>();
+        builder.Services.AddSingleton<Community>();
+        builder.Services.AddSingleton<LogView>();
         builder.Services.AddSingleton<SystemPage>();
         builder.Services.AddSingleton<AudioPage>();
         builder.Services.AddSingleton<VideoPage>();

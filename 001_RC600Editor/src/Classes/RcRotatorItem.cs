@@ -71,6 +71,9 @@ public class RcRotatorItem : INotifyPropertyChanged
         }
     }
 
+    /// <summary>An item whose title, description and image are set by an initializer.</summary>
+    public RcRotatorItem() : this(null, null, null) { }
+
     public RcRotatorItem(string title, string description, string imageName, string navigationString = null, object tag = null)
     {
         Title = title;

@@ -34,6 +34,7 @@ public partial class MainViewModel
 
     public RcDrive ConnectedDrive => _hardwareConnectionService.ConnectedDrive;
     public bool DriveIsConnected => IsConnected;
+    public string LogFolderPath => CommonObjectService.LogFolderPath;
 
     /// <summary>Raised when the connected drive or the hardware found changes.</summary>
     public PropertyChangedEventHandler RcPropertyChanged { get; set; }

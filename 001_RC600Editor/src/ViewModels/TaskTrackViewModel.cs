@@ -62,17 +62,17 @@ public class TaskTrackViewModel : TaskSectionViewModelBase
     public RcValue MeasuresRcValue { get => _measuresRcValue; private set => SetProperty(ref _measuresRcValue, value); }
     public RcValue LoopSyncRcValue { get => _loopSyncRcValue; private set => SetProperty(ref _loopSyncRcValue, value); }
     public RcValue LoopSyncModeRcValue { get => _loopSyncModeRcValue; private set => SetProperty(ref _loopSyncModeRcValue, value); }
-    public RcValue TempoSyncRcValue { get => _tempoSyncRcValue; private set => SetProperty(ref _tempoSyncRcValue, value); }
-    public RcValue TempoSyncModeRcValue { get => _tempoSyncModeRcValue; private set => SetProperty(ref _tempoSyncModeRcValue, value); }
-    public RcValue TempoSyncSpeedRcValue { get => _tempoSyncSpeedRcValue; private set => SetProperty(ref _tempoSyncSpeedRcValue, value); }
+    public RcValue TempoSyncRcValue { get => _tempoSyncRcValue; set => SetProperty(ref _tempoSyncRcValue, value); }
+    public RcValue TempoSyncModeRcValue { get => _tempoSyncModeRcValue; set => SetProperty(ref _tempoSyncModeRcValue, value); }
+    public RcValue TempoSyncSpeedRcValue { get => _tempoSyncSpeedRcValue; set => SetProperty(ref _tempoSyncSpeedRcValue, value); }
     public RcValue BounceInRcValue { get => _bounceInRcValue; private set => SetProperty(ref _bounceInRcValue, value); }
-    public RcValue InputsMic1RcValue { get => _inputsMic1RcValue; private set => SetProperty(ref _inputsMic1RcValue, value); }
-    public RcValue InputsMic2RcValue { get => _inputsMic2RcValue; private set => SetProperty(ref _inputsMic2RcValue, value); }
-    public RcValue InputsInst1LeftRcValue { get => _inputsInst1LeftRcValue; private set => SetProperty(ref _inputsInst1LeftRcValue, value); }
-    public RcValue InputsInst1RightRcValue { get => _inputsInst1RightRcValue; private set => SetProperty(ref _inputsInst1RightRcValue, value); }
-    public RcValue InputsInst2LeftRcValue { get => _inputsInst2LeftRcValue; private set => SetProperty(ref _inputsInst2LeftRcValue, value); }
-    public RcValue InputsInst2RightRcValue { get => _inputsInst2RightRcValue; private set => SetProperty(ref _inputsInst2RightRcValue, value); }
-    public RcValue InputsRhythmRcValue { get => _inputsRhythmRcValue; private set => SetProperty(ref _inputsRhythmRcValue, value); }
+    public RcValue InputsMic1RcValue { get => _inputsMic1RcValue; set => SetProperty(ref _inputsMic1RcValue, value); }
+    public RcValue InputsMic2RcValue { get => _inputsMic2RcValue; set => SetProperty(ref _inputsMic2RcValue, value); }
+    public RcValue InputsInst1LeftRcValue { get => _inputsInst1LeftRcValue; set => SetProperty(ref _inputsInst1LeftRcValue, value); }
+    public RcValue InputsInst1RightRcValue { get => _inputsInst1RightRcValue; set => SetProperty(ref _inputsInst1RightRcValue, value); }
+    public RcValue InputsInst2LeftRcValue { get => _inputsInst2LeftRcValue; set => SetProperty(ref _inputsInst2LeftRcValue, value); }
+    public RcValue InputsInst2RightRcValue { get => _inputsInst2RightRcValue; set => SetProperty(ref _inputsInst2RightRcValue, value); }
+    public RcValue InputsRhythmRcValue { get => _inputsRhythmRcValue; set => SetProperty(ref _inputsRhythmRcValue, value); }
 
     protected override void PopulateValues()
     {
