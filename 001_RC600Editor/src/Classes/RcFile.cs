@@ -804,6 +804,9 @@ namespace RC600_Editor.Classes
             {
                 _isDirty = value;
                 OnPropertyChanged("IsDirty");
+                // Save and revert are offered while there are changes.
+                (SaveCommand as Command)?.ChangeCanExecute();
+                (RevertCommand as Command)?.ChangeCanExecute();
             }
         }
 
