@@ -10,7 +10,7 @@ public class LocalizationTests
     [Fact]
     public void TranslateBindsTheTextAndFollowsACultureSwitchBackToIt()
     {
-        HostPlatform.Install();
+        HostPlatform.Install(StartTests.DataFolder);
         HostPlatform.RunOnUi(() =>
         {
             // The XAML form the views use: the key as the positional argument.

@@ -8,10 +8,13 @@ namespace RC600_Editor.Tests;
 
 public class StartTests
 {
+    /// <summary>The host's data folder of this test run (its own, so runs side by side don't share settings).</summary>
+    internal static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "rc600-tests-" + Environment.ProcessId);
+
     /// <summary>Starts the program as the host does, its data in a folder of the tests' own.</summary>
     internal static Window Start()
     {
-        HostPlatform.Install(Path.Combine(Path.GetTempPath(), "rc600-tests"));
+        HostPlatform.Install(DataFolder);
         return HostPlatform.StartApp();
     }
 
@@ -28,7 +31,7 @@ public class StartTests
     [Fact]
     public void StartLoadsTheStoredLicenceAndStaysInDemoMode()
     {
-        HostPlatform.Install(Path.Combine(Path.GetTempPath(), "rc600-tests"));
+        HostPlatform.Install(DataFolder);
         HostPlatform.RunOnUi(async () =>
         {
             await SecureStorage.Default.SetAsync("license_key", "KEY-0001");
