@@ -69,7 +69,7 @@ namespace RC600_Editor.Classes
                     _synth ??= new MeltySynthMidiService();
                     DeviceId = deviceId;
                     DeviceName = "Internal";
-                    IsAvailable = await _synth.InitializeAsync();
+                    IsAvailable = await _synth.InitializeAsync().ConfigureAwait(false);
                     if (!IsAvailable) LastException = _synth.LastException;
                     return IsAvailable;
                 }

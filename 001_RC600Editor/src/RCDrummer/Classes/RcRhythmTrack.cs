@@ -142,7 +142,12 @@ public class RcRhythmTrack : INotifyPropertyChanged
     public RcRhythmTrackPart SelectedTrackPart
     {
         get => _selectedTrackPart;
-        set { _selectedTrackPart = value; OnPropertyChanged(); }
+        set
+        {
+            _selectedTrackPart = value;
+            OnPropertyChanged();
+            if (value != null && value.BeatRows.Count == 0) _ = value.RebuildBeatRowsAsync();
+        }
     }
 
     public ICommand NewTrackCommand { get; set; }
@@ -194,6 +199,8 @@ public class RcRhythmTrack : INotifyPropertyChanged
             part.IsDirty = false;
             part.IsInitialized = initialized || IsInitialized;
         }
+        // The grid shows the selected part's rows again.
+        if (SelectedTrackPart != null) _ = SelectedTrackPart.RebuildBeatRowsAsync();
     }
 
     /// <summary>Hands every part's pending edits back to its notes.</summary>

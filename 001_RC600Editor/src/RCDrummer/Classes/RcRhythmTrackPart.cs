@@ -22,6 +22,7 @@ public class RcRhythmTrackPart : INotifyPropertyChanged, IPlayHeadReceiver
     private int _selectionFromBeat;
     private int _selectionToBeat;
     private RcMidiNote _selectedNote;
+    private bool _refreshing;
 
     public RcRhythmTrackPart(RcRhythmTrack track, string partName, int startBar, int bars)
     {
@@ -174,13 +175,13 @@ public class RcRhythmTrackPart : INotifyPropertyChanged, IPlayHeadReceiver
     public void DeselectBeats()
     {
         PlayRangeStart = PlayRangeEnd = 0;
-        foreach (var note in Notes.Concat(EditNotes)) note.IsSelected = false;
+        foreach (var note in Notes.Concat(EditNotes).ToList()) note.IsSelected = false;
     }
 
     /// <summary>The notes played and exported (EditNotes) are merged again from the rows.</summary>
     public void InvalidateMidiCache()
     {
-        if (IsInitialized && BeatRows.Count > 0) RefreshEditNotes();
+        if (IsInitialized && !_refreshing && BeatRows.Count > 0) RefreshEditNotes();
     }
 
     /// <summary>EditNotes from the rows (or from Notes while no rows are built), in play order.</summary>
@@ -192,6 +193,21 @@ public class RcRhythmTrackPart : INotifyPropertyChanged, IPlayHeadReceiver
         var sorted = notes.OrderBy(n => n.PlayPosition).ThenBy(n => n.Note).ToList();
         EditNotes.Clear();
         foreach (var note in sorted) EditNotes.Add(note);
+        // As in the file, a note's duration is the ticks to the next one (the last runs to the
+        // part's end); the MIDI made from the notes times them by it.
+        _refreshing = true;
+        try
+        {
+            for (var i = 0; i < sorted.Count; i++)
+            {
+                var next = i + 1 < sorted.Count ? sorted[i + 1].PlayPosition : Math.Max(Bars * TicksPerBar, sorted[i].PlayPosition + 1);
+                if (sorted[i].Duration != next - sorted[i].PlayPosition) sorted[i].Duration = (int)(next - sorted[i].PlayPosition);
+            }
+        }
+        finally
+        {
+            _refreshing = false;
+        }
         return Task.CompletedTask;
     }
 

@@ -20,12 +20,15 @@ public partial class DrumPadPage : ContentView {
 	}
 
 	/// <summary>
-	/// Each Loaded event builds a new editor, replacing the one the view model held.
+	/// Each Loaded event builds a new editor with the connected folder's rhythm file, replacing the
+	/// one the view model held.
 	/// </summary>
 	private async void DrumPadPage_Loaded(object? sender, System.EventArgs e) {
 		RcRhythmEditor editor;
 		try {
 			editor = new RcRhythmEditor();
+			editor.EnsureInitialized();
+			await editor.Load();
 		} catch (System.Exception ex) {
 			_ = _dialogService.DisplayAlert("Editor error", ex.Message, "OK");
 			return;

@@ -16,4 +16,6 @@ public partial class DrumPadPlayView : ContentView
         // Must run first so named XAML elements exist before any later use.
         InitializeComponent();
     }
+
+    private void DrumPadWindowButton_Clicked(object sender, EventArgs e) => (BindingContext as RcRhythmEditor)?.ShowDrumPad();
 }
