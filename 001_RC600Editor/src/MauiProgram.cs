@@ -2,6 +2,7 @@ using Microsoft.Extensions.DependencyInjection;
 using RC600_Editor.RCDrummer.Classes;
 using RC600_Editor.Services;
 using RC600_Editor.ViewModels;
+using RC600_Editor.Views;
 
 namespace RC600_Editor;
 
@@ -26,6 +27,17 @@ public static class MauiProgram
         builder.Services.AddSingleton<RcRhythmEditor>();
         builder.Services.AddSingleton<MainPage>();
         builder.Services.AddSingleton<AppShell>();
+
+        // The routed views (NavigationService resolves them by type).
+        builder.Services.AddSingleton<SystemPage>();
+        builder.Services.AddSingleton<AudioPage>();
+        builder.Services.AddSingleton<VideoPage>();
+        builder.Services.AddSingleton<AboutPage>();
+        builder.Services.AddSingleton<SettingsView>();
+        builder.Services.AddSingleton<SettingsProView>();
+        builder.Services.AddSingleton<SettingsPage>();
+        builder.Services.AddSingleton<WhatsNew>();
+        builder.Services.AddSingleton<Help>();
 
         var app = builder.Build();
         // The model reaches the services and the shared view model through CommonObjectService.
