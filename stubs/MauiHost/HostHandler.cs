@@ -16,6 +16,30 @@ internal sealed class HostHandler : ViewHandler<IView, object>
         protected override object CreatePlatformElement() => new object();
     }
 
+    /// <summary>The application's handler: a window the program opens (Application.OpenWindow) is created and shown.</summary>
+    private sealed class ApplicationHandler : ElementHandler<IApplication, object>
+    {
+        public ApplicationHandler() : base(new PropertyMapper<IApplication, ApplicationHandler>(),
+            new CommandMapper<IApplication, ApplicationHandler> { [nameof(IApplication.OpenWindow)] = OpenWindow }) { }
+
+        protected override object CreatePlatformElement() => new object();
+
+        private static void OpenWindow(ApplicationHandler handler, IApplication app, object request)
+        {
+            var window = (Window)app.CreateWindow(new ActivationState(handler.MauiContext!, (request as OpenWindowRequest)?.State));
+            Attach(window, handler.MauiContext!);
+            ((IWindow)window).Created();
+            ((IWindow)window).Activated();
+        }
+    }
+
+    public static void Attach(IApplication app, IMauiContext context)
+    {
+        var handler = new ApplicationHandler();
+        handler.SetMauiContext(context);
+        ((Application)app).Handler = handler;
+    }
+
     public static void Attach(Window window, IMauiContext context)
     {
         var handler = new WindowHandler();

@@ -51,6 +51,7 @@ public static partial class HostPlatform
         {
             var app = RC600_Editor.MauiProgram.CreateMauiApp();
             var context = new MauiContext(new HostServices(app.Services));
+            HostHandler.Attach(app.Services.GetRequiredService<IApplication>(), context);
             var window = (Window)app.Services.GetRequiredService<IApplication>().CreateWindow(new ActivationState(context));
             HostHandler.Attach(window, context);
             ((IWindow)window).Created();

@@ -216,6 +216,9 @@ public class DrumEditorTests
         Run(() => part.PlayCommand.Execute(null));
         Until(() => !part.IsPlaying);
 
+        HostPlatform.Execute("click DrumPadWindowButton");
+        Assert.Contains(Application.Current!.Windows, w => w.Page is ContentPage { Content: DrumPadPage });
+
     }
 
     [Fact]
