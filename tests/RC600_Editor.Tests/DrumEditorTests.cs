@@ -101,18 +101,23 @@ public class DrumEditorTests
     }
 
     [Fact]
-    public void J22_SavingOneTrackStopsAtTheDemoGate()
+    public void J22_APickedRhythmFileLoadsAndSavingOneTrackStopsAtTheDemoGate()
     {
         var editor = Open();
+        var picked = Path.GetFullPath(Path.Combine(_roland, "..", "PICKED.RC0"));
+        File.Copy(Rhythm, picked);
+        HostPlatform.Picks.Enqueue(picked);
+        HostPlatform.Execute("click BrowseButton");
+        Until(() => editor.RhythmFileName == picked && editor.IsLoaded);
         var notes = new List<string>();
         ((NotificationService)_services.GetRequiredService<INotificationService>()).NotificationSent += (_, e) => notes.Add(e.Message);
-        var before = File.ReadAllBytes(Rhythm);
+        var before = File.ReadAllBytes(picked);
         Run(() => editor.SelectedTrack.TrackName = "CHANGED");
 
         HostPlatform.Execute("click SaveTrackButton");
 
         Assert.Contains("Demo mode: Saving tracks is disabled.", notes);
-        Assert.Equal(before, File.ReadAllBytes(Rhythm));
+        Assert.Equal(before, File.ReadAllBytes(picked));
     }
 
     [Fact]
