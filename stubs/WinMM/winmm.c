@@ -64,10 +64,28 @@ int waveOutOpenWindow(Device **out, intptr_t device, const Format *format, void 
 }
 
 int waveOutPrepareHeader(Device *d, Header *h, int size) { h->flags = (h->flags | PREPARED) & ~DONE; return 0; }
-int waveOutUnprepareHeader(Device *d, Header *h, int size) { if (h->flags & INQUEUE) return 33; h->flags &= ~PREPARED; return 0; }
+/* A buffer let go of while queued leaves the queue at once: its memory may be freed next. */
+static void drop(Device *d, Header *h) {
+    for (int i = 0; i < d->count; i++)
+        if (d->queue[i] == h) {
+            memmove(d->queue + i, d->queue + i + 1, (d->count - i - 1) * sizeof d->queue[0]);
+            memmove(d->due + i, d->due + i + 1, (d->count - i - 1) * sizeof d->due[0]);
+            d->count--;
+            break;
+        }
+}
+
+int waveOutUnprepareHeader(Device *d, Header *h, int size) {
+    pthread_mutex_lock(&d->lock);
+    drop(d, h);
+    h->flags &= ~(PREPARED | INQUEUE);
+    pthread_mutex_unlock(&d->lock);
+    return 0;
+}
 
 int waveOutWrite(Device *d, Header *h, int size) {
     pthread_mutex_lock(&d->lock);
+    if (d->closing) { pthread_mutex_unlock(&d->lock); return 5; } /* invalid handle */
     if (d->count == MAXQ) { pthread_mutex_unlock(&d->lock); return 7; }
     double start = d->clock > now() ? d->clock : now();
     d->clock = start + (double)h->length / d->bytesPerSecond;
@@ -100,15 +118,15 @@ int waveOutReset(Device *d) {
     return 0;
 }
 
+/* A closed device is kept (never freed), so that a late call with its handle is refused safely. */
 int waveOutClose(Device *d) {
     if (d == NULL) return 0;
     pthread_mutex_lock(&d->lock);
-    if (d->count) { pthread_mutex_unlock(&d->lock); return 33; } /* still playing */
+    if (d->closing) { pthread_mutex_unlock(&d->lock); return 5; }
+    d->count = 0; /* queued buffers are not touched again */
     d->closing = 1; pthread_cond_signal(&d->wake);
     pthread_mutex_unlock(&d->lock);
     pthread_join(d->thread, NULL);
-    pthread_mutex_destroy(&d->lock); pthread_cond_destroy(&d->wake);
-    free(d);
     return 0;
 }
 

@@ -204,11 +204,12 @@ public class DrumEditorTests
         Until(() => Sent().Count == 2);
         Assert.Equal([[0x99, 38, 96], [0x89, 38, 96]], Sent());
 
+        Run(() => snare.Notes.Add(new RcMidiNote(38, 90, 1, 48, 1, 1, 48)));
         lock (MidiOutPort.Sent) MidiOutPort.Sent.Clear();
         HostPlatform.Execute("click PlayButton");
-        Until(() => Sent().Count(m => m[0] == 0x89) >= 6);
+        Until(() => Sent().Count(m => m[0] == 0x89) >= 7);
         Assert.Equal([0xB9, 7, 90], Sent()[0]);
-        Assert.Equal([36, 42, 42, 38, 42, 42], Sent().Where(m => m[0] == 0x99).Select(m => (int)m[1]).Take(6));
+        Assert.Equal([36, 42, 38, 42, 38, 42, 42], Sent().Where(m => m[0] == 0x99).Select(m => (int)m[1]).Take(7));
 
         var again = new RcRhythmEditor();
         again.EnsureInitialized();

@@ -237,8 +237,8 @@ namespace RC600_Editor.Classes
 
             try
             {
-                // Notes are reloaded from the track on every play.
-                rhythmTrack.LoadNotes();
+                // The parts' edits are taken into their notes before they play.
+                rhythmTrack.CommitPartEdits();
                 if (rhythmTrack.TrackParts != null && rhythmTrack.TrackParts.Any())
                 {
                     // Send a drum volume control message before playing, default to 90
