@@ -120,6 +120,10 @@ public static partial class HostPlatform
                 var nameAndText = arg.Split(' ', 2);
                 RunOnUi(() => { Screen.Enter(_window, nameAndText[0], nameAndText.Length > 1 ? nameAndText[1] : ""); return Task.CompletedTask; });
                 break;
+            case "drag":
+                var fromAndTo = arg.Split(" onto ", 2);
+                RunOnUi(() => Screen.Drag(_window, fromAndTo[0], fromAndTo[1]));
+                break;
             case "pick":
                 Reply(ref _pendingPick, Picks, arg);
                 break;
@@ -136,7 +140,7 @@ public static partial class HostPlatform
                 });
                 return "bye";
             default:
-                return "commands: show, click <name or text>, enter <name> <text>, pick <path>, answer <button text>, quit";
+                return "commands: show, click <name or text>, enter <name> <text>, drag <name or text> onto <name or text>, pick <path>, answer <button text>, quit";
         }
         Settle();
         return Show();

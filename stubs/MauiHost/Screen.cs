@@ -106,6 +106,27 @@ internal static class Screen
         throw new InvalidOperationException($"'{name}' can't be clicked.");
     }
 
+    /// <summary>Drags what shows <paramref name="from"/> onto what shows <paramref name="to"/>, as the mouse does.</summary>
+    public static Task Drag(Window window, string from, string to)
+    {
+        T Recognizer<T>(string name) where T : GestureRecognizer
+        {
+            for (var element = Find(window, name); element is not null; element = element.Parent)
+                if (element is View view && view.GestureRecognizers.OfType<T>().FirstOrDefault() is { } recognizer) return recognizer;
+            throw new InvalidOperationException($"'{name}' can't be dragged or dropped on.");
+        }
+        var drag = Recognizer<DragGestureRecognizer>(from);
+        var drop = Recognizer<DropGestureRecognizer>(to);
+        var start = typeof(DragGestureRecognizer).GetMethod("SendDragStarting", BindingFlags.Instance | BindingFlags.NonPublic)!;
+        var started = (DragStartingEventArgs)start.Invoke(drag, start.GetParameters().Select((_, i) => i == 0 ? drag.Parent : null).ToArray());
+        if (started.Cancel) return Task.CompletedTask;
+        var over = new DragEventArgs(started.Data);
+        drop.SendDragOver(over);
+        if (over.AcceptedOperation == DataPackageOperation.None) return Task.CompletedTask;
+        return (Task)typeof(DropGestureRecognizer).GetMethod("SendDrop", BindingFlags.Instance | BindingFlags.NonPublic)!
+            .Invoke(drop, new object[] { new DropEventArgs(started.Data.View) });
+    }
+
     public static void Enter(Window window, string name, string text)
     {
         switch (Find(window, name))

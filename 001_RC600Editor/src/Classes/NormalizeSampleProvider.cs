@@ -34,7 +34,8 @@ public class NormalizeSampleProvider : ISampleProvider
                 for (var i = 0; i < _samples.Length; i++) _samples[i] /= peak;
         }
         var n = Math.Min(count, _samples.Length - _position);
-        Array.Copy(_samples, _position, buffer, offset, n);
+        // Element by element: the buffer may be NAudio's byte buffer seen as floats, which Array.Copy refuses.
+        for (var i = 0; i < n; i++) buffer[offset + i] = _samples[_position + i];
         _position += n;
         return n;
     }

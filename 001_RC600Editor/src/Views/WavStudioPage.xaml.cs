@@ -4,6 +4,7 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using RC600_Editor.Behaviors;
 using RC600_Editor.Classes;
+using RC600_Editor.Services;
 using RC600_Editor.ViewModels;
 using Syncfusion.Maui.Buttons;
 
@@ -21,8 +22,8 @@ public partial class WavStudioPage : ContentView, IHostedView
 	public WavStudioPage()
 	{
 		InitializeComponent();
-		paletteList.ItemTemplate = CreatePaletteItemTemplate();
-		slotList.ItemTemplate = CreateSlotItemTemplate();
+		BindableLayout.SetItemTemplate(paletteList, CreatePaletteItemTemplate());
+		BindableLayout.SetItemTemplate(slotList, CreateSlotItemTemplate());
 		// Handlers are wired after InitializeComponent so the named elements they use already
 		// exist when Loaded or Unloaded fires.
 		Loaded += WavStudioPage_Loaded;
@@ -224,6 +225,60 @@ public partial class WavStudioPage : ContentView, IHostedView
 		if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
 			return value;
 		return null;
+	}
+
+	private static WavStudioSession Session => CommonObjectService.ViewModel.WavStudio.Session;
+
+	/// <summary>
+	/// Lays out the slots and the palette on first show (the tempo setter builds both), then lists
+	/// the connected folder's WAVs.
+	/// </summary>
+	private void WavStudioPage_Loaded(object sender, EventArgs e)
+	{
+		if (Session.WavSlots == null) Session.Tempo = Session.Tempo;
+		Session.RefreshWavsCommand.Execute(null);
+	}
+
+	private void WavStudioPage_Unloaded(object sender, EventArgs e) => Session.WavFile.StopAudio();
+
+	private void Palette_SelectedIndexChanged(object sender, EventArgs e) =>
+		Session.SelectedPaletteItem = ((BindableObject)sender).BindingContext as PaletteItem;
+
+	private void WavSlot_SelectedIndexChanged(object sender, EventArgs e) =>
+		Session.SelectedWavSlot = ((BindableObject)sender).BindingContext as WavSlot;
+
+	/// <summary>
+	/// A palette card, or a slot holding one, hands its palette item on.
+	/// </summary>
+	private void DragGestureRecognizer_DragStarting(object sender, DragStartingEventArgs e)
+	{
+		var context = ((BindableObject)sender).BindingContext;
+		var item = context as PaletteItem ?? (context as WavSlot)?.PaletteItem;
+		if (item == null) e.Cancel = true;
+		else e.Data.Properties[nameof(PaletteItem)] = item;
+	}
+
+	private void DropGestureRecognizer_DragOver(object sender, DragEventArgs e) =>
+		e.AcceptedOperation = e.Data.Properties.ContainsKey(nameof(PaletteItem)) ? DataPackageOperation.Copy : DataPackageOperation.None;
+
+	/// <summary>
+	/// Dropped on a slot, the palette item fills it; dropped on another card, it moves to that card's
+	/// place in the palette.
+	/// </summary>
+	private void DropGestureRecognizer_Drop(object sender, DropEventArgs e)
+	{
+		if (!e.Data.Properties.TryGetValue(nameof(PaletteItem), out var dragged) || dragged is not PaletteItem item) return;
+		switch (((BindableObject)sender).BindingContext)
+		{
+			case WavSlot slot:
+				slot.PaletteItem = item;
+				Session.SelectedWavSlot = slot;
+				break;
+			case PaletteItem target when target != item:
+				Session.PaletteItems.Move(Session.PaletteItems.IndexOf(item), Session.PaletteItems.IndexOf(target));
+				break;
+		}
+		e.Handled = true;
 	}
 
 	#region IHostedView
