@@ -3,7 +3,6 @@ using NAudio.Wave;
 using RC600_Editor.Classes;
 using Microsoft.Extensions.DependencyInjection;
 using RC600_Editor.ViewModels;
-using RC600_Editor.Views;
 
 namespace RC600_Editor.Tests;
 
@@ -13,11 +12,11 @@ public class WavStudioTests
     private static MainViewModel ViewModel => Application.Current!.Windows[0].Handler!.MauiContext!.Services.GetRequiredService<MainViewModel>();
 
     /// <summary>Shows the studio and picks a new output folder through its folder picker.</summary>
-    private static WavStudioSession Open(out string folder, Window window = null)
+    private static WavStudioSession Open(out string folder, bool start = true)
     {
-        window ??= StartTests.Start();
+        if (start) StartTests.Start();
         folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rc600-studio-" + Guid.NewGuid().ToString("N"))).FullName;
-        HostPlatform.RunOnUi(() => ((AppShell)window.Page).ShowViewAsync(new WavStudioPage()));
+        ViewModel.NavigateCommand.Execute("WavStudioPage");
         var session = ViewModel.WavStudio.Session;
         ConnectedFolder.Until(() => session.WavSlots != null);
         HostPlatform.Picks.Enqueue(folder);
@@ -59,7 +58,7 @@ public class WavStudioTests
     {
         var connected = new ConnectedFolder();
         await connected.ConnectAsync();
-        var session = Open(out var folder, Application.Current!.Windows[0]);
+        var session = Open(out var folder, start: false);
 
         HostPlatform.Execute("click refreshWavsButton");
         ConnectedFolder.Until(() => HostPlatform.Show().Contains("Label Text=\"001_2.WAV\""));
