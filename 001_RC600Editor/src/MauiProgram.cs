@@ -25,6 +25,8 @@ public static class MauiProgram
         builder.Services.AddSingleton<IHardwareConnectionService, HardwareConnectionService>();
         builder.Services.AddSingleton<IMidiDeviceService, MidiDeviceService>();
         builder.Services.AddSingleton<RcRhythmEditor>();
+        builder.Services.AddSingleton<IVideoService, MockVideoService>();
+        builder.Services.AddSingleton<VideoTestViewModel>();
         builder.Services.AddSingleton<MainPage>();
         builder.Services.AddSingleton<AppShell>();
 

@@ -32,6 +32,7 @@ public partial class MainViewModel
         };
         _notificationService.NotificationSent += (_, e) => NotificationMessage = e.Message;
         _licensingService.LicenseChanged += (_, _) => OnPropertyChanged(nameof(IsDemoMode));
+        LocalizationResourceManager.Instance.SetCulture(LanguageCulture);
     }
 
     [ObservableProperty]
@@ -89,6 +90,20 @@ public partial class MainViewModel
     public bool HasAssociatedEditorWav { get => GetSetting(false); set => SetSetting(value); }
     public bool DocumentBasketOnly { get => GetSetting(false); set => SetSetting(value); }
     public string SavedBasketValues { get => GetSetting(string.Empty); set => SetSetting(value); }
+    public bool ToggleTheme { get => GetSetting(false); set => SetSetting(value); }
+
+    /// <summary>The language of the texts, a culture name ("" for the system's); the texts switch with it.</summary>
+    public string Language
+    {
+        get => GetSetting(string.Empty);
+        set
+        {
+            SetSetting(value);
+            LocalizationResourceManager.Instance.SetCulture(LanguageCulture);
+        }
+    }
+
+    private CultureInfo LanguageCulture => string.IsNullOrEmpty(Language) ? CultureInfo.CurrentCulture : new CultureInfo(Language);
 
     private static T GetSetting<T>(T defaultValue, [CallerMemberName] string key = "") => Preferences.Default.Get(key, defaultValue);
 

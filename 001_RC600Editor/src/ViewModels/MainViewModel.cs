@@ -12,9 +12,6 @@ public partial class MainViewModel : ObservableObject
     [ObservableProperty]
     private Brush _backgroundBrush;
 
-    [ObservableProperty]
-    private bool _toggleTheme;
-
     /// <summary>
     /// The locations connected to before; kept in Preferences, so the list lasts between starts.
     /// </summary>

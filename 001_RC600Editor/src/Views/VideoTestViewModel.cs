@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using RC600_Editor.Classes;
-using RC600_Editor.Classes.Helpers;
 
 namespace RC600_Editor.Views;
 
