@@ -32,6 +32,7 @@ internal static class Screen
             if (value is null or false || (value is string s && s.Length == 0)) continue;
             text.Append(value is true ? $" [{name}]" : $" {name}=\"{value}\"");
         }
+        if (element is WebView { Source: UrlWebViewSource page }) text.Append($" Url=\"{page.Url}\"");
         if (element is VisualElement { IsEnabled: false }) text.Append(" [disabled]");
         text.AppendLine();
         if (IsList(element))

@@ -92,4 +92,14 @@ public class PagesTests
         HostPlatform.Execute("click searchButton");
         ConnectedFolder.Until(() => videos.Videos.All(v => v.IsTrustedChannel), 5);
     }
+
+    [Fact]
+    public void HelpAndWhatsNewShowTheirPagesInAWebView()
+    {
+        var window = StartTests.Start();
+        Open<Help>(window);
+        Assert.Contains("WebView #webView Url=\"https://www.help-site.example/help.html\"", HostPlatform.Show());
+        Open<WhatsNew>(window);
+        Assert.Contains("WebView #webView Url=\"https://www.app-updates.example/whatsnew.html\"", HostPlatform.Show());
+    }
 }
