@@ -87,6 +87,7 @@ public class PagesTests
         ConnectedFolder.Until(() => videos.Videos.Count == 20, 5);
         Assert.All(videos.Videos, v => Assert.Contains("live looping", v.Title));
         Assert.Contains(videos.Videos, v => !v.IsTrustedChannel);
+        Assert.Contains($"Label Text=\"{videos.Videos[0].Title}\"", HostPlatform.Show());
 
         HostPlatform.Execute("click trustedChannelsOnly");
         HostPlatform.Execute("click searchButton");

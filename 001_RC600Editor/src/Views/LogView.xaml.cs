@@ -19,18 +19,22 @@ public partial class LogView : ContentView
         InitializeComponent();
     }
 
-    private void OpenLogFolderButton_Clicked(object sender, EventArgs e)
+    private async void OpenLogFolderButton_Clicked(object sender, EventArgs e)
     {
         try
         {
-            // Starts the Windows explorer.exe by name, so on other platforms Process.Start throws
-            // into the catch below.
+#if WINDOWS
+            // Starts the Windows explorer.exe by name.
             var startInfo = new System.Diagnostics.ProcessStartInfo("explorer.exe");
             // If no log folder is set, explorer opens with no argument. ArgumentList passes a path
             // containing spaces as one argument.
             if (!string.IsNullOrEmpty(_mainViewModel.LogFolderPath))
                 startInfo.ArgumentList.Add(_mainViewModel.LogFolderPath);
             System.Diagnostics.Process.Start(startInfo);
+#else
+            // Elsewhere the platform's launcher opens the folder.
+            await Launcher.OpenAsync(_mainViewModel.LogFolderPath);
+#endif
         }
         catch (Exception ex)
         {
