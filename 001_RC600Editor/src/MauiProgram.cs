@@ -27,6 +27,7 @@ public static class MauiProgram
         builder.Services.AddSingleton<RcRhythmEditor>();
         builder.Services.AddSingleton<IVideoService, MockVideoService>();
         builder.Services.AddSingleton<VideoTestViewModel>();
+        builder.Services.AddSingleton<Models.CommunitySession>();
         builder.Services.AddSingleton<MainPage>();
         builder.Services.AddSingleton<AppShell>();
 

@@ -2,26 +2,31 @@ using System.Globalization;
 using MauiHost;
 using Microsoft.Extensions.DependencyInjection;
 using RC600_Editor.Classes;
+using RC600_Editor.Models;
+using RC600_Editor.Services;
 using RC600_Editor.ViewModels;
 using RC600_Editor.Views;
+using Syncfusion.Maui.Rotator;
 
 namespace RC600_Editor.Tests;
 
+/// <summary>The settings, log, help, what's new, community, video pages and the home page's links (J31, J33-J36).</summary>
 public class PagesTests
 {
-    private static T Open<T>(Window window) where T : View => HostPlatform.RunOnUi(async () =>
-    {
-        var view = window.Handler.MauiContext.Services.GetRequiredService<T>();
-        await ((AppShell)window.Page).ShowViewAsync(view);
-        return view;
-    });
-
     private static T Get<T>(Window window) => window.Handler.MauiContext.Services.GetRequiredService<T>();
+
+    /// <summary>Opens the route's view as the program's navigation does.</summary>
+    private static View Open(Window window, string route)
+    {
+        HostPlatform.RunOnUi(() => Get<MainViewModel>(window).NavigateAsync(route));
+        ConnectedFolder.Until(() => HostPlatform.RunOnUi(() => Task.FromResult(MainPage.Instance.Content)) == Get<INavigationService>(window).CurrentView);
+        return Get<INavigationService>(window).CurrentView;
+    }
 
     [Fact]
     public async Task IntegrityChecksSwitchedOffLastAndLeaveADamagedMemoryAsItIs()
     {
-        Open<SettingsPage>(StartTests.Start());
+        Open(StartTests.Start(), "SettingsPage");
         HostPlatform.Execute("click integrityChecks");
         try
         {
@@ -37,8 +42,8 @@ public class PagesTests
 
             Assert.True(folder.Connected);
             Assert.Equal(100, new FileInfo(wav).Length % 512);
-            var page = Open<SettingsPage>((Window)folder.Services.GetRequiredService<IApplication>().Windows[0]);
-            Assert.False(((CheckBox)page.Content.FindByName("integrityChecks")).IsChecked);
+            Open((Window)folder.Services.GetRequiredService<IApplication>().Windows[0], "SettingsPage");
+            Assert.DoesNotContain("CheckBox #integrityChecks [IsChecked]", HostPlatform.Show());
         }
         finally
         {
@@ -51,8 +56,7 @@ public class PagesTests
     {
         var culture = typeof(LocalizationResourceManager).Assembly.GetType("RC600_Editor.Resources.Languages.AppResources")!.GetProperty("Culture",
             System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)!;
-        var page = Open<SettingsPage>(StartTests.Start());
-        var heading = (Label)page.Content.FindByName("generalSettings");
+        var heading = (Label)((SettingsPage)Open(StartTests.Start(), "SettingsPage")).Content.FindByName("generalSettings");
         Assert.Equal("General settings", heading.Text);
         var switched = 0;
         LocalizationResourceManager.Instance.PropertyChanged += (_, _) => switched++;
@@ -76,10 +80,78 @@ public class PagesTests
     }
 
     [Fact]
+    public void LogViewShowsWhatTheProgramLoggedItsSwitchStopsLoggingAndItOpensTheLogFolder()
+    {
+        var window = StartTests.Start();
+        var viewModel = Get<MainViewModel>(window);
+        Open(window, "LogView");
+        var log = Path.Combine(viewModel.LogFolderPath, $"Log - {DateTime.Now:yyyyMMdd}.log");
+        try
+        {
+            HostPlatform.RunOnUi(() => MainViewModel.RunOnUiAsync(() => viewModel.SendNotificationMessage(NotifyMessageLevel.Information, "logged while on")));
+            ConnectedFolder.Until(() => HostPlatform.Show().Contains("|INFORMATION|CommonLogger|logged while on"), 5);
+
+            HostPlatform.Execute("click loggingSwitch");
+            HostPlatform.RunOnUi(() => MainViewModel.RunOnUiAsync(() => viewModel.SendNotificationMessage(NotifyMessageLevel.Information, "logged while off")));
+            Assert.False(viewModel.LoggingEnabled);
+            Assert.Contains("logged while on", File.ReadAllText(log));
+            Assert.DoesNotContain("logged while off", File.ReadAllText(log));
+
+            HostPlatform.Opened.Clear();
+            HostPlatform.Execute("click OpenLogFolderButton");
+            Assert.Equal([new Uri(viewModel.LogFolderPath).ToString()], HostPlatform.Opened);
+        }
+        finally
+        {
+            Preferences.Default.Remove(nameof(MainViewModel.LoggingEnabled));
+        }
+    }
+
+    [Fact]
+    public void HelpAndWhatsNewShowTheirPagesAndTheVersionTilesOpenTheirLinks()
+    {
+        var window = StartTests.Start();
+        Open(window, "Help");
+        Assert.Contains("WebView #webView Url=\"https://www.help-site.example/help.html\"", HostPlatform.Show());
+        Open(window, "WhatsNew");
+        Assert.Contains("WebView #webView Url=\"https://www.app-updates.example/whatsnew.html\"", HostPlatform.Show());
+
+        var tiles = (SfRotator)Open(window, "HomePage").FindByName("VersionRotatorView");
+        foreach (RcRotatorItem tile in tiles.ItemsSource)
+        {
+            HostPlatform.RunOnUi(() => { tiles.SelectedItem = tile; return Task.CompletedTask; });
+            HostPlatform.Opened.Clear();
+            HostPlatform.Execute($"click {tile.Title}");
+            Assert.Equal(["https://downloads.example/version-1/"], HostPlatform.Opened);
+        }
+    }
+
+    [Fact]
+    public void CommunityListsWhatTheSessionHolds()
+    {
+        var window = StartTests.Start();
+        var member = new CommunityMember { DisplayName = "Loop Friend", ResourceCount = 1 };
+        member.Resources.Add(new CommunityResource { Name = "Beat pack", ShortDescription = "Eight rhythm patterns", ItemNumber = "A-7" });
+        var session = Get<CommunitySession>(window);
+        session.ActiveCommunityMembers = 3;
+        session.SelectedCommunityMember = member;
+
+        Open(window, "CommunityPage");
+
+        var screen = HostPlatform.Show();
+        Assert.Contains("Label Text=\" (3)\"", screen);
+        Assert.Contains("Label Text=\"Loop Friend\"", screen);
+        Assert.Contains("Label Text=\" (1)\"", screen);
+        Assert.Contains("Label Text=\"Beat pack\"", screen);
+        Assert.Contains("Label Text=\"Eight rhythm patterns\"", screen);
+        Assert.Contains("Label Text=\"A-7\"", screen);
+    }
+
+    [Fact]
     public void VideoSearchListsTheServicesResultsAndTrustedOnlyKeepsTrustedChannels()
     {
         var window = StartTests.Start();
-        Open<VideoPage>(window);
+        Open(window, "Video");
         var videos = Get<VideoTestViewModel>(window);
 
         HostPlatform.Execute("click trustedChannelsOnly");
@@ -92,15 +164,5 @@ public class PagesTests
         HostPlatform.Execute("click trustedChannelsOnly");
         HostPlatform.Execute("click searchButton");
         ConnectedFolder.Until(() => videos.Videos.All(v => v.IsTrustedChannel), 5);
-    }
-
-    [Fact]
-    public void HelpAndWhatsNewShowTheirPagesInAWebView()
-    {
-        var window = StartTests.Start();
-        Open<Help>(window);
-        Assert.Contains("WebView #webView Url=\"https://www.help-site.example/help.html\"", HostPlatform.Show());
-        Open<WhatsNew>(window);
-        Assert.Contains("WebView #webView Url=\"https://www.app-updates.example/whatsnew.html\"", HostPlatform.Show());
     }
 }

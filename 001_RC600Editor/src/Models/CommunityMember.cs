@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace RC600_Editor.Models;
@@ -10,4 +11,7 @@ public partial class CommunityMember : ObservableObject
 
     [ObservableProperty]
     private int _resourceCount;
+
+    /// <summary>The resources the member shares, listed on the community page.</summary>
+    public ObservableCollection<CommunityResource> Resources { get; } = new();
 }

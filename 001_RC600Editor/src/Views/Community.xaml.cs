@@ -15,6 +15,19 @@ namespace RC600_Editor.Views;
 /// </summary>
 public partial class Community : ContentView
 {
+    /// <summary>
+    /// Shows what the session holds: the member count, the selected member and that member's
+    /// resources, one row each.
+    /// </summary>
+    public Community(CommunitySession session)
+    {
+        BindingContext = session;
+        var resources = new VerticalStackLayout();
+        BindableLayout.SetItemTemplate(resources, CreateResourceTemplate());
+        resources.SetBinding(BindableLayout.ItemsSourceProperty, "SelectedCommunityMember.Resources");
+        Content = new VerticalStackLayout { CreateCommunityMembersHeader(), (View)new MemberHeaderTemplate().LoadDataTemplate(), resources };
+    }
+
     // Header showing the community members title and the active member count
     private static HorizontalStackLayout CreateCommunityMembersHeader()
     {
@@ -47,10 +60,10 @@ public partial class Community : ContentView
             VerticalOptions = LayoutOptions.Center,
             HorizontalOptions = LayoutOptions.Center
         };
-        // The format's leading space keeps the count apart from the title, so a count of 12
-        // renders as " (12)".
+        // Bound to the page's session. The format's leading space keeps the count apart from the
+        // title, so a count of 12 renders as " (12)".
         countLabel.SetBinding(Label.TextProperty,
-                new Binding("ActiveCommunityMembers", stringFormat: " ({0})", source: "CommunitySession"));
+                new Binding("ActiveCommunityMembers", stringFormat: " ({0})"));
         header.Children.Add(countLabel);
 
         return header;
