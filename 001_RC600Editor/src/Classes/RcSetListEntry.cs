@@ -325,6 +325,8 @@ public class RcSetListEntry : INotifyPropertyChanged, IRcFile
         }, () => true);
     }
 
+    public override string ToString() => MemoryNumber + " " + Name;
+
     public void OnPropertyChanged([CallerMemberName] string name = "")
     {
         PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));

@@ -64,7 +64,7 @@ public partial class MainViewModel
     [ObservableProperty]
     private List<string> _userRhythmPatterns = new();
 
-    /// <summary>The folder that set lists are kept beside: the location last connected.</summary>
+    /// <summary>The folder that holds the set lists' folders: the location last connected.</summary>
     [ObservableProperty]
     private string _setListDriveLocation;
 
@@ -128,7 +128,24 @@ public partial class MainViewModel
     private static int ReadCount(string fragment) =>
         int.TryParse(fragment.Replace("<count>", "").Replace("</count>", ""), NumberStyles.HexNumber, null, out var count) ? count : 0;
 
-    public void UpdateSetListConnectedDrive(string location) => SetListDriveLocation = location;
+    /// <summary>The set manager's ten set lists, each kept in a folder of the connected location.</summary>
+    private readonly RcSetList[] _setLists = Enumerable.Range(1, 10).Select(n => new RcSetList(n)).ToArray();
+    public RcSetList SetList1 => _setLists[0];
+    public RcSetList SetList2 => _setLists[1];
+    public RcSetList SetList3 => _setLists[2];
+    public RcSetList SetList4 => _setLists[3];
+    public RcSetList SetList5 => _setLists[4];
+    public RcSetList SetList6 => _setLists[5];
+    public RcSetList SetList7 => _setLists[6];
+    public RcSetList SetList8 => _setLists[7];
+    public RcSetList SetList9 => _setLists[8];
+    public RcSetList SetList10 => _setLists[9];
+
+    public void UpdateSetListConnectedDrive(string location)
+    {
+        SetListDriveLocation = location;
+        foreach (var setList in _setLists) setList.Load(location);
+    }
 
     /// <summary>The comma-separated entries of a saved list, trimmed, the empty ones left out.</summary>
     public List<string> SplitCsv(string csv) =>

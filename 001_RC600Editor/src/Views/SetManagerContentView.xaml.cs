@@ -18,4 +18,11 @@ public partial class SetManagerContentView : ContentView
     {
         memoryCollectionContentView.ScrollToSelected();
     }
+
+    /// <summary>Puts the selected memory's file on the clipboard, for a set list to paste.</summary>
+    private async void OnCopyLocationClicked(object sender, EventArgs e)
+    {
+        if (BindingContext is MainViewModel { ConnectedDrive.SelectedMemoryLocation: { } memory })
+            await Clipboard.Default.SetTextAsync(memory.FileName);
+    }
 }
