@@ -31,7 +31,12 @@ public partial class MainViewModel
             if (e.PropertyName == nameof(IHardwareConnectionService.HardwareRevision)) HardwareRevision = _hardwareConnectionService.HardwareRevision;
         };
         _notificationService.NotificationSent += (_, e) => NotificationMessage = e.Message;
-        _licensingService.LicenseChanged += (_, _) => OnPropertyChanged(nameof(IsDemoMode));
+        // Demo mode follows the licence: the views are told, and so is the user while it lasts.
+        _licensingService.LicenseChanged += (_, _) =>
+        {
+            OnPropertyChanged(nameof(IsDemoMode));
+            if (IsDemoMode) _notificationService.SendDemoNotificationMessage("Saving changes");
+        };
     }
 
     [ObservableProperty]
