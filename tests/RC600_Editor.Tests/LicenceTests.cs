@@ -2,7 +2,6 @@ using MauiHost;
 using Microsoft.Extensions.DependencyInjection;
 using RC600_Editor.Services;
 using RC600_Editor.ViewModels;
-using RC600_Editor.Views;
 
 namespace RC600_Editor.Tests;
 
@@ -11,7 +10,7 @@ public class LicenceTests
 {
     private static string Stored(string key) => HostPlatform.RunOnUi(() => SecureStorage.Default.GetAsync(key));
 
-    /// <summary>Starts the program and shows the about page; returns what the notifications said.</summary>
+    /// <summary>Starts the program and opens the about page; returns what the notifications said.</summary>
     private static (MainViewModel, List<string>) OpenAboutPage()
     {
         // No licence is stored when the program starts.
@@ -20,7 +19,10 @@ public class LicenceTests
         var services = StartTests.Start().Handler!.MauiContext!.Services;
         var said = new List<string>();
         services.GetRequiredService<INotificationService>().NotificationSent += (_, e) => said.Add(e.Message);
-        HostPlatform.RunOnUi(() => ((AppShell)Shell.Current).ShowViewAsync(services.GetRequiredService<AboutPage>()));
+        // The home page, in demo mode, leads to the about page.
+        ConnectedFolder.Until(() => HostPlatform.Show().Contains("#demoModeLabel"));
+        HostPlatform.Execute("click clickToUnlockButton");
+        ConnectedFolder.Until(() => HostPlatform.Show().Contains("#licenceKey"));
         return (services.GetRequiredService<MainViewModel>(), said);
     }
 
