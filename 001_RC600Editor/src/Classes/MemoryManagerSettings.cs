@@ -6,7 +6,9 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -455,7 +457,46 @@ namespace RC600_Editor.Classes
         public MemoryManagerSettings()
         {
             InitCommands();
+            PropertyChanged += (_, e) =>
+            {
+                if (ConfigFilePath != null && SavedProperties.Any(p => p.Name == e.PropertyName)) Save();
+            };
         }
+
+        /// <summary>
+        /// The file the ticks and the targets are kept in between starts; null until Load has read
+        /// it. Each change is written there again.
+        /// </summary>
+        public string ConfigFilePath { get; private set; }
+
+        /// <summary>The ticks (the "_all" ones first, as declared) and the targets.</summary>
+        private static readonly PropertyInfo[] SavedProperties = typeof(MemoryManagerSettings).GetProperties()
+            .Where(p => p.SetMethod?.IsPublic == true && (p.PropertyType == typeof(bool) || p.Name == nameof(ActionTargets))).ToArray();
+
+        /// <summary>
+        /// The program's memory manager settings (the view model's, which the basket and the
+        /// updates use), with the ticks and targets saved at <paramref name="path"/>.
+        /// </summary>
+        public static MemoryManagerSettings Load(string path)
+        {
+            var settings = CommonObjectService.ViewModel?.MemoryManagerSettings ?? new MemoryManagerSettings();
+            if (settings.ConfigFilePath == path) return settings;
+
+            settings.ConfigFilePath = null;
+            if (File.Exists(path))
+            {
+                foreach (var (name, value) in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(path)))
+                {
+                    var property = SavedProperties.FirstOrDefault(p => p.Name == name);
+                    property?.SetValue(settings, property.PropertyType == typeof(bool) ? value.GetBoolean() : value.GetString());
+                }
+            }
+            settings.ConfigFilePath = path;
+            return settings;
+        }
+
+        private void Save() =>
+            File.WriteAllText(ConfigFilePath, JsonSerializer.Serialize(SavedProperties.ToDictionary(p => p.Name, p => p.GetValue(this))));
 
         /// <summary>
         /// Every command can always execute; the connection, target and demo-mode checks happen
