@@ -53,8 +53,9 @@ public class MemoryManagerTests
     [Fact]
     public void PageShowsItsSectionsAndKeepsItsTicksBetweenStarts()
     {
+        var window = Start();
         File.Delete(PathManager.GetMemoryManagerSettingsPath());
-        var page = Open(Start());
+        Open(window);
         var shown = HostPlatform.Show();
         foreach (var name in new[] { "actionTargets", "updateTargetsButton", "syncPushButton", "saveBasketButton", "restoreBasketButton", "emptyBasketButton", "chkExt1ExpPedal1" })
             Assert.Contains("#" + name, shown);
@@ -69,7 +70,7 @@ public class MemoryManagerTests
         Assert.True(ViewModel.MemoryManagerSettings.Mode3_Pedal9);
         Assert.Equal("2-3, 5", ViewModel.MemoryManagerSettings.ActionTargets);
         Assert.Contains("CheckBox #chkMode3Pedal9 [IsChecked]", HostPlatform.Show());
-        HostPlatform.Execute("enter actionTargets ");
+        File.Delete(PathManager.GetMemoryManagerSettingsPath());
     }
 
     [Fact]
