@@ -14,24 +14,15 @@ public class MemoryManagerTests
     internal static IServiceProvider _services;
     internal static MainViewModel ViewModel => _services.GetRequiredService<MainViewModel>();
 
-    private static Window Start()
-    {
-        var window = StartTests.Start();
-        _services = window.Handler.MauiContext.Services;
-        return window;
-    }
+    private static void Start() => _services = StartTests.Start().Handler.MauiContext.Services;
 
-    /// <summary>Shows the memory manager in the window and waits until its ticks are bound to the settings.</summary>
-    internal static MemoryManagerPage Open(Window window)
+    /// <summary>Navigates to the memory manager (from another page) and waits until its ticks are bound to the settings.</summary>
+    internal static void Open()
     {
-        var page = HostPlatform.RunOnUi(async () =>
-        {
-            var view = new MemoryManagerPage();
-            await ((AppShell)window.Page).ShowViewAsync(view);
-            return view;
-        });
-        ConnectedFolder.Until(() => page.BindingContext == ViewModel.MemoryManagerSettings);
-        return page;
+        var page = _services.GetRequiredService<MemoryManagerPage>();
+        ViewModel.NavigateCommand.Execute("AboutPage");
+        ViewModel.NavigateCommand.Execute("MemoryManagerPage");
+        ConnectedFolder.Until(() => page.BindingContext == ViewModel.MemoryManagerSettings && HostPlatform.Show().Contains("MemoryManagerPage"));
     }
 
     /// <summary>Clicks the page's button and waits for the notification it answers with.</summary>
@@ -53,9 +44,9 @@ public class MemoryManagerTests
     [Fact]
     public void PageShowsItsSectionsAndKeepsItsTicksBetweenStarts()
     {
-        var window = Start();
+        Start();
         File.Delete(PathManager.GetMemoryManagerSettingsPath());
-        Open(window);
+        Open();
         var shown = HostPlatform.Show();
         foreach (var name in new[] { "actionTargets", "updateTargetsButton", "syncPushButton", "saveBasketButton", "restoreBasketButton", "emptyBasketButton", "chkExt1ExpPedal1" })
             Assert.Contains("#" + name, shown);
@@ -66,7 +57,8 @@ public class MemoryManagerTests
         Assert.True(ViewModel.MemoryManagerSettings.Mode3_Pedal9);
         Assert.Contains("\"ActionTargets\":\"2-3, 5\"", File.ReadAllText(PathManager.GetMemoryManagerSettingsPath()));
 
-        Open(Start());
+        Start();
+        Open();
         Assert.True(ViewModel.MemoryManagerSettings.Mode3_Pedal9);
         Assert.Equal("2-3, 5", ViewModel.MemoryManagerSettings.ActionTargets);
         Assert.Contains("CheckBox #chkMode3Pedal9 [IsChecked]", HostPlatform.Show());
@@ -76,7 +68,8 @@ public class MemoryManagerTests
     [Fact]
     public void UpdateAndSyncPushAskToConnectFirst()
     {
-        Open(Start());
+        Start();
+        Open();
         Notified("updateTargetsButton", "You need to connect first!");
         Notified("syncPushButton", "You need to connect first!");
     }
@@ -91,7 +84,7 @@ public class MemoryManagerConnectedTests : IClassFixture<ConnectedFolder>
     {
         _folder = folder;
         _services = folder.Services;
-        Open(folder.Services.GetRequiredService<MainPage>().Window);
+        Open();
     }
 
     [Fact]
@@ -137,7 +130,7 @@ public class MemoryManagerConnectedTests : IClassFixture<ConnectedFolder>
 
         // The settings start again, as at a start: the basket comes back from what was saved.
         HostPlatform.RunOnUi(() => { ViewModel.MemoryManagerSettings = new MemoryManagerSettings(); return Task.CompletedTask; });
-        Open(_folder.Services.GetRequiredService<MainPage>().Window);
+        Open();
         Notified("restoreBasketButton", "Basket restored.");
         Assert.Equal(values.Select(v => v.Key), ViewModel.MemoryManagerSettings.BasketValues.Select(b => b.Key));
         Assert.True(ViewModel.MemoryManagerSettings.BasketValues[0].RcValue.IsBasketValue);
