@@ -167,14 +167,6 @@ public partial class MainViewModel
         return wavInfo.BpmInfo;
     }
 
-    /// <summary>
-    /// Writes the compare workbook of the memories gathered on the connected drive. The workbook
-    /// writer (DocumentGenerator and its XlsIO stand-in) comes with the compare job; until then the
-    /// user is told so.
-    /// </summary>
-    public Task GenerateCompareDocumentAsync()
-    {
-        SendNotificationMessage(NotifyMessageLevel.Warning, "Compare: the workbook writer is not part of this build yet.");
-        return Task.CompletedTask;
-    }
+    /// <summary>Writes the compare workbook of the memories gathered on the connected drive, off the UI thread.</summary>
+    public Task GenerateCompareDocumentAsync() => Task.Run(new DocumentGenerator().GenerateCompareDocument);
 }

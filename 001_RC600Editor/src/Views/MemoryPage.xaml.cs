@@ -36,6 +36,15 @@ public partial class MemoryPage : ContentView, IHostedView
 
 
 
+    private static RcDrive Drive => CommonObjectService.ConnectedDrive;
+
+    // The compare menu acts on the selected memory.
+    private void OnCompareSetFirstClicked(object sender, EventArgs e) => Drive.CompareSetFirst(Drive.SelectedMemoryLocation);
+    private void OnCompareAddClicked(object sender, EventArgs e) => Drive.CompareAdd(Drive.SelectedMemoryLocation);
+    private void OnCompareRemoveClicked(object sender, EventArgs e) => Drive.CompareRemove(Drive.SelectedMemoryLocation);
+    private void OnCompareClearClicked(object sender, EventArgs e) => Drive.CompareClear();
+    private void OnCompareRunClicked(object sender, EventArgs e) => Drive.CompareRun();
+
     /// <summary>The list scrolls to the selected memory when the page is shown.</summary>
     public Task OnActivatedAsync()
     {
