@@ -2,6 +2,7 @@ using ClosedXML.Excel;
 using MauiHost;
 using Microsoft.Extensions.DependencyInjection;
 using RC600_Editor.Classes;
+using RC600_Editor.ViewModels;
 using RC600_Editor.Views;
 
 namespace RC600_Editor.Tests;
@@ -20,13 +21,19 @@ public class DocumentFolder : ConnectedFolder, IAsyncLifetime
 public class DocumentTests : IClassFixture<DocumentFolder>
 {
     private readonly DocumentFolder _folder;
-    private readonly MemoryPage _page;
+    private readonly MainViewModel _viewModel;
 
     public DocumentTests(DocumentFolder folder)
     {
         _folder = folder;
-        _page = HostPlatform.RunOnUi(() => Task.FromResult(new MemoryPage()));
+        _viewModel = folder.Services.GetRequiredService<MainViewModel>();
         lock (HostPlatform.Opened) HostPlatform.Opened.Clear();
+    }
+
+    private static void Navigate(MainViewModel viewModel, string route)
+    {
+        viewModel.NavigateCommand.Execute(route);
+        ConnectedFolder.Until(() => HostPlatform.Show().Contains(route));
     }
 
     private static string Text(string key) => LocalizationResourceManager.Instance.GetString(key);
@@ -37,7 +44,8 @@ public class DocumentTests : IClassFixture<DocumentFolder>
         if (memory > 0) _folder.Select(memory);
         HostPlatform.RunOnUi(() =>
         {
-            var menu = (MenuFlyout)FlyoutBase.GetContextFlyout(_page.FindByName<Element>("memoryCollectionContentView"));
+            var page = _folder.Services.GetRequiredService<MemoryPage>();
+            var menu = (MenuFlyout)FlyoutBase.GetContextFlyout(page.FindByName<Element>("memoryCollectionContentView"));
             var compare = menu.OfType<MenuFlyoutSubItem>().Single(i => i.Text == Text("MEMORYEDITOR_MENU_COMPARE"));
             ((IMenuItemController)compare.OfType<MenuFlyoutItem>().Single(i => i.Text == Text(key))).Activate();
             return Task.CompletedTask;
@@ -57,6 +65,7 @@ public class DocumentTests : IClassFixture<DocumentFolder>
     [Fact]
     public void CompareListsTheFirstMemorysValuesAgainstTheOthersAndMarksWhatDiffers()
     {
+        Navigate(_viewModel, "MemoryPage");
         Compare("MEMORYEDITOR_MENU_ADD", 2);
         Compare("MEMORYEDITOR_MENU_SET_FIRST", 1);
         Compare("MEMORYEDITOR_MENU_ADD", 3);
@@ -81,6 +90,7 @@ public class DocumentTests : IClassFixture<DocumentFolder>
     [Fact]
     public void CompareOfOneMemoryListsItsValuesAlone()
     {
+        Navigate(_viewModel, "MemoryPage");
         Compare("MEMORYEDITOR_MENU_CLEAR_ALL");
         Compare("MEMORYEDITOR_MENU_ADD", 2);
         Compare("MEMORYEDITOR_MENU_RUN");
@@ -89,5 +99,41 @@ public class DocumentTests : IClassFixture<DocumentFolder>
         Assert.Equal(new[] { "Group", "Section", "Parameter", _folder.Memory(2).StringName },
             rows.Single(r => r[0].Trim() == "Group").Select(c => c.Trim()));
         Assert.Contains(rows, r => r.Count > 3 && r[2] == "Tempo" && r[3] == "95.5" && r.Count == 4);
+    }
+
+    /// <summary>Generates the documentation from the home page; its rows, from the header's on.</summary>
+    private static List<List<string>> Documentation()
+    {
+        lock (HostPlatform.Opened) HostPlatform.Opened.Clear();
+        HostPlatform.Execute("click generateDocumentationButton");
+        return Workbook("documentation").SkipWhile(r => r[0] != Text("GENERAL_TERM_MEMORY_ID")).ToList();
+    }
+
+    [Fact]
+    public void DocumentationListsEachMemorysNameAndTempoOrOnlyTheBasketValues()
+    {
+        Navigate(_viewModel, "HomePage");
+        var rows = Documentation();
+        Assert.Equal(100, rows.Count);
+        int name = rows[0].IndexOf(Text("GENERAL_TERM_MEMORY_NAME")), bpm = rows[0].IndexOf(Text("GENERAL_TERM_BPM"));
+        Assert.Equal(Enumerable.Range(1, 99).Select(m => _folder.Memory(m).Name), rows.Skip(1).Select(r => r[name]));
+        Assert.Equal(["120", "95.5", "120"], rows.Skip(1).Take(3).Select(r => r[bpm]));
+
+        // Basket only: the id, the name and the basket's tempo; no rhythm or effect details.
+        var tempo = _folder.Select(1).AllValues.First(v => v.DisplayName == "Tempo");
+        _viewModel.AddBasketValue(tempo);
+        _viewModel.DocumentBasketOnly = true;
+        try
+        {
+            rows = Documentation();
+            Assert.Equal([Text("GENERAL_TERM_MEMORY_ID"), Text("GENERAL_TERM_MEMORY_NAME"), tempo.Key], rows[0].Take(3));
+            Assert.DoesNotContain(Text("GENERAL_TERM_BPM"), rows[0]);
+            Assert.Equal(["120", "95.5"], rows.Skip(1).Take(2).Select(r => r[2]));
+        }
+        finally
+        {
+            _viewModel.DocumentBasketOnly = false;
+            _viewModel.MemoryManagerSettings.BasketValues.Clear();
+        }
     }
 }

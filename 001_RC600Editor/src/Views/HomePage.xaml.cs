@@ -410,6 +410,12 @@ public partial class HomePage : ContentView
         MainViewModel.ReloadUserFilesCommand.Execute(0);
     }
 
+    /// <summary>Writes the documentation workbook of the connected folder's memories, off the UI thread.</summary>
+    private void OnGenerateDocumentationClicked(object sender, EventArgs e)
+    {
+        _ = Task.Run(new DocumentGenerator().GenerateDocument);
+    }
+
     /// <summary>
     /// The in-memory flags are updated first, then the same checked states are saved, so memory and
     /// stored values match.
