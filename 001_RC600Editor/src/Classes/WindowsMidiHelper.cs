@@ -69,7 +69,7 @@ namespace RC600_Editor.Classes
                     _synth ??= new MeltySynthMidiService();
                     DeviceId = deviceId;
                     DeviceName = "Internal";
-                    IsAvailable = await _synth.InitializeAsync();
+                    IsAvailable = await _synth.InitializeAsync().ConfigureAwait(false);
                     if (!IsAvailable) LastException = _synth.LastException;
                     return IsAvailable;
                 }
@@ -237,8 +237,8 @@ namespace RC600_Editor.Classes
 
             try
             {
-                // Notes are reloaded from the track on every play.
-                rhythmTrack.LoadNotes();
+                // The parts' edits are taken into their notes before they play.
+                rhythmTrack.CommitPartEdits();
                 if (rhythmTrack.TrackParts != null && rhythmTrack.TrackParts.Any())
                 {
                     // Send a drum volume control message before playing, default to 90
