@@ -63,7 +63,10 @@ int waveOutOpenWindow(Device **out, intptr_t device, const Format *format, void 
     return waveOutOpen(out, device, format, window, instance, flags);
 }
 
-int waveOutPrepareHeader(Device *d, Header *h, int size) { h->flags = (h->flags | PREPARED) & ~DONE; return 0; }
+int waveOutPrepareHeader(Device *d, Header *h, int size) {
+    if (d == NULL) return 5; /* invalid handle */
+    h->flags = (h->flags | PREPARED) & ~DONE; return 0;
+}
 /* A buffer let go of while queued leaves the queue at once: its memory may be freed next. */
 static void drop(Device *d, Header *h) {
     for (int i = 0; i < d->count; i++)
@@ -76,6 +79,7 @@ static void drop(Device *d, Header *h) {
 }
 
 int waveOutUnprepareHeader(Device *d, Header *h, int size) {
+    if (d == NULL) return 5; /* invalid handle */
     pthread_mutex_lock(&d->lock);
     drop(d, h);
     h->flags &= ~(PREPARED | INQUEUE);
@@ -84,6 +88,7 @@ int waveOutUnprepareHeader(Device *d, Header *h, int size) {
 }
 
 int waveOutWrite(Device *d, Header *h, int size) {
+    if (d == NULL) return 5; /* invalid handle */
     pthread_mutex_lock(&d->lock);
     if (d->closing) { pthread_mutex_unlock(&d->lock); return 5; } /* invalid handle */
     if (d->count == MAXQ) { pthread_mutex_unlock(&d->lock); return 7; }
@@ -96,9 +101,10 @@ int waveOutWrite(Device *d, Header *h, int size) {
     return 0;
 }
 
-int waveOutPause(Device *d) { pthread_mutex_lock(&d->lock); if (!d->paused) d->pausedAt = now(); d->paused = 1; pthread_mutex_unlock(&d->lock); return 0; }
+int waveOutPause(Device *d) { if (d == NULL) return 5; pthread_mutex_lock(&d->lock); if (!d->paused) d->pausedAt = now(); d->paused = 1; pthread_mutex_unlock(&d->lock); return 0; }
 
 int waveOutRestart(Device *d) {
+    if (d == NULL) return 5; /* invalid handle */
     pthread_mutex_lock(&d->lock);
     if (d->paused) {
         double shift = now() - d->pausedAt;
@@ -111,6 +117,7 @@ int waveOutRestart(Device *d) {
 }
 
 int waveOutReset(Device *d) {
+    if (d == NULL) return 5; /* invalid handle */
     pthread_mutex_lock(&d->lock);
     while (d->count) finish_first(d);
     d->clock = now(); d->played = 0;
@@ -132,6 +139,7 @@ int waveOutClose(Device *d) {
 
 /* MMTIME: the type at 0 (TIME_BYTES = 4), the byte count at 4. */
 int waveOutGetPosition(Device *d, int32_t *time, int size) {
+    if (d == NULL) return 5; /* invalid handle */
     pthread_mutex_lock(&d->lock);
     time[0] = 4; time[1] = (int32_t)d->played;
     pthread_mutex_unlock(&d->lock);
