@@ -33,6 +33,7 @@ namespace RC600_Editor.Classes {
                     Path.GetDirectoryName(sourceFileName) ?? throw new InvalidOperationException(), Path.GetFileNameWithoutExtension(sourceFileName) + "_converted.WAV");
                 WavConvertor wavConvertor = new WavConvertor();
                 bool converted = wavConvertor.ConvertToWav(sourceFileName, convertedFileName);
+                LastException = wavConvertor.LastException;
                 if (!converted)
                     return null;
                 return convertedFileName;

@@ -1,0 +1,152 @@
+using CommunityToolkit.Mvvm.Messaging;
+using MauiHost;
+using Microsoft.Extensions.DependencyInjection;
+using NAudio.Wave;
+using RC600_Editor.Classes;
+using RC600_Editor.ViewModels;
+using RC600_Editor.Views;
+
+namespace RC600_Editor.Tests;
+
+/// <summary>J18-J20: the audio manager on a stand-in folder (WAVs on memory 1's tracks 1 and 2), checking what it plays and writes.</summary>
+public class AudioTests : IAsyncLifetime
+{
+    private readonly ConnectedFolder _folder = new();
+
+    public Task InitializeAsync() => _folder.ConnectAsync();
+
+    public Task DisposeAsync() => Task.CompletedTask;
+
+    /// <summary>Shows the audio manager and selects the memory in its list.</summary>
+    private RcFile Open(int number)
+    {
+        _folder.Services.GetRequiredService<MainViewModel>().NavigateCommand.Execute("AudioPage");
+        var memory = _folder.Memory(number);
+        HostPlatform.Execute($"click {memory}");
+        ConnectedFolder.Until(() => memory.IsFullyInitialized && HostPlatform.Show().Contains("#wavList"));
+        return memory;
+    }
+
+    /// <summary>Clicks the named button in the track's row.</summary>
+    private void Click(WavFile track, string name) => HostPlatform.RunOnUi(() =>
+    {
+        var button = ((IVisualTreeElement)_folder.Services.GetRequiredService<AudioPage>()).GetVisualTreeDescendants()
+            .OfType<Button>().First(b => b.StyleId == name && b.BindingContext == track);
+        ((IButtonController)button).SendClicked();
+        return Task.CompletedTask;
+    });
+
+    /// <summary>Answers the BPM picker with a suggested row, then the import's closing alert.</summary>
+    private static void ChooseBpm(string row)
+    {
+        ConnectedFolder.Until(() => HostPlatform.Show().Contains(row));
+        HostPlatform.Execute($"click {row}");
+        HostPlatform.Execute("click ACCEPT");
+        ConnectedFolder.Until(() => HostPlatform.Show().Contains("Import Complete"));
+        Answer("OK");
+    }
+
+    private static void Answer(string button)
+    {
+        ConnectedFolder.Until(() => HostPlatform.Show().Contains($"Text=\"{button}\""));
+        HostPlatform.Execute($"click {button}");
+    }
+
+    private static string Track(string xml, string parent, string name) => System.Xml.Linq.XElement.Parse(ConnectedFolder.Node(xml, parent, name)).Value;
+
+    [Fact]
+    public void J18_PlayAllAndStopAllThenPlaySelectedPlaysOneTrackToItsEnd()
+    {
+        var memory = Open(1);
+        var (t1, t2) = (memory.WavFiles[0], memory.WavFiles[1]);
+
+        HostPlatform.Execute("click playAllButton");
+        ConnectedFolder.Until(() => t1.IsPlaying && t2.IsPlaying);
+        Assert.Contains("Text=\"Stop all\"", HostPlatform.Show());
+        HostPlatform.Execute("click playAllButton");
+        ConnectedFolder.Until(() => !t1.IsPlaying && !t2.IsPlaying);
+
+        // The sound card stand-in takes the one-measure track (2 s) at the device's rate; then it stops by itself.
+        HostPlatform.RunOnUi(() => Task.FromResult(t2.IsSelected = true));
+        HostPlatform.Execute("click playSelectedButton");
+        ConnectedFolder.Until(() => t2.IsPlaying);
+        Assert.False(t1.IsPlaying);
+        ConnectedFolder.Until(() => !t2.IsPlaying, 5);
+        Assert.Null(t2.LastException);
+    }
+
+    [Fact]
+    public void J19_ImportedWavOfAnotherFormatEndsInTheDevicesFormatAndLoopLengthWithTheMemoryUpdated()
+    {
+        var memory = Open(2);
+        var source = Path.Combine(_folder.Roland, "..", "tone.wav");
+        // 16-bit mono, 2.501 s: a 96 BPM measure (2.5 s = 110250 samples) and a little more.
+        using (var writer = new WaveFileWriter(source, new WaveFormat(44100, 16, 1)))
+            for (var i = 0; i < 110294; i++) writer.WriteSample((float)Math.Sin(i / 10.0) / 2);
+
+        HostPlatform.Picks.Enqueue(source);
+        Click(memory.WavFiles[0], "importButton");
+        ChooseBpm("96 bpm for 1 measures (4/4)");
+
+        var wav = Path.Combine(_folder.Roland, "WAVE", "002_1", "tone_rc.wav");
+        using (var reader = new WaveFileReader(wav))
+        {
+            Assert.Equal(WaveFormat.CreateIeeeFloatWaveFormat(44100, 2), reader.WaveFormat);
+            Assert.Equal(110250, reader.SampleCount);
+        }
+        Assert.Equal(0, new FileInfo(wav).Length % 512);
+        var xml = File.ReadAllText(memory.FileName);
+        Assert.Equal(["1", "960", "110250", "1", "110250"], new[] { "S", "U", "V", "W", "X" }.Select(n => Track(xml, "TRACK1", n)));
+        Assert.Equal(("960", "110250"), (Track(xml, "MASTER", "A"), Track(xml, "MASTER", "B")));
+    }
+
+    [Fact]
+    public void FilesThatAreNoWavAreRefused()
+    {
+        var memory = Open(2);
+        var xml = File.ReadAllText(memory.FileName);
+        var messages = new List<string>();
+        WeakReferenceMessenger.Default.Register<NotificationMessage>(messages, (_, m) => messages.Add(m.Value.Message));
+        foreach (var name in new[] { "notes.wav", "notes.mp3" })
+        {
+            var source = Path.Combine(_folder.Roland, "..", name);
+            File.WriteAllText(source, "no audio");
+            HostPlatform.Picks.Enqueue(source);
+            Click(memory.WavFiles[1], "importButton");
+            ConnectedFolder.Until(() => messages.Count(m => m.StartsWith("could not convert")) == 1);
+            messages.Clear();
+        }
+
+        Assert.Empty(Directory.GetFiles(Path.Combine(_folder.Roland, "WAVE", "002_2")));
+        Assert.Equal(xml, File.ReadAllText(memory.FileName));
+    }
+
+    [Fact]
+    public void J20_BounceMixesTheTracksIntoATrackDeleteRemovesAWavAndEditOpensOne()
+    {
+        HostPlatform.RunOnUi(() => Task.FromResult(_folder.Services.GetRequiredService<MainViewModel>().HasAssociatedEditorWav = true));
+        var memory = Open(1);
+        var (t1, t2, t3) = (memory.WavFiles[0], memory.WavFiles[1], memory.WavFiles[2]);
+
+        Click(t3, "bounceButton");
+        Answer("Yes");
+        ChooseBpm("120 bpm for 1 measures (4/4)");
+        float Sample(string path)
+        {
+            using var reader = new WaveFileReader(path);
+            var samples = new float[200];
+            reader.ToSampleProvider().Read(samples, 0, 200);
+            return samples[198];
+        }
+        Assert.Equal(Sample(t1.FileLocation) + Sample(t2.FileLocation), Sample(Path.Combine(_folder.Roland, "WAVE", "001_3", "001_3.WAV")), 5);
+        Assert.Equal("1", Track(File.ReadAllText(memory.FileName), "TRACK3", "W"));
+
+        Click(t1, "deleteButton");
+        Answer("Yes");
+        ConnectedFolder.Until(() => !t1.Exists);
+        Assert.False(File.Exists(Path.Combine(_folder.Roland, "WAVE", "001_1", "001_1.WAV")));
+
+        Click(t2, "editButton");
+        ConnectedFolder.Until(() => HostPlatform.Opened.Contains(t2.FileLocation));
+    }
+}
