@@ -25,6 +25,15 @@ public class DialogTests
         return (asked.Result, shown);
     }
 
+    /// <summary>A looper folder that holds memories 1 to 3 only (a full one takes seconds to connect).</summary>
+    private static string ThreeMemories()
+    {
+        var roland = Rc600Device.Rc600Folder.Create(Path.Combine(Path.GetTempPath(), "rc600-dialog-" + Guid.NewGuid().ToString("N")));
+        foreach (var file in Directory.GetFiles(Path.Combine(roland, "DATA"), "MEMORY0*.RC0").Where(f => string.CompareOrdinal(Path.GetFileName(f), "MEMORY004") > 0))
+            File.Delete(file);
+        return roland;
+    }
+
     [Fact]
     public void AlertAnswersYesOrNo()
     {
@@ -94,24 +103,52 @@ public class DialogTests
         Assert.Equal(-1, dialog.ManualBpm);
     }
 
-    /// <summary>J3: a row click returns its path, remove takes a path out, and the list lasts to the next start.</summary>
+    /// <summary>J3 from the home page: remove takes a path out, a row click connects to it, and the list lasts to the next start.</summary>
     [Fact]
     public void ConnectionHistoryRowIsChosenOrRemovedAndKept()
     {
         var vm = StartTests.Start().Handler.MauiContext.Services.GetRequiredService<MainViewModel>();
+        var roland = ThreeMemories();
         vm.ConnectionHistory.Clear();
         vm.ConnectionHistory.Add("/media/RC600");
-        vm.ConnectionHistory.Add("/backups/set1");
+        vm.ConnectionHistory.Add(roland);
+        ConnectedFolder.Until(() => HostPlatform.Show().Contains("HomePage"));
 
-        ConnectionHistoryDialog dialog = null;
-        var shown = HostPlatform.RunOnUi(() => Task.FromResult(DialogService.ShowPopupAsync(dialog = new ConnectionHistoryDialog())));
+        HostPlatform.Execute("click selectFromHistoryButton");
         HostPlatform.Execute("click remove");
-        Assert.Equal(new[] { "/backups/set1" }, vm.ConnectionHistory);
-        HostPlatform.Execute("click /backups/set1");
-        Assert.True(shown.Wait(5000));
-        Assert.Equal("/backups/set1", dialog.Result);
+        Assert.Equal(new[] { roland }, vm.ConnectionHistory);
+        HostPlatform.Execute($"click {roland}");
+        ConnectedFolder.Until(() => vm.ConnectedDrive?.MemoryCollection.Count == 3);
 
-        Assert.Equal(new[] { "/backups/set1" }, StartTests.Start().Handler.MauiContext.Services.GetRequiredService<MainViewModel>().ConnectionHistory);
+        Assert.Equal(new[] { roland }, StartTests.Start().Handler.MauiContext.Services.GetRequiredService<MainViewModel>().ConnectionHistory);
+    }
+
+    /// <summary>The memory picker (nothing in the program opens it): a clicked memory's name or a typed one is accepted, or the pick is declined.</summary>
+    [Fact]
+    public void MemoryPickerGivesTheChosenMemoryOrCancels()
+    {
+        var services = StartTests.Start().Handler.MauiContext.Services;
+        var roland = ThreeMemories();
+        Assert.True(HostPlatform.RunOnUi(() => services.GetRequiredService<IHardwareConnectionService>().ConnectAsync(roland)));
+        Task<BpmResult> Open() => HostPlatform.RunOnUi(() => Task.FromResult(new MemoryPickerDialog().ShowAsync()));
+
+        var chosen = Open();
+        Assert.Contains("Entry Text=\"MEMORY003\"", HostPlatform.Execute("click MEMORY003 (03)"));
+        HostPlatform.Execute("click ACCEPT");
+        Assert.True(chosen.Wait(5000));
+        Assert.Equal(("MEMORY003", false), (chosen.Result.Value, chosen.Result.IsCancelled));
+
+        // A typed name is cut to the device's 12 characters, trimmed, and kept to what NAME holds.
+        var typed = Open();
+        HostPlatform.Execute("enter MEMORY001 Über den Wald");
+        HostPlatform.Execute("click ACCEPT");
+        Assert.True(typed.Wait(5000));
+        Assert.Equal("?ber den Wal", typed.Result.Value);
+
+        var declined = Open();
+        HostPlatform.Execute("click DECLINE");
+        Assert.True(declined.Wait(5000));
+        Assert.True(declined.Result.IsCancelled);
     }
 
     /// <summary>The restore-options dialog offers Restore only once both folders exist, and hands its options on.</summary>

@@ -319,7 +319,7 @@ namespace RC600_Editor.Classes
 
         public string RootFolderPath { get; set; }
 
-        public List<RcFile> Recents = [];
+        public ObservableCollection<RcFile> Recents = [];
 
         public Dictionary<string, bool> SystemPrefs = [];
 

@@ -12,6 +12,7 @@ using Syncfusion.Maui.Core;
 using Syncfusion.Maui.ListView;
 using Syncfusion.Maui.Popup;
 using RC600_Editor.Classes;
+using RC600_Editor.Services;
 
 namespace RC600_Editor.Dialogs;
 
@@ -58,20 +59,30 @@ public partial class MemoryPickerDialog : SfPopup
 		BindingContext = this;
 		ContentTemplate = CreateContentTemplate();
 
+		PromptEntry = new Entry { Style = (Style)Resources["EntryStyle"] };
+		AcceptCommand = new Command(() => OkButton_Clicked(this, System.EventArgs.Empty));
+		DeclineCommand = new Command(() => CancelButton_Clicked(this, System.EventArgs.Empty));
+
+		// The connected drive's memories and recent memories fill the columns; without a drive
+		// both stay empty.
+		var drive = CommonObjectService.ConnectedDrive;
+		if (drive == null)
+			return;
+
 		// Rebuild the recent list whenever the stored recent locations change.
-		ApplicationSettings.Instance.RecentMemoryLocations.CollectionChanged += (s, e) => RefreshRecents();
+		drive.Recents.CollectionChanged += (s, e) => RefreshRecents();
 
 		// Keep the Locations column in sync with the known-file list.
-		var prop = typeof(DeviceFilelistBase).GetProperty("CurrentLocations");
-		// The handler is only attached when DeviceFilelistBase declares CurrentLocations, so a
+		var prop = typeof(RcDrive).GetProperty(nameof(RcDrive.MemoryCollection));
+		// The handler is only attached when RcDrive declares MemoryCollection, so a
 		// missing property leaves the column filled only on load.
 		if (prop != null)
 		{
-			((INotifyPropertyChanged)DeviceFileList.Instance).PropertyChanged += (s, e) =>
+			((INotifyPropertyChanged)drive).PropertyChanged += (s, e) =>
 			{
 				// Other property changes, or a null list, leave the current column untouched.
-				if (e.PropertyName == "CurrentLocations"
-					&& DeviceFileList.Instance?.CurrentLocations != null)
+				if (e.PropertyName == nameof(RcDrive.MemoryCollection)
+					&& CommonObjectService.ConnectedDrive?.MemoryCollection != null)
 				{
 					RefreshLocations();
 				}
@@ -133,7 +144,7 @@ public partial class MemoryPickerDialog : SfPopup
 		if (sender is BindableObject { BindingContext: RcFile rc })
 		{
 			SelectedLocation = rc;
-			PromptEntry.Text = rc.Description;
+			PromptEntry.Text = rc.Name;
 		}
 	}
 
@@ -160,7 +171,7 @@ public partial class MemoryPickerDialog : SfPopup
 	{
 		var recents = new List<RcFile>();
 
-		foreach(var rc in ApplicationSettings.Instance.RecentMemoryLocations)
+		foreach(var rc in CommonObjectService.ConnectedDrive?.Recents ?? [])
 		{
 			recents.Add(rc);
 		}
@@ -182,7 +193,7 @@ public partial class MemoryPickerDialog : SfPopup
 				listViewLocations.SelectedItem = Recents[0];
 			}
 			SelectedLocation = Recents[0];
-			PromptEntry.Text = Recents[0].Description;
+			PromptEntry.Text = Recents[0].Name;
 		}
 	}
 
@@ -190,9 +201,9 @@ public partial class MemoryPickerDialog : SfPopup
 	{
 		var locations = new List<RcFile>();
 
-		if (DeviceFileList.Instance?.CurrentLocations != null)
+		if (CommonObjectService.ConnectedDrive?.MemoryCollection != null)
 		{
-			foreach(var rc in DeviceFileList.Instance.CurrentLocations)
+			foreach(var rc in CommonObjectService.ConnectedDrive.MemoryCollection)
 			{
 				locations.Add(rc);
 			}
@@ -208,7 +219,7 @@ public partial class MemoryPickerDialog : SfPopup
 				listViewLocations.SelectedItem = Locations[0];
 			}
 			SelectedLocation = Locations[0];
-			PromptEntry.Text = Locations[0].Description;
+			PromptEntry.Text = Locations[0].Name;
 		}
 	}
 
@@ -254,8 +265,10 @@ public partial class MemoryPickerDialog : SfPopup
 				}
 			};
 
-			var promptPresenter = new ContentPresenter();
-			promptPresenter.SetBinding(ContentPresenter.ContentProperty, new Binding(nameof(PromptEntry), source: this));
+			// A ContentView, not a ContentPresenter: inside the pop-up a presenter takes the pop-up's
+			// own content as its templated parent's and drops the entry.
+			var promptPresenter = new ContentView();
+			promptPresenter.SetBinding(ContentView.ContentProperty, new Binding(nameof(PromptEntry), source: this));
 			listsGrid.Add(promptPresenter, 0, 0);
 
 			// The list views are stored in fields each time the template runs, so the refresh
