@@ -49,6 +49,9 @@ public class RouteMapItem : INotifyPropertyChanged
     public bool RouteSub2LeftBool { get => IsOn(RouteSub2Left); set => SetOn(RouteSub2Left, value); }
     public bool RouteSub2RightBool { get => IsOn(RouteSub2Right); set => SetOn(RouteSub2Right, value); }
     public bool RoutePhonesBool { get => IsOn(RoutePhones); set => SetOn(RoutePhones, value); }
+    // The FX sends have no value in the memory: they are the route map view's own.
+    public bool RouteFXLeftBool { get; set; }
+    public bool RouteFXRightBool { get; set; }
 
     private static bool IsOn(RcValue value) => value != null && value.Value > value.MinValue;
 

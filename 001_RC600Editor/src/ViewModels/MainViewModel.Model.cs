@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Runtime.CompilerServices;
 using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Messaging;
 using RC600_Editor.Classes;
 using RC600_Editor.Dialogs;
 using RC600_Editor.RCDrummer.Classes;
@@ -31,6 +32,8 @@ public partial class MainViewModel
             if (e.PropertyName == nameof(IHardwareConnectionService.HardwareRevision)) HardwareRevision = _hardwareConnectionService.HardwareRevision;
         };
         _notificationService.NotificationSent += (_, e) => NotificationMessage = e.Message;
+        // The mixer task view shows the memory selected.
+        WeakReferenceMessenger.Default.Register<SelectedMemoryLocationChangedMessage>(this, (_, m) => TaskMixerViewModel.Memory = m.Value.Location);
         // Demo mode follows the licence: the views are told, and so is the user while it lasts.
         _licensingService.LicenseChanged += (_, _) =>
         {

@@ -12,5 +12,8 @@ public partial class TaskViewSectionRouting : ContentView, INotifyPropertyChange
     public TaskViewSectionRouting()
     {
         InitializeComponent();
+        // The route map sets its own context (the memory wrapped in a RouteMapViewModel), which then
+        // no longer follows this view's; each memory this view is given is handed on to it.
+        BindingContextChanged += (_, _) => routeMapView.BindingContext = BindingContext;
     }
 }
