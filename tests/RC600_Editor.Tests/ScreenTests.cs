@@ -27,7 +27,8 @@ public class ScreenTests
         // J1: the folder prompt is answered; the memories show.
         HostPlatform.Picks.Enqueue(Rc600Device.Rc600Folder.Create(Path.Combine(Path.GetTempPath(), "rc600-views-" + Guid.NewGuid().ToString("N"))));
         HostPlatform.Execute("click browseForFolderButton");
-        ConnectedFolder.Until(() => HostPlatform.Show().Contains("MEMORY099 (99)"));
+        // The memory list, not the home page's memory pickers that show first.
+        ConnectedFolder.Until(() => HostPlatform.Show() is var screen && screen.Contains("#memoryList") && screen.Contains("MEMORY099 (99)"));
 
         // J4: selecting a memory shows its values; J5: a changed value, a new name and save rewrite its file.
         var viewModel = services.GetRequiredService<MainViewModel>();
