@@ -65,6 +65,8 @@ public class ConnectedViewTests(ConnectedFolder folder) : IClassFixture<Connecte
         Assert.Contains("TaskViewSectionMixer #taskViewSectionMixer", HostPlatform.Show());
         var track1 = HostPlatform.RunOnUi(() => Task.FromResult(((MixerChannelStripView)Shown<TaskViewSectionMixer>(page).FindByName("track1Strip")).LevelRcValue));
         Assert.Same(ConnectedFolder.Value(memory, "TRACK1", "D"), track1);
+        var common = HostPlatform.RunOnUi(() => Task.FromResult(Shown<TaskViewSectionCommon>(page).GetVisualTreeDescendants().OfType<ValueContentView>().ToList()));
+        Assert.Same(ConnectedFolder.Value(memory, "MASTER", "A"), common[1].BindingContext);
         var tracks = HostPlatform.RunOnUi(() => Task.FromResult(Shown<TaskViewSectionTracks>(page)));
         Assert.Same(memory, ((TaskTrackViewModel)((View)tracks.FindByName("Track1View")).BindingContext).Memory);
     });

@@ -33,7 +33,7 @@ public partial class MainViewModel
         };
         _notificationService.NotificationSent += (_, e) => NotificationMessage = e.Message;
         // The mixer task view shows the memory selected.
-        WeakReferenceMessenger.Default.Register<SelectedMemoryLocationChangedMessage>(this, (_, m) => TaskMixerViewModel.Memory = m.Value.Location);
+        WeakReferenceMessenger.Default.Register<SelectedMemoryLocationChangedMessage>(this, (_, m) => TaskMixerViewModel.Memory = TaskCommonViewModel.Memory = m.Value.Location);
         // Demo mode follows the licence: the views are told, and so is the user while it lasts.
         _licensingService.LicenseChanged += (_, _) =>
         {

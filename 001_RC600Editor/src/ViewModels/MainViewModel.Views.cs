@@ -29,6 +29,10 @@ public partial class MainViewModel
     [ObservableProperty]
     private TaskMixerViewModel _taskMixerViewModel = new();
 
+    /// <summary>The common task view's values of the selected memory.</summary>
+    [ObservableProperty]
+    private TaskCommonViewModel _taskCommonViewModel = new();
+
     public bool UseProView { get => GetSetting(false); set => SetSetting(value); }
     public bool UseEditView { get => GetSetting(false); set => SetSetting(value); }
 
