@@ -21,9 +21,10 @@ public class AudioTests : IAsyncLifetime
     private RcFile Open(int number)
     {
         _folder.Services.GetRequiredService<MainViewModel>().NavigateCommand.Execute("AudioPage");
+        ConnectedFolder.Until(() => HostPlatform.Show().Contains("#wavContentView"));
         var memory = _folder.Memory(number);
         HostPlatform.Execute($"click {memory}");
-        ConnectedFolder.Until(() => memory.IsFullyInitialized && HostPlatform.Show().Contains("#wavList"));
+        ConnectedFolder.Until(() => memory.IsFullyInitialized);
         return memory;
     }
 

@@ -27,7 +27,7 @@ public class ViewTests
         Assert.IsType<WebView>(Named(Resolve<WhatsNew>(window), "webView"));
         Assert.IsType<WebView>(Named(Resolve<Help>(window), "webView"));
         Assert.IsType<CollectionView>(Named(HostPlatform.RunOnUi(() => Task.FromResult(new SetListContentView())), "setListItems"));
-        Assert.IsType<CollectionView>(Named(HostPlatform.RunOnUi(() => Task.FromResult(new WavContentView())), "wavList"));
+        Assert.IsType<VerticalStackLayout>(Named(HostPlatform.RunOnUi(() => Task.FromResult(new WavContentView())), "wavList"));
         Assert.NotNull(HostPlatform.RunOnUi(() => Task.FromResult(new NotConnectedView())).Content);
         Assert.NotNull(HostPlatform.RunOnUi(() => Task.FromResult(new TaskViewSectionCommon())).Content);
         Assert.IsType<WavContentView>(HostPlatform.RunOnUi(() => Task.FromResult(new TaskViewSectionLoopWavs())).Content);
