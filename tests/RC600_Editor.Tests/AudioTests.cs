@@ -17,10 +17,11 @@ public class AudioTests : IAsyncLifetime
 
     public Task DisposeAsync() => Task.CompletedTask;
 
-    /// <summary>Shows the audio manager and selects the memory in its list.</summary>
+    /// <summary>Opens the audio manager from the home page and selects the memory in its list.</summary>
     private RcFile Open(int number)
     {
-        _folder.Services.GetRequiredService<MainViewModel>().NavigateCommand.Execute("AudioPage");
+        ConnectedFolder.Until(() => HostPlatform.Show().Contains("#audioManagerButton"));
+        HostPlatform.Execute("click audioManagerButton");
         ConnectedFolder.Until(() => HostPlatform.Show().Contains("#wavContentView"));
         var memory = _folder.Memory(number);
         HostPlatform.Execute($"click {memory}");
