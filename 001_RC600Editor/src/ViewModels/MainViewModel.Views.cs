@@ -41,12 +41,6 @@ public partial class MainViewModel
 
     public event EventHandler NotificationClosed;
 
-    // The user-file commands of the home page (back up, load, sync, reload); the back-up job sets them.
-    public ICommand BackupUserFilesCommand { get; set; }
-    public ICommand LoadUserFilesCommand { get; set; }
-    public ICommand SyncUserFilesCommand { get; set; }
-    public ICommand ReloadUserFilesCommand { get; set; }
-
     protected override void OnPropertyChanged(PropertyChangedEventArgs e)
     {
         base.OnPropertyChanged(e);
