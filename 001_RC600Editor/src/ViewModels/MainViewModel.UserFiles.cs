@@ -18,7 +18,7 @@ public partial class MainViewModel
     {
         var folder = await DialogService.PickFolder();
         if (string.IsNullOrEmpty(folder)) return;
-        await CopyUserFilesAsync(ConnectedDrive.RootFolderPath, folder, "ALERT_BACKUP01_TEXT");
+        await CopyUserFilesAsync(ConnectedDrive.RootFolderPath, folder, false, "ALERT_BACKUP01_TEXT");
     }
 
     /// <summary>
@@ -75,7 +75,7 @@ public partial class MainViewModel
     {
         await _hardwareConnectionService.CheckForHardwareLooperAsync();
         if (!SyncToLooperDriveAvailable) return;
-        if (MasterIsTrue) await CopyUserFilesAsync(ConnectedDrive.RootFolderPath, LooperDriveFolderLocation, null);
+        if (MasterIsTrue) await CopyUserFilesAsync(ConnectedDrive.RootFolderPath, LooperDriveFolderLocation, true, null);
         else await _hardwareConnectionService.SyncToLooperAsync();
     }
 
@@ -83,11 +83,14 @@ public partial class MainViewModel
     [RelayCommand]
     private Task ReloadUserFiles() => _hardwareConnectionService.ConnectAsync(ConnectedDrive.RootFolderPath);
 
-    /// <summary>Replaces the target's DATA and WAVE with the source's.</summary>
-    private Task<bool> CopyUserFilesAsync(string source, string target, string doneKey) => RunCopyAsync(() =>
+    /// <summary>
+    /// Copies the source's DATA and WAVE into the target; replace removes the target's first, else a
+    /// file the target already holds stops the copy.
+    /// </summary>
+    private Task<bool> CopyUserFilesAsync(string source, string target, bool replace, string doneKey) => RunCopyAsync(() =>
     {
         foreach (var folder in new[] { "DATA", "WAVE" })
-            CommonObjectService.CopyDirectory(Path.Combine(source, folder), Path.Combine(target, folder), true, true);
+            CommonObjectService.CopyDirectory(Path.Combine(source, folder), Path.Combine(target, folder), true, replace);
     }, doneKey);
 
     /// <summary>Copies off the UI thread; says when it is done (the text of doneKey) or why it failed.</summary>
