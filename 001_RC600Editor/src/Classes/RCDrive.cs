@@ -1037,8 +1037,8 @@ namespace RC600_Editor.Classes
                 var highIndex = Math.Max(droppedIndex, targetIndex);
                 if (lowIndex == highIndex) return; // Source and Target Location are the same.
                 // Both ends are counted, e.g. moving index 3 onto index 7 touches 5 locations. A
-                // count above 2 requires confirmation and makes the finally block show the summary
-                // alert.
+                // count above 2 requires confirmation and, once confirmed, makes the finally block
+                // show the summary alert.
                 affectedMemoryCount = (highIndex - lowIndex) + 1;
                 // Large re-order: ask for confirmation. "No" cancels the entire reorder (nothing changed).
                 if (affectedMemoryCount > 2)
@@ -1049,6 +1049,7 @@ namespace RC600_Editor.Classes
                     if (!confirm)
                     {
                         CommonObjectService.ViewModel.ShowActivityIndicator = false;
+                        affectedMemoryCount = 0;
                         return;
                     }
                     

@@ -5162,7 +5162,15 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
             ItemDragged = new Command(() => { IsBeingDragged = true; }, () => !IsDirty);
             ItemDraggedOver = new Command(() => { IsBeingDraggedOver = true; }, () => true);
             ItemDragLeave = new Command(() => { IsBeingDraggedOver = false; }, () => true);
-            ItemDropped = new Command(() => { IsBeingDragged = false; }, () => !IsDirty);
+            // A memory dropped on this one moves to its place.
+            ItemDropped = new Command(async () =>
+            {
+                IsBeingDraggedOver = false;
+                var dragged = ConnectedDrive.MemoryCollection.FirstOrDefault(m => m.IsBeingDragged);
+                if (dragged == null) return;
+                dragged.IsBeingDragged = false;
+                await ConnectedDrive.ReorderMemoryLocations(dragged, this);
+            }, () => !IsDirty);
         }
 
         private void SetMemoryId()

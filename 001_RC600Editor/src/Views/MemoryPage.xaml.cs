@@ -45,6 +45,25 @@ public partial class MemoryPage : ContentView, IHostedView
     private void OnCompareClearClicked(object sender, EventArgs e) => Drive.CompareClear();
     private void OnCompareRunClicked(object sender, EventArgs e) => Drive.CompareRun();
 
+    // Shift, reset, delete and sync act on the selected memory; copy takes every ticked one, paste
+    // replaces memories from the selected one on.
+    private async void OnShiftUpClicked(object sender, EventArgs e) => await Drive.ReorderMemoryLocation(Drive.SelectedMemoryLocation, -1);
+    private async void OnShiftDownClicked(object sender, EventArgs e) => await Drive.ReorderMemoryLocation(Drive.SelectedMemoryLocation, 1);
+    private async void OnCopyLocationClicked(object sender, EventArgs e) =>
+        await Clipboard.Default.SetTextAsync(string.Join("\n", Drive.MemoryCollection.Where(m => m.IsSelected).Select(m => m.FileName)));
+    private async void OnPasteLocationClicked(object sender, EventArgs e) =>
+        await Drive.PasteLocations(Drive.SelectedMemoryLocation, await Clipboard.Default.GetTextAsync());
+    private async void OnFactoryResetClicked(object sender, EventArgs e) => await Drive.ResetMemoryLocation(Drive.SelectedMemoryLocation);
+    private async void OnDeleteAllWavsClicked(object sender, EventArgs e)
+    {
+        var memory = Drive.SelectedMemoryLocation;
+        if (await CommonObjectService.ViewModel.DisplayAlert(LocalizationResourceManager.Instance.GetString("MEMORYEDITOR_MENU_DELETE_ALL_WAVS"),
+                LocalizationResourceManager.Instance.GetString("MEMORYEDITOR_MENU_DELETE_ALL_WAVS_DIALOG"), "Yes", "No"))
+            memory.DeleteWavs();
+    }
+    private async void OnSyncPullClicked(object sender, EventArgs e) => await Drive.SelectedMemoryLocation.SyncPull();
+    private async void OnSyncPushClicked(object sender, EventArgs e) => await Drive.SelectedMemoryLocation.SyncPush();
+
     /// <summary>The list scrolls to the selected memory when the page is shown.</summary>
     public Task OnActivatedAsync()
     {

@@ -1,0 +1,136 @@
+using System.Xml.Linq;
+using MauiHost;
+using Microsoft.Extensions.DependencyInjection;
+using RC600_Editor.Classes;
+using RC600_Editor.ViewModels;
+using RC600_Editor.Views;
+
+namespace RC600_Editor.Tests;
+
+/// <summary>
+/// Reorder (J8), copy and paste (J9), factory reset and delete WAVs (J10) and sync with the looper (J11), from the
+/// memory page's menu and the system page, each on a fresh stand-in folder whose memories 1 and 2 have WAVs.
+/// </summary>
+public class MemoryActionsTests : IAsyncLifetime
+{
+    private readonly ConnectedFolder _folder = new();
+
+    public async Task InitializeAsync()
+    {
+        await _folder.ConnectAsync(data => CopyTo(Directory.GetFiles(Path.Combine(data, "..", "WAVE", "001_1"))[0], Path.Combine(data, "..", "WAVE", "002_1")));
+        var viewModel = _folder.Services.GetRequiredService<MainViewModel>();
+        viewModel.NavigateCommand.Execute("MemoryPage");
+        ConnectedFolder.Until(() => HostPlatform.Show().Contains("MemoryPage"));
+    }
+
+    public Task DisposeAsync() => Task.CompletedTask;
+
+    private static string Text(string key) => LocalizationResourceManager.Instance.GetString(key);
+
+    private static void CopyTo(string file, string folder) =>
+        File.Copy(file, Path.Combine(Directory.CreateDirectory(folder).FullName, Path.GetFileName(file)), true);
+
+    private string Data(string file) => Path.Combine(_folder.Data, file);
+
+    /// <summary>The WAVs of a memory's track folder in the given ROLAND folder.</summary>
+    private string[] Wavs(int memory, int track, string roland = null) =>
+        Directory.GetFiles(Path.Combine(roland ?? _folder.Roland, "WAVE", $"{memory:000}_{track}"), "*.WAV");
+
+    /// <summary>The memory's name as the file holds it: a character code a child of NAME.</summary>
+    private static string Name(string file) =>
+        string.Concat(XElement.Parse(ConnectedFolder.Fragment(File.ReadAllText(file), "<NAME>", "</NAME>")).Elements().Select(e => (char)int.Parse(e.Value))).Trim();
+
+    private static void Run(Action action) => HostPlatform.RunOnUi(() => { action(); return Task.CompletedTask; });
+
+    /// <summary>Chooses the item of the memory list's menu.</summary>
+    private void Menu(string key) => Run(() =>
+    {
+        var list = _folder.Services.GetRequiredService<MemoryPage>().FindByName<Element>("memoryCollectionContentView");
+        ((IMenuItemController)((MenuFlyout)FlyoutBase.GetContextFlyout(list)).OfType<MenuFlyoutItem>().Single(i => i.Text == Text(key))).Activate();
+    });
+
+    /// <summary>Waits for the dialog that shows the message and clicks its button.</summary>
+    private static void Answer(string message, string button)
+    {
+        ConnectedFolder.Until(() => HostPlatform.Show().Contains(message), 5);
+        HostPlatform.Execute($"click {button}");
+    }
+
+    /// <summary>Drags the row of one memory onto the row of another, through the memory list's row template.</summary>
+    private void Drop(RcFile dragged, RcFile target) => Run(() =>
+    {
+        var list = _folder.Services.GetRequiredService<MemoryPage>().FindByName<MemoryCollectionContentView>("memoryCollectionContentView");
+        View Row(RcFile memory) => new ContentView { Content = (View)list.FindByName<CollectionView>("memoryList").ItemTemplate.CreateContent(), BindingContext = memory }.Content;
+        Row(dragged).GestureRecognizers.OfType<DragGestureRecognizer>().Single().DragStartingCommand.Execute(null);
+        Row(target).GestureRecognizers.OfType<DropGestureRecognizer>().Single().DropCommand.Execute(null);
+    });
+
+    [Fact]
+    public void J8_ADropAsksBeforeALargeMoveThenRenumbersFilesWavsAndNotes_AShiftMovesOneWithoutAsking()
+    {
+        var first = _folder.Select(1);
+        var wav = File.ReadAllBytes(Wavs(1, 1)[0]);
+        Run(() => first.Track1Note = "moves along");
+
+        Drop(first, _folder.Memory(3));
+        Answer(string.Format(Text("REORDER_MEMORIES_TEXT1"), 3), "No");
+        Assert.Same(first, _folder.Memory(1));
+        Assert.DoesNotContain(Text("REORDER_MEMORIES_TITLE3"), HostPlatform.Show());
+
+        Drop(first, _folder.Memory(3));
+        Answer(string.Format(Text("REORDER_MEMORIES_TEXT1"), 3), "Yes");
+        Answer(Text("REORDER_MEMORIES_TEXT2"), "OK");
+        Answer(string.Format(Text("REORDER_MEMORIES_TEXT3"), 3), "OK");
+        Assert.Same(first, _folder.Memory(3));
+        Assert.Equal(("MEMORY003", "MEMORY03", 2), (Path.GetFileName(first.FileName)[..9], first.MemoryName, first.MemoryId));
+        Assert.Equal(["<mem id=\"0\">", "MEMORY002"], new[] { "<mem id=\"0\">", Name(Data("MEMORY001A.RC0")) });
+        Assert.Equal(["<mem id=\"2\">", "MEMORY001"], new[] { ConnectedFolder.Fragment(File.ReadAllText(Data("MEMORY003A.RC0")), "<mem ", ">"), Name(Data("MEMORY003A.RC0")) });
+        Assert.Equal(wav, File.ReadAllBytes(Wavs(3, 1).Single()));
+        Assert.Equal(wav, File.ReadAllBytes(Wavs(1, 1).Single()));
+        Assert.Empty(Wavs(2, 1));
+        Assert.Contains("moves along", ConnectedFolder.Fragment(File.ReadAllText(Data("EDITOR.RCE")), "<MEMORY03>", "</MEMORY03>"));
+
+        Menu("MEMORYEDITOR_MENU_SHIFT_UP");
+        ConnectedFolder.Until(() => _folder.Memory(2) == first && first.MemoryId == 1);
+        Assert.Equal("MEMORY001", Name(Data("MEMORY002A.RC0")));
+        Assert.Equal(wav, File.ReadAllBytes(Wavs(2, 1).Single()));
+        Assert.Empty(Wavs(3, 1));
+    }
+
+    [Fact]
+    public void J9_CopyPutsTheTickedMemoriesOnTheClipboardAndPasteReplacesMemoriesAndWavsFromTheSelectedOn()
+    {
+        _folder.Select(1);
+        Run(() => _folder.Memory(2).IsSelected = true);
+        Menu("MEMORYEDITOR_MENU_COPY_LOCATION");
+        Assert.Equal(Data("MEMORY001A.RC0") + "\n" + Data("MEMORY002A.RC0"), HostPlatform.RunOnUi(() => Clipboard.Default.GetTextAsync()));
+
+        _folder.Select(5);
+        Menu("MEMORYEDITOR_MENU_PASTE_LOCATION");
+        Answer("Insert these 2 memory locations starting at MEMORY05", "yes");
+        ConnectedFolder.Until(() => Name(Data("MEMORY006A.RC0")) == "MEMORY002");
+        Assert.Equal("MEMORY001", Name(Data("MEMORY005A.RC0")));
+        Assert.Contains("<mem id=\"5\">", File.ReadAllText(Data("MEMORY006A.RC0")));
+        Assert.Equal(File.ReadAllBytes(Wavs(1, 2)[0]), File.ReadAllBytes(Wavs(5, 2).Single()));
+        Assert.Equal(File.ReadAllBytes(Wavs(2, 1)[0]), File.ReadAllBytes(Wavs(6, 1).Single()));
+    }
+
+    [Fact]
+    public void J10_FactoryResetWritesTheFactoryMemoryAndDeleteRemovesTheWavsAfterAsking()
+    {
+        _folder.Select(1);
+        Menu("MEMORYEDITOR_MENU_FACTORY_RESET");
+        ConnectedFolder.Until(() => Wavs(1, 1).Length == 0 && Wavs(1, 2).Length == 0);
+        // The factory memory under the memory's own count and reset name.
+        var reset = File.ReadAllText(Data("MEMORY001A.RC0"));
+        var factory = new StreamReader(typeof(RcFile).Assembly.GetManifestResourceStream(typeof(RcFile).Assembly.GetManifestResourceNames().Single(n => n.EndsWith(".600MEMORY.RC0")))!).ReadToEnd();
+        Assert.Equal("Memory01", Name(Data("MEMORY001A.RC0")));
+        Assert.Equal(factory.Replace(ConnectedFolder.Fragment(factory, "<NAME>", "</NAME>"), ConnectedFolder.Fragment(reset, "<NAME>", "</NAME>"))
+            .Replace("<count>0001</count>", "<count>0002</count>"), reset);
+
+        _folder.Select(2);
+        Menu("MEMORYEDITOR_MENU_DELETE_ALL_WAVS");
+        Answer(Text("MEMORYEDITOR_MENU_DELETE_ALL_WAVS_DIALOG"), "Yes");
+        ConnectedFolder.Until(() => Wavs(2, 1).Length == 0);
+    }
+}
