@@ -86,6 +86,9 @@ internal static class Screen
                 case IButtonController button when element is not RadioButton:
                     button.SendClicked();
                     return;
+                case IMenuItemController item: // a context menu's item
+                    item.Activate();
+                    return;
                 case CheckBox box:
                     box.IsChecked = !box.IsChecked;
                     return;

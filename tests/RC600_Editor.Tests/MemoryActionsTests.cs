@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Xml.Linq;
 using MauiHost;
 using Microsoft.Extensions.DependencyInjection;
@@ -40,14 +41,13 @@ public class MemoryActionsTests : IAsyncLifetime
     private static string Name(string file) =>
         string.Concat(XElement.Parse(ConnectedFolder.Fragment(File.ReadAllText(file), "<NAME>", "</NAME>")).Elements().Select(e => (char)int.Parse(e.Value))).Trim();
 
+    /// <summary>The mem tag of the memory's A file, which holds its id.</summary>
+    private string Mem(int memory) => ConnectedFolder.Fragment(File.ReadAllText(Data($"MEMORY{memory:000}A.RC0")), "<mem ", ">");
+
     private static void Run(Action action) => HostPlatform.RunOnUi(() => { action(); return Task.CompletedTask; });
 
-    /// <summary>Chooses the item of the memory list's menu.</summary>
-    private void Menu(string key) => Run(() =>
-    {
-        var list = _folder.Services.GetRequiredService<MemoryPage>().FindByName<Element>("memoryCollectionContentView");
-        ((IMenuItemController)((MenuFlyout)FlyoutBase.GetContextFlyout(list)).OfType<MenuFlyoutItem>().Single(i => i.Text == Text(key))).Activate();
-    });
+    /// <summary>Chooses the item of the memory list's menu, as the host's user does.</summary>
+    private static void Menu(string key) => HostPlatform.Execute($"click {Text(key)}");
 
     /// <summary>Waits for the dialog that shows the message and clicks its button.</summary>
     private static void Answer(string message, string button)
@@ -60,7 +60,12 @@ public class MemoryActionsTests : IAsyncLifetime
     private void Drop(RcFile dragged, RcFile target) => Run(() =>
     {
         var list = _folder.Services.GetRequiredService<MemoryPage>().FindByName<MemoryCollectionContentView>("memoryCollectionContentView");
-        View Row(RcFile memory) => new ContentView { Content = (View)list.FindByName<CollectionView>("memoryList").ItemTemplate.CreateContent(), BindingContext = memory }.Content;
+        View Row(RcFile memory)
+        {
+            var row = (View)list.FindByName<CollectionView>("memoryList").ItemTemplate.CreateContent();
+            row.BindingContext = memory;
+            return row;
+        }
         Row(dragged).GestureRecognizers.OfType<DragGestureRecognizer>().Single().DragStartingCommand.Execute(null);
         Row(target).GestureRecognizers.OfType<DropGestureRecognizer>().Single().DropCommand.Execute(null);
     });
@@ -83,8 +88,8 @@ public class MemoryActionsTests : IAsyncLifetime
         Answer(string.Format(Text("REORDER_MEMORIES_TEXT3"), 3), "OK");
         Assert.Same(first, _folder.Memory(3));
         Assert.Equal(("MEMORY003", "MEMORY03", 2), (Path.GetFileName(first.FileName)[..9], first.MemoryName, first.MemoryId));
-        Assert.Equal(["<mem id=\"0\">", "MEMORY002"], new[] { "<mem id=\"0\">", Name(Data("MEMORY001A.RC0")) });
-        Assert.Equal(["<mem id=\"2\">", "MEMORY001"], new[] { ConnectedFolder.Fragment(File.ReadAllText(Data("MEMORY003A.RC0")), "<mem ", ">"), Name(Data("MEMORY003A.RC0")) });
+        Assert.Equal(("<mem id=\"0\">", "MEMORY002"), (Mem(1), Name(Data("MEMORY001A.RC0"))));
+        Assert.Equal(("<mem id=\"2\">", "MEMORY001"), (Mem(3), Name(Data("MEMORY003A.RC0"))));
         Assert.Equal(wav, File.ReadAllBytes(Wavs(3, 1).Single()));
         Assert.Equal(wav, File.ReadAllBytes(Wavs(1, 1).Single()));
         Assert.Empty(Wavs(2, 1));
@@ -110,7 +115,7 @@ public class MemoryActionsTests : IAsyncLifetime
         Answer("Insert these 2 memory locations starting at MEMORY05", "yes");
         ConnectedFolder.Until(() => Name(Data("MEMORY006A.RC0")) == "MEMORY002");
         Assert.Equal("MEMORY001", Name(Data("MEMORY005A.RC0")));
-        Assert.Contains("<mem id=\"5\">", File.ReadAllText(Data("MEMORY006A.RC0")));
+        Assert.Equal("<mem id=\"5\">", Mem(6));
         Assert.Equal(File.ReadAllBytes(Wavs(1, 2)[0]), File.ReadAllBytes(Wavs(5, 2).Single()));
         Assert.Equal(File.ReadAllBytes(Wavs(2, 1)[0]), File.ReadAllBytes(Wavs(6, 1).Single()));
     }
@@ -132,5 +137,56 @@ public class MemoryActionsTests : IAsyncLifetime
         Menu("MEMORYEDITOR_MENU_DELETE_ALL_WAVS");
         Answer(Text("MEMORYEDITOR_MENU_DELETE_ALL_WAVS_DIALOG"), "Yes");
         ConnectedFolder.Until(() => Wavs(2, 1).Length == 0);
+    }
+
+    [Fact]
+    public void J11_SyncPushesAndPullsMemoriesAndTheSystemFileWithTheLooper_NotAMemoryWithUnsavedChanges()
+    {
+        var mount = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rc600-looper-" + Guid.NewGuid().ToString("N"))).FullName;
+        Process.Start("mount", $"-t tmpfs -o size=64m tmpfs {mount}")!.WaitForExit();
+        try
+        {
+            // The looper's memory 2 has a WAV on track 3 alone, its memory 1 none.
+            var looper = Rc600Device.Rc600Folder.Create(mount, "RC-600", (2, 3));
+            string Looper(string file) => Path.Combine(looper, "DATA", file);
+            HostPlatform.RunOnUi(() => _folder.Connection.CheckForHardwareLooperAsync());
+
+            File.WriteAllText(Looper("MEMORY003A.RC0"), "the looper's");
+            var third = _folder.Select(3);
+            Run(() => ConnectedFolder.Value(third, "TRACK1", "D").Value = 50);
+            Menu("MEMORYEDITOR_MENU_SYNC_PUSH");
+            Answer("Please save first, then sync", "ok");
+            Assert.Equal("the looper's", File.ReadAllText(Looper("MEMORY003A.RC0")));
+
+            var temp = Path.Combine(Directory.CreateDirectory(Path.Combine(looper, "WAVE", "TEMP")).FullName, "__TEMPSP.BIN");
+            File.WriteAllText(temp, "");
+            _folder.Select(1);
+            Menu("MEMORYEDITOR_MENU_SYNC_PUSH");
+            ConnectedFolder.Until(() => Wavs(1, 2, looper).Length == 1);
+            Assert.Equal(File.ReadAllBytes(Wavs(1, 1)[0]), File.ReadAllBytes(Wavs(1, 1, looper).Single()));
+            Assert.Equal(File.ReadAllText(Data("MEMORY001B.RC0")), File.ReadAllText(Looper("MEMORY001B.RC0")));
+            Assert.Equal(File.ReadAllText(Data("MEMORY001A.RC0")), File.ReadAllText(Looper("MEMORY001A.RC0")));
+            Assert.False(File.Exists(temp));
+
+            _folder.Select(2);
+            Menu("MEMORYEDITOR_MENU_SYNC_PULL");
+            ConnectedFolder.Until(() => Wavs(2, 3).Length == 1);
+            Assert.Empty(Wavs(2, 1));
+            Assert.Equal(File.ReadAllText(Looper("MEMORY002A.RC0")), File.ReadAllText(Data("MEMORY002A.RC0")));
+
+            _folder.Services.GetRequiredService<MainViewModel>().NavigateCommand.Execute("SystemPage");
+            ConnectedFolder.Until(() => HostPlatform.Show().Contains("SystemPage"));
+            File.WriteAllText(Looper("SYSTEM1.RC0"), "the looper's");
+            HostPlatform.Execute("click syncPushButton");
+            ConnectedFolder.Until(() => File.ReadAllText(Looper("SYSTEM1.RC0")) == File.ReadAllText(Data("SYSTEM1.RC0")));
+            var pulled = File.ReadAllText(Data("SYSTEM2.RC0")).Replace("<count>0001</count>", "<count>0003</count>");
+            File.WriteAllText(Looper("SYSTEM2.RC0"), pulled);
+            HostPlatform.Execute("click syncPullButton");
+            ConnectedFolder.Until(() => File.ReadAllText(Data("SYSTEM2.RC0")) == pulled && _folder.Drive.SystemFile.FileName == Data("SYSTEM2.RC0"));
+        }
+        finally
+        {
+            Process.Start("umount", mount)!.WaitForExit();
+        }
     }
 }
