@@ -105,8 +105,7 @@ public class MemoryActionsTests : IAsyncLifetime
     [Fact]
     public void J9_CopyPutsTheTickedMemoriesOnTheClipboardAndPasteReplacesMemoriesAndWavsFromTheSelectedOn()
     {
-        _folder.Select(1);
-        Run(() => _folder.Memory(2).IsSelected = true);
+        Run(() => _folder.Memory(1).IsSelected = _folder.Memory(2).IsSelected = true);
         Menu("MEMORYEDITOR_MENU_COPY_LOCATION");
         Assert.Equal(Data("MEMORY001A.RC0") + "\n" + Data("MEMORY002A.RC0"), HostPlatform.RunOnUi(() => Clipboard.Default.GetTextAsync()));
 
