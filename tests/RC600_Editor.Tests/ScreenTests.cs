@@ -46,6 +46,9 @@ public class ScreenTests
         var xml = File.ReadAllText(memory.FileName);
         Assert.Equal(changed, ConnectedFolder.Node(xml, tempo.ParentNodeName, tempo.Name));
         Assert.Equal("NEW NAME", memory.Name);
+        // J6: the memory's note is kept in the notes file.
+        HostPlatform.Execute("enter memoryNotes a song note");
+        ConnectedFolder.Until(() => File.ReadAllText(Path.Combine(Path.GetDirectoryName(memory.FileName)!, "EDITOR.RCE")).Contains("a song note"));
 
         // J7: the system page, reached through NavigateCommand, saves a changed value.
         viewModel.NavigateCommand.Execute("SystemPage");
