@@ -45,7 +45,8 @@ internal static class Screen
     private static IEnumerable<Element> Children(Element element) =>
         element is Shell shell && (shell.CurrentItem?.CurrentItem?.CurrentItem as IShellContentController)?.Page is { } page
             ? new[] { page }
-            : ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>();
+            : element is MenuBarItem menu ? menu.OfType<Element>() // a menu's items
+            : (element is Page page2 ? page2.MenuBarItems.Cast<Element>() : []).Concat(((IVisualTreeElement)element).GetVisualChildren().OfType<Element>());
 
     /// <summary>A list whose items the host shows and selects by their text (templates are not realised here).</summary>
     private static bool IsList(Element element) =>
@@ -69,9 +70,9 @@ internal static class Screen
 
     public static void Click(Window window, string name)
     {
-        // What shows the text is clicked (a button before a label with the same text); a list row whose template
+        // What shows the text is clicked (a button or menu item before a label or menu with the same text); a list row whose template
         // shows nothing of it is selected by its item.
-        var shown = All(window).FirstOrDefault(e => e is IButtonController && e.GetType().GetProperty("Text")?.GetValue(e) as string == name)
+        var shown = All(window).FirstOrDefault(e => e is IButtonController or IMenuItemController && e.GetType().GetProperty("Text")?.GetValue(e) as string == name)
             ?? Find(window, name, required: false);
         var list = shown is null ? All(window).FirstOrDefault(e => IsList(e) && Items(e).Any(i => i?.ToString() == name)) : null;
         if (list is not null)

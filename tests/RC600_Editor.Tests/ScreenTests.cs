@@ -75,5 +75,10 @@ public class ScreenTests
             ConnectedFolder.Until(() => navigation.CurrentView?.GetType().Name[..4] == route[..4]
                 && HostPlatform.RunOnUi(() => Task.FromResult(MainPage.Instance.Content)) == navigation.CurrentView);
         }
+        // The menu bar's items navigate too.
+        HostPlatform.Execute("click About");
+        ConnectedFolder.Until(() => navigation.CurrentView is AboutPage);
+        HostPlatform.Execute("click Home");
+        ConnectedFolder.Until(() => navigation.CurrentView is HomePage);
     }
 }
