@@ -40,7 +40,9 @@ public class DrumEditorTests
     private static void Until(Func<bool> condition, int ms = 5000)
     {
         var watch = Stopwatch.StartNew();
-        while (!condition())
+        // A file the program is still writing reads short: that is "not yet".
+        bool Done() { try { return condition(); } catch (IOException) { return false; } }
+        while (!Done())
         {
             Assert.True(watch.ElapsedMilliseconds < ms, HostPlatform.Show());
             Thread.Sleep(20);
