@@ -58,7 +58,8 @@ public partial class MemoryPage : ContentView, IHostedView
     {
         var memory = Drive.SelectedMemoryLocation;
         if (await CommonObjectService.ViewModel.DisplayAlert(LocalizationResourceManager.Instance.GetString("MEMORYEDITOR_MENU_DELETE_ALL_WAVS"),
-                LocalizationResourceManager.Instance.GetString("MEMORYEDITOR_MENU_DELETE_ALL_WAVS_DIALOG"), "Yes", "No"))
+                LocalizationResourceManager.Instance.GetString("MEMORYEDITOR_MENU_DELETE_ALL_WAVS_DIALOG"),
+                LocalizationResourceManager.Instance.GetString("ALERT_BUTTON_YES"), LocalizationResourceManager.Instance.GetString("ALERT_BUTTON_NO")))
             memory.DeleteWavs();
     }
     private async void OnSyncPullClicked(object sender, EventArgs e) => await Drive.SelectedMemoryLocation.SyncPull();

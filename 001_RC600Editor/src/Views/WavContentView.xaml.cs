@@ -12,7 +12,8 @@ public partial class WavContentView : ContentView
     private static WavFile Track(object sender) => (WavFile)((BindableObject)sender).BindingContext;
 
     private static Task<bool> Confirm(string title, string text) => CommonObjectService.ViewModel.DisplayAlert(
-        LocalizationResourceManager.Instance.GetString(title), LocalizationResourceManager.Instance.GetString(text), "Yes", "No");
+        LocalizationResourceManager.Instance.GetString(title), LocalizationResourceManager.Instance.GetString(text),
+        LocalizationResourceManager.Instance.GetString("ALERT_BUTTON_YES"), LocalizationResourceManager.Instance.GetString("ALERT_BUTTON_NO"));
 
     /// <summary>Puts a picked WAV, MP3 or M4A into the track; a WAV the track has is replaced once confirmed.</summary>
     private async void OnImportClicked(object sender, EventArgs e)
