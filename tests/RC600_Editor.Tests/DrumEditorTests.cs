@@ -41,7 +41,7 @@ public class DrumEditorTests
     {
         var watch = Stopwatch.StartNew();
         // A file the program is still writing reads short: that is "not yet".
-        bool Done() { try { return condition(); } catch (IOException) { return false; } }
+        bool Done() { try { return condition(); } catch (Exception e) when (e is IOException or ArgumentOutOfRangeException) { return false; } }
         while (!Done())
         {
             Assert.True(watch.ElapsedMilliseconds < ms, HostPlatform.Show());

@@ -14,7 +14,7 @@ public class LicenceTests
     private static (MainViewModel, List<string>) OpenAboutPage()
     {
         // No licence is stored when the program starts.
-        HostPlatform.Install(Path.Combine(Path.GetTempPath(), "rc600-tests"));
+        HostPlatform.Install(StartTests.DataFolder);
         HostPlatform.RunOnUi(() => { SecureStorage.Default.RemoveAll(); return Task.CompletedTask; });
         var services = StartTests.Start().Handler!.MauiContext!.Services;
         var said = new List<string>();

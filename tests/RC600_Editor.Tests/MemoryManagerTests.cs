@@ -123,7 +123,7 @@ public class MemoryManagerConnectedTests : IClassFixture<ConnectedFolder>
 
         Notified("saveBasketButton", "Basket saved.");
         Assert.Equal(values.Select(v => v.Key), ViewModel.SplitCsv(ViewModel.SavedBasketValues));
-        Assert.Contains(values[0].Key, File.ReadAllText(Path.Combine(Path.GetTempPath(), "rc600-tests", "preferences.json")));
+        Assert.Contains(values[0].Key, File.ReadAllText(Path.Combine(StartTests.DataFolder, "preferences.json")));
         HostPlatform.Execute("click emptyBasketButton");
         Assert.Empty(ViewModel.MemoryManagerSettings.BasketValues);
         Assert.False(values[0].IsBasketValue);

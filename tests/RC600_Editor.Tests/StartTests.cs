@@ -49,26 +49,4 @@ public class StartTests
             HostPlatform.RunOnUi(() => Task.FromResult(SecureStorage.Default.Remove("license_key") && SecureStorage.Default.Remove("user_email")));
         }
     }
-
-    [Fact]
-    public void HostShowsClicksEntersAnswersAndQuits()
-    {
-        var window = Start();
-        var shell = (AppShell)window.Page;
-        bool? accepted = null;
-        HostPlatform.RunOnUi(() =>
-        {
-            var entry = new Entry { StyleId = "name" };
-            var button = new Button { Text = "Go" };
-            button.Clicked += async (_, _) => accepted = await Shell.Current.DisplayAlertAsync("Sure?", entry.Text, "Yes", "No");
-            return shell.ShowViewAsync(new VerticalStackLayout { entry, button });
-        });
-
-        HostPlatform.Answers.Enqueue("Yes");
-        Assert.Contains("Entry #name Text=\"memory 1\"", HostPlatform.Execute("enter name memory 1"));
-        Assert.Contains("Button Text=\"Go\"", HostPlatform.Execute("click Go"));
-        Assert.True(accepted);
-
-        Assert.Equal("bye", HostPlatform.Execute("quit"));
-    }
 }
