@@ -57,6 +57,7 @@ public class HardwareConnectionService : IHardwareConnectionService
         await drive.Connect(location);
         var connected = drive.LastException == null && drive.ValidDirectories;
         if (!connected) ConnectedDrive = null;
+        OnPropertyChanged(nameof(ConnectedDrive));
         OnPropertyChanged(nameof(IsConnected));
         OnPropertyChanged(nameof(HardwareName));
         OnPropertyChanged(nameof(HardwareRevision));
