@@ -168,6 +168,23 @@ public class DrumEditorTests
     }
 
     [Fact]
+    public void J24_AFileThatIsNoMidiFileIsReportedAndTheProgramGoesOn()
+    {
+        var editor = Open();
+        var notes = new List<string>();
+        ((NotificationService)_services.GetRequiredService<INotificationService>()).NotificationSent += (_, e) => notes.Add(e.Message);
+        var file = Path.GetFullPath(Path.Combine(_roland, "..", "notes.mid"));
+        File.WriteAllText(file, "no MIDI");
+
+        HostPlatform.Picks.Enqueue(file);
+        HostPlatform.Execute("click ImportMidiButton");
+
+        Until(() => notes.Any(n => n.StartsWith("Not a MIDI file")));
+        Assert.Equal(3, editor.Tracks.Count);
+        Assert.Contains("HALF TIME", HostPlatform.Show());
+    }
+
+    [Fact]
     public void J24_J25_ATrackAndAPartGoOutAsMidiAndComeBackAsANewTrack()
     {
         var editor = Open();

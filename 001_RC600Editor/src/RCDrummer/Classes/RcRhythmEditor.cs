@@ -849,7 +849,7 @@ namespace RC600_Editor.RCDrummer.Classes
             await track.GenerateMidiFile();
         }
 
-        private async void ImportMidi()
+        private async Task ImportMidi()
         {
             string prompt = LocalizationResourceManager.Instance.GetString("DRUMPAD_BROWSE_MIDI_DESCRIPTION");
             var midiFile = await DialogService.ShowMidiFilePickerAsync(prompt);
@@ -1202,7 +1202,7 @@ namespace RC600_Editor.RCDrummer.Classes
             }
         }
 
-        private async void BrowseForFile()
+        private async Task BrowseForFile()
         {
             string prompt = LocalizationResourceManager.Instance.GetString("DRUMPAD_BROWSE_DESCRIPTION");
             var rhythmFile = await DialogService.ShowRc0FilePickerAsync(prompt);
