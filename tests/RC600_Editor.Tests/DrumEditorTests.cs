@@ -168,6 +168,23 @@ public class DrumEditorTests
     }
 
     [Fact]
+    public void J23_APartPastedOnAPartWithTheSameNotesHoldsEachNoteOnce()
+    {
+        var editor = Open();
+        var track = editor.SelectedTrack;
+        Until(() => track.SelectedTrackPart.BeatRows.Count == 3);
+        HostPlatform.Execute("click Copy");
+        // Every part of the stand-in's tracks starts at bar 0, so part A holds the intro's notes.
+        HostPlatform.Execute("click A");
+        Until(() => track.SelectedTrackPart == track.TrackParts[1] && track.SelectedTrackPart.BeatRows.Count == 3);
+        HostPlatform.Execute("click Paste");
+        HostPlatform.Execute("click SaveAllButton");
+        Until(() => !track.IsDirty);
+
+        Assert.Equal([(36, 0L), (42, 0L), (42, 96L), (38, 192L), (42, 192L), (42, 288L)], Notes(File.ReadAllBytes(Rhythm), 0));
+    }
+
+    [Fact]
     public void J24_AFileThatIsNoMidiFileIsReportedAndTheProgramGoesOn()
     {
         var editor = Open();

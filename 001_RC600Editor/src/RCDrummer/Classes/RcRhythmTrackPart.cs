@@ -353,6 +353,7 @@ public class RcRhythmTrackPart : INotifyPropertyChanged, IPlayHeadReceiver
             if (row == null) BeatRows.Add(row = BuildRow(copied.Note, Enumerable.Empty<RcMidiNote>()));
             var note = copied.Clone();
             note.PlayPosition += offset;
+            if (row.Notes.Any(n => n.PlayPosition == note.PlayPosition)) continue;
             row.Notes.Add(note);
         }
         MarkDirtyFromUi();
