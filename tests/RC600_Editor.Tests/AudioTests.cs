@@ -103,6 +103,25 @@ public class AudioTests : IAsyncLifetime
     }
 
     [Fact]
+    public void J19_AWavOfAnotherTempoThanTheOtherTracksLeavesTheMasterTempo()
+    {
+        var memory = Open(1);
+        var source = Path.Combine(_folder.Roland, "..", "slow.wav");
+        // A 96 BPM measure (2.5 s); track 2 keeps its 120 BPM one.
+        using (var writer = new WaveFileWriter(source, new WaveFormat(44100, 16, 1)))
+            for (var i = 0; i < 110250; i++) writer.WriteSample((float)Math.Sin(i / 10.0) / 2);
+
+        HostPlatform.Picks.Enqueue(source);
+        Click(memory.WavFiles[0], "importButton");
+        Answer("Yes");
+        ChooseBpm("96 bpm for 1 measures (4/4)");
+
+        var xml = File.ReadAllText(memory.FileName);
+        Assert.Equal("960", Track(xml, "TRACK1", "U"));
+        Assert.Equal(("1200", "88200"), (Track(xml, "MASTER", "A"), Track(xml, "MASTER", "B")));
+    }
+
+    [Fact]
     public void FilesThatAreNoWavAreRefused()
     {
         var memory = Open(2);

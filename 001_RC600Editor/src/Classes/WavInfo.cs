@@ -288,7 +288,7 @@ public class WavInfo
 
     /// <summary>
     /// Finds the memory files for a recording stored at &lt;root&gt;/&lt;wave
-    /// folder&gt;/&lt;NNN_T&gt;/file.wav. They live at &lt;root&gt;/data/MEMORYNNNA.RC0 and B.RC0,
+    /// folder&gt;/&lt;NNN_T&gt;/file.wav. They live at &lt;root&gt;/DATA/MEMORYNNNA.RC0 and B.RC0,
     /// and T is the track number. Runs only once, because RcFileNameA is then set.
     /// </summary>
     public void GetRcFileNames() {
@@ -298,8 +298,8 @@ public class WavInfo
         RcFileNameB = null;
         string parentPath = null;
         string searchedFilesName = string.Empty;
-        string rootFolderName = "data";
-        // WAV1\001_1 and search for /data folder
+        string rootFolderName = "DATA";
+        // WAV1\001_1 and search for /DATA folder
         string? waveDirPath=Path.GetDirectoryName(FileName);
         if (waveDirPath != null && Directory.GetParent(waveDirPath) != null &&  Directory.GetParent(waveDirPath)?.Parent!=null ) {
             DirectoryInfo parentDirectory = Directory.GetParent(waveDirPath)?.Parent;
