@@ -7,6 +7,30 @@ namespace RC600_Editor.Views
     {
         public ValueContentView() => InitializeComponent();
 
+        // The slider and pickers show the value (one way); a value chosen in them is written here. While
+        // another value is bound, they take its list and range before its selection, and what they
+        // select meanwhile is no choice of the user's: a two-way binding wrote it into a value.
+        private bool _binding;
+
+        protected override void OnBindingContextChanged()
+        {
+            _binding = true;
+            base.OnBindingContextChanged();
+            _binding = false;
+        }
+
+        private void OnValueChosen(object sender, EventArgs e)
+        {
+            if (!_binding && BindingContext is RcValue value && ((Picker)sender).SelectedItem is string text)
+                value.SelectedDisplayValue = text;
+        }
+
+        private void OnSliderMoved(object sender, ValueChangedEventArgs e)
+        {
+            if (!_binding && BindingContext is RcValue value)
+                value.ValueIndex = (int)e.NewValue;
+        }
+
         // Which editors show; the styles of the views that hold it (BoolEditor, SliderEditor, ...) set them.
         public static readonly BindableProperty ShowLabelProperty = BindableProperty.Create(nameof(ShowLabel), typeof(bool), typeof(ValueContentView), true);
         public static readonly BindableProperty ShowBoolEditorProperty = BindableProperty.Create(nameof(ShowBoolEditor), typeof(bool), typeof(ValueContentView), false);
