@@ -139,6 +139,38 @@ public class MemoryActionsTests : IAsyncLifetime
     }
 
     [Fact]
+    public void J11_AnEditedMemoryIsSavedAndPushed_ItsNoteShowsItsText_ViewingAMemoryChangesNoValue()
+    {
+        var mount = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rc600-looper-" + Guid.NewGuid().ToString("N"))).FullName;
+        Process.Start("mount", $"-t tmpfs -o size=64m tmpfs {mount}")!.WaitForExit();
+        try
+        {
+            var looper = Rc600Device.Rc600Folder.Create(mount);
+            HostPlatform.RunOnUi(() => _folder.Connection.CheckForHardwareLooperAsync());
+            var first = _folder.Select(1);
+            HostPlatform.Execute("enter memoryNotes a song note");
+            HostPlatform.Execute("enter memoryName NEW NAME");
+            HostPlatform.Execute("click saveButton");
+            ConnectedFolder.Until(() => !first.IsDirty);
+            // A value's change reaches the values that follow it a second later.
+            Thread.Sleep(1500);
+            Menu("MEMORYEDITOR_MENU_SYNC_PUSH");
+            ConnectedFolder.Until(() => File.ReadAllText(Path.Combine(looper, "DATA", Path.GetFileName(first.FileName))) == File.ReadAllText(first.FileName));
+            Assert.Contains("Entry #noteEditor Text=\"a song note\"", HostPlatform.Show());
+
+            var third = _folder.Select(3);
+            foreach (var line in new[] { "enter sectionGroupPicker Loop", "enter sectionPicker Track 3", "enter sectionGroupPicker Mixer", "enter sectionGroupPicker Memory", "click taskModeCheck", "click taskModeCheck" })
+                HostPlatform.Execute(line);
+            Assert.False(third.IsDirty);
+            Assert.Contains("Button #saveButton Text=\"Save\" [disabled]", HostPlatform.Show());
+        }
+        finally
+        {
+            Process.Start("umount", mount)!.WaitForExit();
+        }
+    }
+
+    [Fact]
     public void J11_SyncPushesAndPullsMemoriesAndTheSystemFileWithTheLooper_NotAMemoryWithUnsavedChanges()
     {
         var mount = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rc600-looper-" + Guid.NewGuid().ToString("N"))).FullName;
