@@ -18,10 +18,11 @@ public class MainPage : ContentPage
         BindingContext = viewModel;
         MenuBarItems.Add(Menu(viewModel, "MENU_SCREENS", ("ABOUT_NAV_HOME_TITLE", "HomePage"), ("HOME_NAV_MEMORY_EDITOR_LABEL", "MemoryPage"),
             ("HOME_NAV_SYSTEM_EDITOR_LABEL", "SystemPage"), ("HOME_NAV_MEMORY_MANAGER_LABEL", "MemoryManagerPage"),
-            ("HOME_NAV_SETLIST_MANAGER_LABEL", "SetManagerPage"), ("HOME_NAV_AUDIO_EDITOR_LABEL", "AudioPage"),
-            ("HOME_NAV_WAV_STUDIO_LABEL", "WavStudioPage"), ("HOME_NAV_DRUMPAD_LABEL", "DrumPadPage")));
-        MenuBarItems.Add(Menu(viewModel, "MENU_OTHER_SCREENS", ("HOME_NAV_COMMUNITY_LABEL", "CommunityPage")));
-        MenuBarItems.Add(Menu(viewModel, "MENU_HELP", ("HOME_NAV_HELP_LABEL", "Help"), ("HOME_NAV_WHATSNEW_LABEL", "WhatsNew"), ("HOME_NAV_ABOUT_LABEL", "AboutPage")));
+            ("HOME_NAV_SETLIST_MANAGER_LABEL", "SetManagerPage"), ("HOME_NAV_AUDIO_EDITOR_LABEL", "AudioPage")));
+        MenuBarItems.Add(Menu(viewModel, "MENU_OTHER_SCREENS", ("HOME_NAV_DRUMPAD_LABEL", "DrumPadPage"), ("HOME_NAV_WAV_STUDIO_LABEL", "WavStudioPage"),
+            ("HOME_NAV_COMMUNITY_LABEL", "CommunityPage"), ("PAGENAME_VIDEO", "Video")));
+        MenuBarItems.Add(Menu(viewModel, "MENU_HELP", ("PAGENAME_SETTINGS", "SettingsPage"), ("PAGENAME_LOG", "LogView"),
+            ("HOME_NAV_HELP_LABEL", "Help"), ("HOME_NAV_WHATSNEW_LABEL", "WhatsNew"), ("HOME_NAV_ABOUT_LABEL", "AboutPage")));
     }
 
     /// <summary>A menu of the window's menu bar whose items navigate to their routes.</summary>

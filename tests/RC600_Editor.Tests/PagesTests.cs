@@ -15,10 +15,10 @@ public class PagesTests
 {
     private static T Get<T>(Window window) => window.Handler.MauiContext.Services.GetRequiredService<T>();
 
-    /// <summary>Opens the route's view as the program's navigation does.</summary>
-    private static View Open(Window window, string route)
+    /// <summary>Opens a view through the menu bar's item, as the user does.</summary>
+    private static View Open(Window window, string menuItem)
     {
-        HostPlatform.RunOnUi(() => Get<MainViewModel>(window).NavigateAsync(route));
+        HostPlatform.Execute($"click {menuItem}");
         ConnectedFolder.Until(() => HostPlatform.RunOnUi(() => Task.FromResult(MainPage.Instance.Content)) == Get<INavigationService>(window).CurrentView);
         return Get<INavigationService>(window).CurrentView;
     }
@@ -26,7 +26,7 @@ public class PagesTests
     [Fact]
     public async Task IntegrityChecksSwitchedOffLastAndLeaveADamagedMemoryAsItIs()
     {
-        Open(StartTests.Start(), "SettingsPage");
+        Open(StartTests.Start(), "Settings");
         HostPlatform.Execute("click integrityChecks");
         try
         {
@@ -42,7 +42,7 @@ public class PagesTests
 
             Assert.True(folder.Connected);
             Assert.Equal(100, new FileInfo(wav).Length % 512);
-            Open((Window)folder.Services.GetRequiredService<IApplication>().Windows[0], "SettingsPage");
+            Open((Window)folder.Services.GetRequiredService<IApplication>().Windows[0], "Settings");
             Assert.DoesNotContain("CheckBox #integrityChecks [IsChecked]", HostPlatform.Show());
         }
         finally
@@ -56,7 +56,7 @@ public class PagesTests
     {
         var culture = typeof(LocalizationResourceManager).Assembly.GetType("RC600_Editor.Resources.Languages.AppResources")!.GetProperty("Culture",
             System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)!;
-        var heading = (Label)((SettingsPage)Open(StartTests.Start(), "SettingsPage")).Content.FindByName("generalSettings");
+        var heading = (Label)((SettingsPage)Open(StartTests.Start(), "Settings")).Content.FindByName("generalSettings");
         Assert.Equal("General settings", heading.Text);
         var switched = 0;
         LocalizationResourceManager.Instance.PropertyChanged += (_, _) => switched++;
@@ -84,7 +84,7 @@ public class PagesTests
     {
         var window = StartTests.Start();
         var viewModel = Get<MainViewModel>(window);
-        Open(window, "LogView");
+        Open(window, "Log");
         var log = Path.Combine(viewModel.LogFolderPath, $"Log - {DateTime.Now:yyyyMMdd}.log");
         try
         {
@@ -113,10 +113,10 @@ public class PagesTests
         var window = StartTests.Start();
         Open(window, "Help");
         Assert.Contains("WebView #webView Url=\"https://www.help-site.example/help.html\"", HostPlatform.Show());
-        Open(window, "WhatsNew");
+        Open(window, "What's new");
         Assert.Contains("WebView #webView Url=\"https://www.app-updates.example/whatsnew.html\"", HostPlatform.Show());
 
-        var tiles = (SfRotator)Open(window, "HomePage").FindByName("VersionRotatorView");
+        var tiles = (SfRotator)Open(window, "Home").FindByName("VersionRotatorView");
         foreach (RcRotatorItem tile in tiles.ItemsSource)
         {
             HostPlatform.RunOnUi(() => { tiles.SelectedItem = tile; return Task.CompletedTask; });
@@ -136,7 +136,7 @@ public class PagesTests
         session.ActiveCommunityMembers = 3;
         session.SelectedCommunityMember = member;
 
-        Open(window, "CommunityPage");
+        Open(window, "Community");
 
         var screen = HostPlatform.Show();
         Assert.Contains("Label Text=\" (3)\"", screen);
