@@ -16,6 +16,7 @@ public partial class App : Application
         _services = services;
         DataContext = services.GetRequiredService<MainViewModel>();
         InitializeComponent();
+        DataContext.ApplyTheme();
     }
 
     protected override Window CreateWindow(IActivationState activationState)

@@ -11,7 +11,8 @@ internal static class Screen
 
     public static string Render(Window window)
     {
-        var text = new StringBuilder();
+        // The app's light or dark theme, as the screen's colours would show it.
+        var text = new StringBuilder().AppendLine($"Theme=\"{Application.Current?.RequestedTheme}\"");
         Write(text, window.Page, 0);
         foreach (var modal in window.Navigation.ModalStack)
         {

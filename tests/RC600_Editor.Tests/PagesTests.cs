@@ -52,6 +52,24 @@ public class PagesTests
     }
 
     [Fact]
+    public void TheThemeSwitchSetsTheAppsThemeAtOnceAndAtStart()
+    {
+        Open(StartTests.Start(), "Settings");
+        try
+        {
+            Assert.StartsWith("Theme=\"Light\"", HostPlatform.Show());
+            HostPlatform.Execute("click toggleTheme");
+            Assert.StartsWith("Theme=\"Dark\"", HostPlatform.Show());
+            StartTests.Start();
+            Assert.StartsWith("Theme=\"Dark\"", HostPlatform.Show());
+        }
+        finally
+        {
+            Preferences.Default.Remove(nameof(MainViewModel.ToggleTheme));
+        }
+    }
+
+    [Fact]
     public void TheLanguageSwitchReachesThePagesTextsAndLasts()
     {
         var culture = typeof(LocalizationResourceManager).Assembly.GetType("RC600_Editor.Resources.Languages.AppResources")!.GetProperty("Culture",

@@ -98,7 +98,20 @@ public partial class MainViewModel
     public bool HasAssociatedEditorWav { get => GetSetting(false); set => SetSetting(value); }
     public bool DocumentBasketOnly { get => GetSetting(false); set => SetSetting(value); }
     public string SavedBasketValues { get => GetSetting(string.Empty); set => SetSetting(value); }
-    public bool ToggleTheme { get => GetSetting(false); set => SetSetting(value); }
+
+    /// <summary>The theme switch: dark when set, else light; the app's theme follows it at once.</summary>
+    public bool ToggleTheme
+    {
+        get => GetSetting(false);
+        set
+        {
+            SetSetting(value);
+            ApplyTheme();
+        }
+    }
+
+    /// <summary>Makes the stored theme the app's.</summary>
+    public void ApplyTheme() => Application.Current.UserAppTheme = ToggleTheme ? AppTheme.Dark : AppTheme.Light;
 
     /// <summary>The language of the texts, a culture name ("" for the system's); the texts switch with it.</summary>
     public string Language
