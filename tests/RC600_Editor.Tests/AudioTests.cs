@@ -1,4 +1,3 @@
-using CommunityToolkit.Mvvm.Messaging;
 using MauiHost;
 using Microsoft.Extensions.DependencyInjection;
 using NAudio.Wave;
@@ -107,16 +106,16 @@ public class AudioTests : IAsyncLifetime
     {
         var memory = Open(2);
         var xml = File.ReadAllText(memory.FileName);
-        var messages = new List<string>();
-        WeakReferenceMessenger.Default.Register<NotificationMessage>(messages, (_, m) => messages.Add(m.Value.Message));
+        var viewModel = _folder.Services.GetRequiredService<MainViewModel>();
         foreach (var name in new[] { "notes.wav", "notes.mp3" })
         {
             var source = Path.Combine(_folder.Roland, "..", name);
             File.WriteAllText(source, "no audio");
             HostPlatform.Picks.Enqueue(source);
+            viewModel.NotificationMessage = null;
             Click(memory.WavFiles[1], "importButton");
-            ConnectedFolder.Until(() => messages.Count(m => m.StartsWith("could not convert")) == 1);
-            messages.Clear();
+            // The refusal reaches the user as the program's notification.
+            ConnectedFolder.Until(() => viewModel.NotificationMessage?.StartsWith("could not convert") == true);
         }
 
         Assert.Empty(Directory.GetFiles(Path.Combine(_folder.Roland, "WAVE", "002_2")));

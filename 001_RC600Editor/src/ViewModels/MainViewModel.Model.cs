@@ -32,6 +32,9 @@ public partial class MainViewModel
             if (e.PropertyName == nameof(IHardwareConnectionService.HardwareRevision)) HardwareRevision = _hardwareConnectionService.HardwareRevision;
         };
         _notificationService.NotificationSent += (_, e) => NotificationMessage = e.Message;
+        // The model's files and drive send their messages through the messenger; they reach the user as the others do.
+        WeakReferenceMessenger.Default.Register<NotificationMessage>(this, (_, m) =>
+            _notificationService.SendNotificationMessage(m.Value.NotifyMessageLevel, m.Value.Message, m.Value.Exception));
         // The mixer task view shows the memory selected.
         WeakReferenceMessenger.Default.Register<SelectedMemoryLocationChangedMessage>(this, (_, m) => TaskMixerViewModel.Memory = TaskCommonViewModel.Memory = m.Value.Location);
         // Demo mode follows the licence: the views are told, and so is the user while it lasts.
