@@ -113,12 +113,28 @@ public class MemoryManagerConnectedTests : IClassFixture<ConnectedFolder>
         HostPlatform.Execute("enter actionTargets ");
     }
 
+    /// <summary>The basket tick beside the value's editor on the memory page.</summary>
+    private static CheckBox BasketTick(RcValue value) => HostPlatform.RunOnUi(() => Task.FromResult(
+        ((Layout)_services.GetRequiredService<MemoryPage>().FindByName<SectionGroupsView>("sectionGroupsView").FindByName("valueList"))
+            .OfType<ValueContentView>().First(v => v.BindingContext == value).FindByName<CheckBox>("basketCheckBox")));
+
+    /// <summary>Ticks or clears the box as the user's click does.</summary>
+    private static void Click(CheckBox box) => HostPlatform.RunOnUi(() => Task.FromResult(box.IsChecked = !box.IsChecked));
+
     [Fact]
-    public void BasketValuesAreSavedEmptiedAndRestoredWhenTheSettingsStartAgain()
+    public void BasketValuesTickedOnTheMemoryPageAreSavedEmptiedAndRestoredWhenTheSettingsStartAgain()
     {
         var memory = _folder.Select(1);
-        var values = new[] { ConnectedFolder.Value(memory, "TRACK1", "D"), ConnectedFolder.Value(memory, "TRACK2", "D") };
-        HostPlatform.RunOnUi(() => { foreach (var value in values) ViewModel.AddBasketValue(value); return Task.CompletedTask; });
+        HostPlatform.Execute("click Memory editor");
+        ConnectedFolder.Until(() => HostPlatform.Show().Contains("#basketCheckBox"));
+        var values = memory.SelectedSectionGroup.SelectedSection.Values.Where(v => !v.IsNote).Take(2).ToArray();
+        foreach (var value in values) Click(BasketTick(value));
+        // A cleared tick takes the value out again.
+        Click(BasketTick(values[1]));
+        Assert.Equal([values[0].Key], ViewModel.MemoryManagerSettings.BasketValues.Select(b => b.Key));
+        Click(BasketTick(values[1]));
+        Open();
+        Assert.Equal(values.Select(v => v.Key), ViewModel.MemoryManagerSettings.BasketValues.Select(b => b.Key));
         Assert.Contains(values[1].Key, HostPlatform.Show());
 
         Notified("saveBasketButton", "Basket saved.");
@@ -127,6 +143,7 @@ public class MemoryManagerConnectedTests : IClassFixture<ConnectedFolder>
         HostPlatform.Execute("click emptyBasketButton");
         Assert.Empty(ViewModel.MemoryManagerSettings.BasketValues);
         Assert.False(values[0].IsBasketValue);
+        Assert.False(BasketTick(values[0]).IsChecked);
 
         // The settings start again, as at a start: the basket comes back from what was saved.
         HostPlatform.RunOnUi(() => { ViewModel.MemoryManagerSettings = new MemoryManagerSettings(); return Task.CompletedTask; });

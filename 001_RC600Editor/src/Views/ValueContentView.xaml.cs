@@ -1,4 +1,5 @@
 using RC600_Editor.Classes;
+using RC600_Editor.Services;
 
 namespace RC600_Editor.Views
 {
@@ -28,6 +29,22 @@ namespace RC600_Editor.Views
         /// Plain property, not bindable; later changes send no notification to bindings.
         /// </summary>
         public Color Stroke { get; set; }
+
+        // The basket tick shows the value's flag (one way); the user's tick puts the value in the memory
+        // manager's basket, a cleared tick takes it out. The click set the box's own value, which the
+        // one-way binding no longer overrides, so the binding is set again.
+        private void OnBasketCheckedChanged(object sender, CheckedChangedEventArgs e)
+        {
+            if (BindingContext is not RcValue value || value.IsBasketValue == e.Value) return;
+            var basket = CommonObjectService.ViewModel.MemoryManagerSettings.BasketValues;
+            if (e.Value) CommonObjectService.ViewModel.AddBasketValue(value);
+            else
+            {
+                value.IsBasketValue = false;
+                basket.Remove(basket.FirstOrDefault(b => b.Key == value.Key));
+            }
+            basketCheckBox.SetBinding(CheckBox.IsCheckedProperty, nameof(RcValue.IsBasketValue), BindingMode.OneWay);
+        }
 
         private sealed partial class gp
         {
