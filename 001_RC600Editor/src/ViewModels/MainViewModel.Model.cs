@@ -32,6 +32,9 @@ public partial class MainViewModel
             if (e.PropertyName == nameof(IHardwareConnectionService.HardwareRevision)) HardwareRevision = _hardwareConnectionService.HardwareRevision;
         };
         _notificationService.NotificationSent += (_, e) => NotificationMessage = e.Message;
+        // The model's files and drive send their messages through the messenger; they reach the user as the others do.
+        WeakReferenceMessenger.Default.Register<NotificationMessage>(this, (_, m) =>
+            _notificationService.SendNotificationMessage(m.Value.NotifyMessageLevel, m.Value.Message, m.Value.Exception));
         // The mixer task view shows the memory selected.
         WeakReferenceMessenger.Default.Register<SelectedMemoryLocationChangedMessage>(this, (_, m) => TaskMixerViewModel.Memory = TaskCommonViewModel.Memory = m.Value.Location);
         // Demo mode follows the licence: the views are told, and so is the user while it lasts.
@@ -98,7 +101,20 @@ public partial class MainViewModel
     public bool HasAssociatedEditorWav { get => GetSetting(false); set => SetSetting(value); }
     public bool DocumentBasketOnly { get => GetSetting(false); set => SetSetting(value); }
     public string SavedBasketValues { get => GetSetting(string.Empty); set => SetSetting(value); }
-    public bool ToggleTheme { get => GetSetting(false); set => SetSetting(value); }
+
+    /// <summary>The theme switch: dark when set, else light; the app's theme follows it at once.</summary>
+    public bool ToggleTheme
+    {
+        get => GetSetting(false);
+        set
+        {
+            SetSetting(value);
+            ApplyTheme();
+        }
+    }
+
+    /// <summary>Makes the stored theme the app's.</summary>
+    public void ApplyTheme() => Application.Current.UserAppTheme = ToggleTheme ? AppTheme.Dark : AppTheme.Light;
 
     /// <summary>The language of the texts, a culture name ("" for the system's); the texts switch with it.</summary>
     public string Language
