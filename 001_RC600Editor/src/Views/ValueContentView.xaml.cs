@@ -26,10 +26,13 @@ namespace RC600_Editor.Views
                 value.SelectedDisplayValue = text;
         }
 
+        // A slider moved by the user drops its one-way binding (as on a platform); it is given back, so the
+        // slider follows the value again (a revert, another value bound).
         private void OnSliderMoved(object sender, ValueChangedEventArgs e)
         {
-            if (!_binding && BindingContext is RcValue value)
-                value.ValueIndex = (int)e.NewValue;
+            if (_binding || BindingContext is not RcValue value) return;
+            value.ValueIndex = (int)e.NewValue;
+            sliderEditor.SetBinding(Slider.ValueProperty, nameof(RcValue.ValueIndex), BindingMode.OneWay);
         }
 
         // Which editors show; the styles of the views that hold it (BoolEditor, SliderEditor, ...) set them.
