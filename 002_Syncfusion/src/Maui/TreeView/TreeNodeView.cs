@@ -29,6 +29,8 @@ namespace Syncfusion.Maui.TreeView
             Children.Add(ContentView);
             itemInfo.NeedToReloadExpanderView = true;
             itemInfo.NeedToReloadContentView = true;
+            // The templates are looked up through the item's node view, which is this one from now on.
+            itemInfo.TreeNodeView = this;
             UpdateNodeView();
         }
 
