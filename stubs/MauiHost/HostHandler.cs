@@ -1,4 +1,5 @@
-// Stands in for the platform's handlers: a window and pages with a handler count as shown, so their alerts reach the host.
+// Stands in for the platform's handlers: a window and pages with a handler count as shown, so their alerts reach the host;
+// pages and layouts measure and arrange their children as a platform's views do (views without one measure nothing).
 using Microsoft.Maui.Handlers;
 
 namespace MauiHost;
@@ -8,6 +9,11 @@ internal sealed class HostHandler : ViewHandler<IView, object>
     private HostHandler() : base(new PropertyMapper<IView, HostHandler>()) { }
 
     protected override object CreatePlatformView() => new object();
+
+    public override Size GetDesiredSize(double widthConstraint, double heightConstraint) =>
+        VirtualView is ICrossPlatformLayout layout ? layout.CrossPlatformMeasure(widthConstraint, heightConstraint) : Size.Zero;
+
+    public override void PlatformArrange(Rect frame) => (VirtualView as ICrossPlatformLayout)?.CrossPlatformArrange(new Rect(Point.Zero, frame.Size));
 
     private sealed class WindowHandler : ElementHandler<IWindow, object>, IWindowHandler
     {
@@ -45,19 +51,19 @@ internal sealed class HostHandler : ViewHandler<IView, object>
         var handler = new WindowHandler();
         handler.SetMauiContext(context);
         window.Handler = handler;
-        window.DescendantAdded += (_, e) => AttachPages(e.Element, context);
-        AttachPages(window, context);
+        window.DescendantAdded += (_, e) => AttachViews(e.Element, context);
+        AttachViews(window, context);
     }
 
-    private static void AttachPages(Element element, IMauiContext context)
+    private static void AttachViews(Element element, IMauiContext context)
     {
-        if (element is Page page && page.Handler is null)
+        if (element is Page or ICrossPlatformLayout && element is VisualElement { Handler: null } view)
         {
             var handler = new HostHandler();
             handler.SetMauiContext(context);
-            page.Handler = handler;
+            view.Handler = handler;
         }
         foreach (var child in ((IElementController)element).LogicalChildren.ToList())
-            AttachPages(child, context);
+            AttachViews(child, context);
     }
 }

@@ -115,15 +115,14 @@ public static partial class HostPlatform
             case "":
                 break;
             case "click":
-                RunOnUi(() => { Screen.Click(_window, arg); return Task.CompletedTask; });
+                RunOnUi(() => { Screen.Click(arg); return Task.CompletedTask; });
                 break;
             case "enter":
-                var nameAndText = arg.Split(' ', 2);
-                RunOnUi(() => { Screen.Enter(_window, nameAndText[0], nameAndText.Length > 1 ? nameAndText[1] : ""); return Task.CompletedTask; });
+                RunOnUi(() => { Screen.Enter(arg); return Task.CompletedTask; });
                 break;
             case "drag":
                 var fromAndTo = arg.Split(" onto ", 2);
-                RunOnUi(() => Screen.Drag(_window, fromAndTo[0], fromAndTo[1]));
+                RunOnUi(() => Screen.Drag(fromAndTo[0], fromAndTo[1]));
                 break;
             case "pick":
                 Reply(ref _pendingPick, Picks, arg);
@@ -141,7 +140,7 @@ public static partial class HostPlatform
                 });
                 return "bye";
             default:
-                return "commands: show, click <name or text>, enter <name> <text>, drag <name or text> onto <name or text>, pick <path>, answer <button text>, quit";
+                return "commands: show, click <name or text> [n], enter <name> [n] <text>, drag <name or text> [n] onto <name or text> [n], pick <path>, answer <button text>, quit";
         }
         Settle();
         return Show();
@@ -149,7 +148,7 @@ public static partial class HostPlatform
 
     public static string Show() => RunOnUi(() => Task.FromResult(
         string.Concat(new[] { _pendingAnswer, _pendingPick }.Where(p => p != null).Select(p => "waiting: " + p.Question + "\n"))
-        + Screen.Render(_window)));
+        + Screen.Render()));
 
     /// <summary>Answers the program's alerts, action sheets and prompts through MAUI's keyed alert services.</summary>
     private sealed class HostServices(IServiceProvider inner) : IServiceProvider, IKeyedServiceProvider

@@ -3,7 +3,6 @@ using Microsoft.Extensions.DependencyInjection;
 using NAudio.Wave;
 using RC600_Editor.Classes;
 using RC600_Editor.ViewModels;
-using RC600_Editor.Views;
 
 namespace RC600_Editor.Tests;
 
@@ -28,14 +27,8 @@ public class AudioTests : IAsyncLifetime
         return memory;
     }
 
-    /// <summary>Clicks the named button in the track's row.</summary>
-    private void Click(WavFile track, string name) => HostPlatform.RunOnUi(() =>
-    {
-        var button = ((IVisualTreeElement)_folder.Services.GetRequiredService<AudioPage>()).GetVisualTreeDescendants()
-            .OfType<Button>().First(b => b.StyleId == name && b.BindingContext == track);
-        ((IButtonController)button).SendClicked();
-        return Task.CompletedTask;
-    });
+    /// <summary>Clicks the named button in the track's row: the track's number picks it among the rows' buttons of that name.</summary>
+    private static void Click(int track, string name) => HostPlatform.Execute($"click {name} {track}");
 
     /// <summary>Answers the BPM picker with a suggested row, then the import's closing alert.</summary>
     private static void ChooseBpm(string row)
@@ -86,7 +79,7 @@ public class AudioTests : IAsyncLifetime
             for (var i = 0; i < 110294; i++) writer.WriteSample((float)Math.Sin(i / 10.0) / 2);
 
         HostPlatform.Picks.Enqueue(source);
-        Click(memory.WavFiles[0], "importButton");
+        Click(1, "importButton");
         ChooseBpm("96 bpm for 1 measures (4/4)");
 
         var wav = Path.Combine(_folder.Roland, "WAVE", "002_1", "tone_rc.wav");
@@ -111,7 +104,7 @@ public class AudioTests : IAsyncLifetime
             for (var i = 0; i < 110250; i++) writer.WriteSample((float)Math.Sin(i / 10.0) / 2);
 
         HostPlatform.Picks.Enqueue(source);
-        Click(memory.WavFiles[0], "importButton");
+        Click(1, "importButton");
         Answer("Yes");
         ChooseBpm("96 bpm for 1 measures (4/4)");
 
@@ -132,12 +125,12 @@ public class AudioTests : IAsyncLifetime
             File.WriteAllText(source, "no audio");
             HostPlatform.Picks.Enqueue(source);
             viewModel.NotificationMessage = null;
-            Click(memory.WavFiles[1], "importButton");
+            Click(3, "importButton");
             // The refusal reaches the user as the program's notification.
             ConnectedFolder.Until(() => viewModel.NotificationMessage?.StartsWith("could not convert") == true);
         }
 
-        Assert.Empty(Directory.GetFiles(Path.Combine(_folder.Roland, "WAVE", "002_2")));
+        Assert.Empty(Directory.GetFiles(Path.Combine(_folder.Roland, "WAVE", "002_3")));
         Assert.Equal(xml, File.ReadAllText(memory.FileName));
     }
 
@@ -148,7 +141,7 @@ public class AudioTests : IAsyncLifetime
         var memory = Open(1);
         var (t1, t2, t3) = (memory.WavFiles[0], memory.WavFiles[1], memory.WavFiles[2]);
 
-        Click(t3, "bounceButton");
+        Click(3, "bounceButton");
         Answer("Yes");
         ChooseBpm("120 bpm for 1 measures (4/4)");
         float Sample(string path)
@@ -161,12 +154,12 @@ public class AudioTests : IAsyncLifetime
         Assert.Equal(Sample(t1.FileLocation) + Sample(t2.FileLocation), Sample(Path.Combine(_folder.Roland, "WAVE", "001_3", "001_3.WAV")), 5);
         Assert.Equal("1", Track(File.ReadAllText(memory.FileName), "TRACK3", "W"));
 
-        Click(t1, "deleteButton");
+        Click(1, "deleteButton");
         Answer("Yes");
         ConnectedFolder.Until(() => !t1.Exists);
         Assert.False(File.Exists(Path.Combine(_folder.Roland, "WAVE", "001_1", "001_1.WAV")));
 
-        Click(t2, "editButton");
+        Click(2, "editButton");
         ConnectedFolder.Until(() => HostPlatform.Opened.Contains(t2.FileLocation));
     }
 }

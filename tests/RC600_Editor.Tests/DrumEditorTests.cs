@@ -258,8 +258,7 @@ public class DrumEditorTests
         Run(() => part.PlayCommand.Execute(null));
         Until(() => !part.IsPlaying);
 
-        HostPlatform.Execute("click DrumPadWindowButton");
-        Assert.Contains(Application.Current!.Windows, w => w.Page is ContentPage { Content: DrumPadPage });
+        Assert.Contains("--- window 2 ---\nContentPage\n  DrumPadPage", HostPlatform.Execute("click DrumPadWindowButton"));
 
     }
 

@@ -4,7 +4,6 @@ using MauiHost;
 using Microsoft.Extensions.DependencyInjection;
 using RC600_Editor.Classes;
 using RC600_Editor.ViewModels;
-using RC600_Editor.Views;
 
 namespace RC600_Editor.Tests;
 
@@ -56,20 +55,6 @@ public class MemoryActionsTests : IAsyncLifetime
         HostPlatform.Execute($"click {button}");
     }
 
-    /// <summary>Drags the row of one memory onto the row of another, through the memory list's row template.</summary>
-    private void Drop(RcFile dragged, RcFile target) => Run(() =>
-    {
-        var list = _folder.Services.GetRequiredService<MemoryPage>().FindByName<MemoryCollectionContentView>("memoryCollectionContentView");
-        View Row(RcFile memory)
-        {
-            var row = (View)list.FindByName<CollectionView>("memoryList").ItemTemplate.CreateContent();
-            row.BindingContext = memory;
-            return row;
-        }
-        Row(dragged).GestureRecognizers.OfType<DragGestureRecognizer>().Single().DragStartingCommand.Execute(null);
-        Row(target).GestureRecognizers.OfType<DropGestureRecognizer>().Single().DropCommand.Execute(null);
-    });
-
     [Fact]
     public void J8_ADropAsksBeforeALargeMoveThenRenumbersFilesWavsAndNotes_AShiftMovesOneWithoutAsking()
     {
@@ -77,12 +62,12 @@ public class MemoryActionsTests : IAsyncLifetime
         var wav = File.ReadAllBytes(Wavs(1, 1)[0]);
         Run(() => first.Track1Note = "moves along");
 
-        Drop(first, _folder.Memory(3));
+        HostPlatform.Execute("drag MEMORY001 onto MEMORY003");
         Answer(string.Format(Text("REORDER_MEMORIES_TEXT1"), 3), "No");
         Assert.Same(first, _folder.Memory(1));
         Assert.DoesNotContain(Text("REORDER_MEMORIES_TITLE3"), HostPlatform.Show());
 
-        Drop(first, _folder.Memory(3));
+        HostPlatform.Execute("drag MEMORY001 onto MEMORY003");
         Answer(string.Format(Text("REORDER_MEMORIES_TEXT1"), 3), "Yes");
         Answer(Text("REORDER_MEMORIES_TEXT2"), "OK");
         Answer(string.Format(Text("REORDER_MEMORIES_TEXT3"), 3), "OK");
@@ -105,7 +90,9 @@ public class MemoryActionsTests : IAsyncLifetime
     [Fact]
     public void J9_CopyPutsTheTickedMemoriesOnTheClipboardAndPasteReplacesMemoriesAndWavsFromTheSelectedOn()
     {
-        Run(() => _folder.Memory(1).IsSelected = _folder.Memory(2).IsSelected = true);
+        // The selected memory's row is ticked; memory 2's row is ticked by its box.
+        HostPlatform.Execute("click MEMORY001");
+        HostPlatform.Execute("click selectedCheckBox 2");
         Menu("MEMORYEDITOR_MENU_COPY_LOCATION");
         Assert.Equal(Data("MEMORY001A.RC0") + "\n" + Data("MEMORY002A.RC0"), HostPlatform.RunOnUi(() => Clipboard.Default.GetTextAsync()));
 

@@ -118,8 +118,8 @@ public class MemoryManagerConnectedTests : IClassFixture<ConnectedFolder>
         ((Layout)_services.GetRequiredService<MemoryPage>().FindByName<SectionGroupsView>("sectionGroupsView").FindByName("valueList"))
             .OfType<ValueContentView>().First(v => v.BindingContext == value).FindByName<CheckBox>("basketCheckBox")));
 
-    /// <summary>Ticks or clears the box as the user's click does.</summary>
-    private static void Click(CheckBox box) => HostPlatform.RunOnUi(() => Task.FromResult(box.IsChecked = !box.IsChecked));
+    /// <summary>Ticks or clears the basket tick of the page's n-th value that has one, through the host.</summary>
+    private static void Click(int n) => HostPlatform.Execute($"click basketCheckBox {n}");
 
     [Fact]
     public void BasketValuesTickedOnTheMemoryPageAreSavedEmptiedAndRestoredWhenTheSettingsStartAgain()
@@ -128,11 +128,12 @@ public class MemoryManagerConnectedTests : IClassFixture<ConnectedFolder>
         HostPlatform.Execute("click Memory editor");
         ConnectedFolder.Until(() => HostPlatform.Show().Contains("#basketCheckBox"));
         var values = memory.SelectedSectionGroup.SelectedSection.Values.Where(v => !v.IsNote).Take(2).ToArray();
-        foreach (var value in values) Click(BasketTick(value));
+        Click(1);
+        Click(2);
         // A cleared tick takes the value out again.
-        Click(BasketTick(values[1]));
+        Click(2);
         Assert.Equal([values[0].Key], ViewModel.MemoryManagerSettings.BasketValues.Select(b => b.Key));
-        Click(BasketTick(values[1]));
+        Click(2);
         Open();
         Assert.Equal(values.Select(v => v.Key), ViewModel.MemoryManagerSettings.BasketValues.Select(b => b.Key));
         Assert.Contains(values[1].Key, HostPlatform.Show());

@@ -28,7 +28,7 @@ public class ScreenTests
         HostPlatform.Picks.Enqueue(Rc600Device.Rc600Folder.Create(Path.Combine(Path.GetTempPath(), "rc600-views-" + Guid.NewGuid().ToString("N"))));
         HostPlatform.Execute("click browseForFolderButton");
         // The memory list, not the home page's memory pickers that show first.
-        ConnectedFolder.Until(() => HostPlatform.Show() is var screen && screen.Contains("#memoryList") && screen.Contains("MEMORY099 (99)"));
+        ConnectedFolder.Until(() => HostPlatform.Show() is var screen && screen.Contains("#memoryList") && screen.Contains("Label Text=\"MEMORY099\""));
 
         // J4: selecting a memory shows its values; J5: a changed value, a new name and save rewrite its file.
         var viewModel = services.GetRequiredService<MainViewModel>();

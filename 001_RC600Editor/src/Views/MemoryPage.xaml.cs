@@ -136,6 +136,9 @@ public partial class MemoryPage : ContentView, IHostedView
 
             var selectedCheckBox = new CheckBox();
 
+            // Named as x:Name names a control in markup, so the row's box is found by its name.
+            selectedCheckBox.StyleId = "selectedCheckBox";
+
             // TwoWay so ticking the box writes back to IsSelected on the RcFile, not only shows
             // it.
             selectedCheckBox.SetBinding(CheckBox.IsCheckedProperty, static (RcFile file) => file.IsSelected, BindingMode.TwoWay);

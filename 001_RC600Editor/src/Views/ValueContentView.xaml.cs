@@ -58,8 +58,7 @@ namespace RC600_Editor.Views
         public Color Stroke { get; set; }
 
         // The basket tick shows the value's flag (one way); the user's tick puts the value in the memory
-        // manager's basket, a cleared tick takes it out. The click set the box's own value, which the
-        // one-way binding no longer overrides, so the binding is set again.
+        // manager's basket, a cleared tick takes it out.
         private void OnBasketCheckedChanged(object sender, CheckedChangedEventArgs e)
         {
             if (BindingContext is not RcValue value || value.IsBasketValue == e.Value) return;
@@ -70,7 +69,6 @@ namespace RC600_Editor.Views
                 value.IsBasketValue = false;
                 basket.Remove(basket.FirstOrDefault(b => b.Key == value.Key));
             }
-            basketCheckBox.SetBinding(CheckBox.IsCheckedProperty, nameof(RcValue.IsBasketValue), BindingMode.OneWay);
         }
 
         private sealed partial class gp
