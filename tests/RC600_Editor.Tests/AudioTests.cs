@@ -46,6 +46,15 @@ public class AudioTests : IAsyncLifetime
         HostPlatform.Execute($"click {button}");
     }
 
+    /// <summary>Writes a 16-bit mono tone of that many samples beside the folder; returns its path.</summary>
+    private string Tone(string name, int samples)
+    {
+        var path = Path.Combine(_folder.Roland, "..", name);
+        using var writer = new WaveFileWriter(path, new WaveFormat(44100, 16, 1));
+        for (var i = 0; i < samples; i++) writer.WriteSample((float)Math.Sin(i / 10.0) / 2);
+        return path;
+    }
+
     private static string Track(string xml, string parent, string name) => System.Xml.Linq.XElement.Parse(ConnectedFolder.Node(xml, parent, name)).Value;
 
     [Fact]
@@ -73,10 +82,8 @@ public class AudioTests : IAsyncLifetime
     public void J19_ImportedWavOfAnotherFormatEndsInTheDevicesFormatAndLoopLengthWithTheMemoryUpdated()
     {
         var memory = Open(2);
-        var source = Path.Combine(_folder.Roland, "..", "tone.wav");
-        // 16-bit mono, 2.501 s: a 96 BPM measure (2.5 s = 110250 samples) and a little more.
-        using (var writer = new WaveFileWriter(source, new WaveFormat(44100, 16, 1)))
-            for (var i = 0; i < 110294; i++) writer.WriteSample((float)Math.Sin(i / 10.0) / 2);
+        // 2.501 s: a 96 BPM measure (2.5 s = 110250 samples) and a little more.
+        var source = Tone("tone.wav", 110294);
 
         HostPlatform.Picks.Enqueue(source);
         Click(1, "importButton");
@@ -98,10 +105,8 @@ public class AudioTests : IAsyncLifetime
     public void J19_AWavOfAnotherTempoThanTheOtherTracksLeavesTheMasterTempo()
     {
         var memory = Open(1);
-        var source = Path.Combine(_folder.Roland, "..", "slow.wav");
         // A 96 BPM measure (2.5 s); track 2 keeps its 120 BPM one.
-        using (var writer = new WaveFileWriter(source, new WaveFormat(44100, 16, 1)))
-            for (var i = 0; i < 110250; i++) writer.WriteSample((float)Math.Sin(i / 10.0) / 2);
+        var source = Tone("slow.wav", 110250);
 
         HostPlatform.Picks.Enqueue(source);
         Click(1, "importButton");
