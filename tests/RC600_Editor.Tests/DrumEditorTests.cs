@@ -272,7 +272,8 @@ public class DrumEditorTests
         {
             var looper = Path.Combine(Rc600Device.Rc600Folder.Create(mount), "DATA", "RHYTHM.RC0");
             HostPlatform.RunOnUi(() => _services.GetRequiredService<IHardwareConnectionService>().CheckForHardwareLooperAsync());
-            Until(() => editor.CanSync);
+            // CanSync is set on a pool thread before its change reaches the buttons.
+            Until(() => HostPlatform.Show().Contains("#SyncPushButton"));
             File.WriteAllBytes(looper, []);
 
             HostPlatform.Execute("click SyncPushButton");
