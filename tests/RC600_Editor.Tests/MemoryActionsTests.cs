@@ -71,6 +71,7 @@ public class MemoryActionsTests : IAsyncLifetime
         Answer(string.Format(Text("REORDER_MEMORIES_TEXT1"), 3), "Yes");
         Answer(Text("REORDER_MEMORIES_TEXT2"), "OK");
         Answer(string.Format(Text("REORDER_MEMORIES_TEXT3"), 3), "OK");
+        Assert.DoesNotContain("--- over it ---", HostPlatform.Show());
         Assert.Same(first, _folder.Memory(3));
         Assert.Equal(("MEMORY003", "MEMORY03", 2), (Path.GetFileName(first.FileName)[..9], first.MemoryName, first.MemoryId));
         Assert.Equal(("<mem id=\"0\">", "MEMORY002"), (Mem(1), Name(Data("MEMORY001A.RC0"))));

@@ -85,8 +85,15 @@ public class SfPopup : ContentView
         }
         else
         {
-            if (navigation != null && navigation.ModalStack.LastOrDefault() == page)
-                await navigation.PopModalAsync();
+            // A popup opened while this one closed may already lie over it: those come off with it and go back on.
+            var above = navigation?.ModalStack.SkipWhile(p => p != page).Skip(1).ToList();
+            if (navigation != null && navigation.ModalStack.Contains(page))
+            {
+                for (var i = 0; i <= above.Count; i++)
+                    await navigation.PopModalAsync(false);
+                foreach (var over in above)
+                    await navigation.PushModalAsync(over, false);
+            }
             if (page != null)
                 page.Content = null;
             page = null;
