@@ -86,9 +86,9 @@ public class SfPopup : ContentView
         else
         {
             // A popup opened while this one closed may already lie over it: those come off with it and go back on.
-            var above = navigation?.ModalStack.SkipWhile(p => p != page).Skip(1).ToList();
             if (navigation != null && navigation.ModalStack.Contains(page))
             {
+                var above = navigation.ModalStack.SkipWhile(p => p != page).Skip(1).ToList();
                 for (var i = 0; i <= above.Count; i++)
                     await navigation.PopModalAsync(false);
                 foreach (var over in above)
