@@ -64,9 +64,11 @@ public class ConnectedFolder : IAsyncLifetime
 
     public static void Until(Func<bool> done, int seconds = 20)
     {
+        // A file the program is still writing can't be read yet: that is "not yet".
+        bool Done() { try { return done(); } catch (IOException) { return false; } }
         var clock = Stopwatch.StartNew();
-        while (!done() && clock.Elapsed.TotalSeconds < seconds) Thread.Sleep(50);
-        Assert.True(done());
+        while (!Done() && clock.Elapsed.TotalSeconds < seconds) Thread.Sleep(50);
+        Assert.True(Done());
     }
 }
 
