@@ -64,8 +64,8 @@ public class ConnectedFolder : IAsyncLifetime
 
     public static void Until(Func<bool> done, int seconds = 20)
     {
-        // A file the program is still writing can't be read yet: that is "not yet".
-        bool Done() { try { return done(); } catch (IOException) { return false; } }
+        // A file the program is still writing can't be read yet or reads short: that is "not yet".
+        bool Done() { try { return done(); } catch (Exception e) when (e is IOException or ArgumentOutOfRangeException) { return false; } }
         var clock = Stopwatch.StartNew();
         while (!Done() && clock.Elapsed.TotalSeconds < seconds) Thread.Sleep(50);
         Assert.True(Done());
