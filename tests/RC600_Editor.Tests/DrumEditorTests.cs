@@ -263,6 +263,28 @@ public class DrumEditorTests
     }
 
     [Fact]
+    public void J26_ThePartsStopAndAChangeOfTrackEndPlaybackOnThePort()
+    {
+        var editor = Open();
+        Run(() => editor.SelectedRhythmMidiDevice = editor.AvailableMidiDevices.First(d => d.Name == "RC-600"));
+        var part = editor.SelectedTrack.SelectedTrackPart;
+        int NoteOns() => Sent().Count(m => m[0] == 0x99);
+        foreach (var (play, stop) in new (Action, Action)[] { (() => part.PlayCommand.Execute(null), () => part.PlayCommand.Execute(null)),
+                     (() => editor.PlaySelectedTrackCommand.Execute(null), () => editor.SelectedTrack = editor.Tracks[1]) })
+        {
+            lock (MidiOutPort.Sent) MidiOutPort.Sent.Clear();
+            Run(play);
+            Until(() => NoteOns() >= 3);
+            Run(stop);
+            // The note sounding at the stop still ends with its note-off.
+            Thread.Sleep(500);
+            var sent = NoteOns();
+            Thread.Sleep(1500);
+            Assert.Equal(sent, NoteOns());
+        }
+    }
+
+    [Fact]
     public void J27_RhythmFileIsPushedToAndPulledFromTheLooper()
     {
         var editor = Open();

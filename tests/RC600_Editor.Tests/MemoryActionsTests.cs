@@ -55,6 +55,23 @@ public class MemoryActionsTests : IAsyncLifetime
         HostPlatform.Execute($"click {button}");
     }
 
+    /// <summary>Runs the job with a stand-in looper on a drive of its own, as the program finds one.</summary>
+    private void WithLooper(Action<string> job)
+    {
+        var mount = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rc600-looper-" + Guid.NewGuid().ToString("N"))).FullName;
+        Process.Start("mount", $"-t tmpfs -o size=64m tmpfs {mount}")!.WaitForExit();
+        try
+        {
+            var looper = Rc600Device.Rc600Folder.Create(mount);
+            HostPlatform.RunOnUi(() => _folder.Connection.CheckForHardwareLooperAsync());
+            job(looper);
+        }
+        finally
+        {
+            Process.Start("umount", mount)!.WaitForExit();
+        }
+    }
+
     [Fact]
     public void J8_ADropAsksBeforeALargeMoveThenRenumbersFilesWavsAndNotes_AShiftMovesOneWithoutAsking()
     {
@@ -207,5 +224,38 @@ public class MemoryActionsTests : IAsyncLifetime
         {
             Process.Start("umount", mount)!.WaitForExit();
         }
+    }
+
+    [Fact]
+    public void J11_APulledMemoryShowsTheLoopersNameAndKeepsItThroughASave()
+    {
+        WithLooper(looper =>
+        {
+            // The looper's memory 3 is named LEMORY003.
+            foreach (var file in new[] { "MEMORY003A.RC0", "MEMORY003B.RC0" }.Select(f => Path.Combine(looper, "DATA", f)))
+                File.WriteAllText(file, File.ReadAllText(file).Replace("<A>77</A>", "<A>76</A>"));
+            var third = _folder.Select(3);
+            Menu("MEMORYEDITOR_MENU_SYNC_PULL");
+            ConnectedFolder.Until(() => HostPlatform.Show() is var screen && screen.Contains("Entry #memoryName Text=\"LEMORY003\"") && screen.Contains("Label Text=\"LEMORY003\""));
+            Run(() => ConnectedFolder.Value(third, "TRACK1", "D").Value = 50);
+            HostPlatform.Execute("click saveButton");
+            ConnectedFolder.Until(() => !third.IsDirty);
+            Assert.Equal("LEMORY003", Name(third.FileName));
+        });
+    }
+
+    [Fact]
+    public void J7_APulledSystemFileShowsItsValuesOnTheSystemPage()
+    {
+        WithLooper(looper =>
+        {
+            // The looper's SETUP A, which the page shows as its memory, is 9.
+            foreach (var file in new[] { "SYSTEM1.RC0", "SYSTEM2.RC0" }.Select(f => Path.Combine(looper, "DATA", f)))
+                File.WriteAllText(file, File.ReadAllText(file).Replace("<A>0</A>", "<A>9</A>"));
+            _folder.Services.GetRequiredService<MainViewModel>().NavigateCommand.Execute("SystemPage");
+            ConnectedFolder.Until(() => HostPlatform.Show().Contains("SystemPage"));
+            HostPlatform.Execute("click syncPullButton");
+            ConnectedFolder.Until(() => HostPlatform.Show() is var screen && screen.Contains("SystemPage") && screen.Contains("Picker #comboEditor SelectedItem=\"10\""));
+        });
     }
 }

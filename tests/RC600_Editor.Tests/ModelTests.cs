@@ -209,6 +209,18 @@ public class LooperTests
     }
 
     [Fact]
+    public async Task ConnectSelectsTheMemoryThatTheSystemFileNamesFromZero()
+    {
+        var folder = new ConnectedFolder();
+        await folder.ConnectAsync(data =>
+        {
+            foreach (var system in new[] { "SYSTEM1.RC0", "SYSTEM2.RC0" }.Select(f => Path.Combine(data, f)))
+                File.WriteAllText(system, File.ReadAllText(system).Replace("<A>0</A>", "<A>4</A>"));
+        });
+        ConnectedFolder.Until(() => folder.Drive.SelectedMemoryLocation == folder.Memory(5));
+    }
+
+    [Fact]
     public async Task ADamagedMemoryIsQuarantinedAndHealed()
     {
         var folder = new ConnectedFolder();

@@ -1429,7 +1429,7 @@ namespace RC600_Editor.Classes
                 //Check the lastActive Memory Location from the looper system file or the Editor File
                 if (CommonObjectService.ViewModel.OnConnectOpenLooperLastActive)
                     if (HasSystemFile)
-                        index =SystemFile.GetRcValue("sys", "SETUP", "A").Value + 1;
+                        index =SystemFile.GetRcValue("sys", "SETUP", "A").Value;
                 // The looper's value is applied first and the editor's second, so with both
                 // options on, the editor's last active memory wins.
                 if (CommonObjectService.ViewModel.OnConnectOpenEditorLastActive)

@@ -5599,7 +5599,8 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
             else
                 MemoryName = Path.GetFileNameWithoutExtension(FileName);
 
-            BuildStructure();
+            ReLoad();
+            OnPropertyChanged(nameof(Name));
 
             try
             {

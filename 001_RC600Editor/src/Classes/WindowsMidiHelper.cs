@@ -40,7 +40,7 @@ namespace RC600_Editor.Classes
         private static MeltySynthMidiService? _synth;
 
         /// <summary>
-        /// Set by StopMidi; the internal synthesizer loops the rhythm until it reads true here.
+        /// Set by StopMidi; playback on the port ends once it reads true here.
         /// </summary>
         private static bool stop;
 
@@ -223,9 +223,9 @@ namespace RC600_Editor.Classes
         /// </summary>
         public static async Task PlayRhythmAsync(RcRhythmTrack rhythmTrack)
         {
+            stop = false;
             if (rhythmTrack != null && IsAvailable && DeviceId == InternalDeviceId)
             {
-                stop = false;
                 await _synth.PlayRhythmAsync(rhythmTrack);
                 return;
             }
@@ -250,6 +250,7 @@ namespace RC600_Editor.Classes
 
                         foreach (var note in drumTrackPart.Notes)
                         {
+                            if (stop) return;
                             try
                             {
                                 // Send the notes using SendMidiMessageAsync
