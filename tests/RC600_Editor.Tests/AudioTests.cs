@@ -143,6 +143,8 @@ public class AudioTests : IAsyncLifetime
     public void J20_BounceMixesTheTracksIntoATrackDeleteRemovesAWavAndEditOpensOne()
     {
         HostPlatform.RunOnUi(() => Task.FromResult(_folder.Services.GetRequiredService<MainViewModel>().HasAssociatedEditorWav = true));
+        // The setting is read as a memory is selected, and the drive opened on memory 1.
+        _folder.Select(2);
         var memory = Open(1);
         var (t1, t2, t3) = (memory.WavFiles[0], memory.WavFiles[1], memory.WavFiles[2]);
 

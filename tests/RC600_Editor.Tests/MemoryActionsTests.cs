@@ -117,11 +117,12 @@ public class MemoryActionsTests : IAsyncLifetime
         _folder.Select(5);
         Menu("MEMORYEDITOR_MENU_PASTE_LOCATION");
         Answer("Insert these 2 memory locations starting at MEMORY05", "yes");
-        ConnectedFolder.Until(() => Name(Data("MEMORY006A.RC0")) == "MEMORY002");
+        // The WAVs are copied after the memory files.
+        ConnectedFolder.Until(() => Name(Data("MEMORY006A.RC0")) == "MEMORY002" && Wavs(6, 1).Length == 1
+            && File.ReadAllBytes(Wavs(6, 1)[0]).SequenceEqual(File.ReadAllBytes(Wavs(2, 1)[0])));
         Assert.Equal("MEMORY001", Name(Data("MEMORY005A.RC0")));
         Assert.Equal("<mem id=\"5\">", Mem(6));
         Assert.Equal(File.ReadAllBytes(Wavs(1, 2)[0]), File.ReadAllBytes(Wavs(5, 2).Single()));
-        Assert.Equal(File.ReadAllBytes(Wavs(2, 1)[0]), File.ReadAllBytes(Wavs(6, 1).Single()));
     }
 
     [Fact]
@@ -205,6 +206,7 @@ public class MemoryActionsTests : IAsyncLifetime
             Assert.False(File.Exists(temp));
 
             _folder.Select(2);
+            Thread.Sleep(1000);
             Menu("MEMORYEDITOR_MENU_SYNC_PULL");
             ConnectedFolder.Until(() => Wavs(2, 3).Length == 1);
             Assert.Empty(Wavs(2, 1));
@@ -214,7 +216,7 @@ public class MemoryActionsTests : IAsyncLifetime
             ConnectedFolder.Until(() => HostPlatform.Show().Contains("SystemPage"));
             File.WriteAllText(Looper("SYSTEM1.RC0"), "the looper's");
             HostPlatform.Execute("click syncPushButton");
-            ConnectedFolder.Until(() => File.ReadAllText(Looper("SYSTEM1.RC0")) == File.ReadAllText(Data("SYSTEM1.RC0")));
+            ConnectedFolder.Until(() => new[] { "SYSTEM1.RC0", "SYSTEM2.RC0" }.All(f => File.ReadAllText(Looper(f)) == File.ReadAllText(Data(f))));
             var pulled = File.ReadAllText(Data("SYSTEM2.RC0")).Replace("<count>0001</count>", "<count>0003</count>");
             File.WriteAllText(Looper("SYSTEM2.RC0"), pulled);
             HostPlatform.Execute("click syncPullButton");
@@ -235,6 +237,8 @@ public class MemoryActionsTests : IAsyncLifetime
             foreach (var file in new[] { "MEMORY003A.RC0", "MEMORY003B.RC0" }.Select(f => Path.Combine(looper, "DATA", f)))
                 File.WriteAllText(file, File.ReadAllText(file).Replace("<A>77</A>", "<A>76</A>"));
             var third = _folder.Select(3);
+            // A memory's first build goes on reading its file on pool threads a moment longer.
+            Thread.Sleep(1000);
             Menu("MEMORYEDITOR_MENU_SYNC_PULL");
             ConnectedFolder.Until(() => HostPlatform.Show() is var screen && screen.Contains("Entry #memoryName Text=\"LEMORY003\"") && screen.Contains("Label Text=\"LEMORY003\""));
             Run(() => ConnectedFolder.Value(third, "TRACK1", "D").Value = 50);
