@@ -56,13 +56,13 @@ public class MemoryActionsTests : IAsyncLifetime
     }
 
     /// <summary>Runs the job with a stand-in looper on a drive of its own, as the program finds one.</summary>
-    private void WithLooper(Action<string> job)
+    private void WithLooper(Action<string> job, params (int Memory, int Track)[] wavs)
     {
         var mount = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rc600-looper-" + Guid.NewGuid().ToString("N"))).FullName;
         Process.Start("mount", $"-t tmpfs -o size=64m tmpfs {mount}")!.WaitForExit();
         try
         {
-            var looper = Rc600Device.Rc600Folder.Create(mount);
+            var looper = Rc600Device.Rc600Folder.Create(mount, "RC-600", wavs);
             HostPlatform.RunOnUi(() => _folder.Connection.CheckForHardwareLooperAsync());
             job(looper);
         }
@@ -147,12 +147,8 @@ public class MemoryActionsTests : IAsyncLifetime
     [Fact]
     public void J11_AnEditedMemoryIsSavedAndPushed_ItsNoteShowsItsText_ViewingAMemoryChangesNoValue()
     {
-        var mount = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rc600-looper-" + Guid.NewGuid().ToString("N"))).FullName;
-        Process.Start("mount", $"-t tmpfs -o size=64m tmpfs {mount}")!.WaitForExit();
-        try
+        WithLooper(looper =>
         {
-            var looper = Rc600Device.Rc600Folder.Create(mount);
-            HostPlatform.RunOnUi(() => _folder.Connection.CheckForHardwareLooperAsync());
             var first = _folder.Select(1);
             HostPlatform.Execute("enter memoryNotes a song note");
             HostPlatform.Execute("enter memoryName NEW NAME");
@@ -169,24 +165,16 @@ public class MemoryActionsTests : IAsyncLifetime
                 HostPlatform.Execute(line);
             Assert.False(third.IsDirty);
             Assert.Contains("Button #saveButton Text=\"Save\" [disabled]", HostPlatform.Show());
-        }
-        finally
-        {
-            Process.Start("umount", mount)!.WaitForExit();
-        }
+        });
     }
 
     [Fact]
     public void J11_SyncPushesAndPullsMemoriesAndTheSystemFileWithTheLooper_NotAMemoryWithUnsavedChanges()
     {
-        var mount = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rc600-looper-" + Guid.NewGuid().ToString("N"))).FullName;
-        Process.Start("mount", $"-t tmpfs -o size=64m tmpfs {mount}")!.WaitForExit();
-        try
+        // The looper's memory 2 has a WAV on track 3 alone, its memory 1 none.
+        WithLooper(looper =>
         {
-            // The looper's memory 2 has a WAV on track 3 alone, its memory 1 none.
-            var looper = Rc600Device.Rc600Folder.Create(mount, "RC-600", (2, 3));
             string Looper(string file) => Path.Combine(looper, "DATA", file);
-            HostPlatform.RunOnUi(() => _folder.Connection.CheckForHardwareLooperAsync());
 
             File.WriteAllText(Looper("MEMORY003A.RC0"), "the looper's");
             var third = _folder.Select(3);
@@ -221,11 +209,7 @@ public class MemoryActionsTests : IAsyncLifetime
             File.WriteAllText(Looper("SYSTEM2.RC0"), pulled);
             HostPlatform.Execute("click syncPullButton");
             ConnectedFolder.Until(() => File.ReadAllText(Data("SYSTEM2.RC0")) == pulled && _folder.Drive.SystemFile.FileName == Data("SYSTEM2.RC0"));
-        }
-        finally
-        {
-            Process.Start("umount", mount)!.WaitForExit();
-        }
+        }, (2, 3));
     }
 
     [Fact]
