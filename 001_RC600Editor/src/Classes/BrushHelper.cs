@@ -40,7 +40,7 @@ public static class BrushHelper
 		}
 
 		// 1) compute the complementary hue
-		float complementaryHue = (hue + 180f) % 360f; // base complement
+		float complementaryHue = (hue * 360f + 180f) % 360f; // base complement
 
 		// 2) saturation: make it reasonably strong so letters read clearly
 		//    clamp between 0.4 and 0.9
