@@ -15,6 +15,7 @@ namespace RC600_Editor.Classes
         private readonly Stopwatch _stopwatch;
         private static readonly long PerformanceFrequency;
         private static bool _highResolutionEnabled = false;
+        private static int _activeTimerCount = 0;
 
         // Windows API imports for high-resolution timing
         [DllImport("winmm.dll")]
@@ -44,11 +45,11 @@ namespace RC600_Editor.Classes
             _stopwatch = Stopwatch.StartNew();
             
             // Enable high-resolution timer if not already enabled
-            if (!_highResolutionEnabled)
+            if (Interlocked.Increment(ref _activeTimerCount) == 1)
             {
                 // Raises the system timer resolution to 1 ms so Sleep and Task.Delay wake closer
                 // to the requested time. Dispose pairs this with timeEndPeriod(1), and the static
-                // flag limits it to one call while the flag is set.
+                // count of live timers limits it to one call while any timer is alive.
                 timeBeginPeriod(1); // Set timer resolution to 1ms
                 _highResolutionEnabled = true;
             }
@@ -114,7 +115,7 @@ namespace RC600_Editor.Classes
                 // For example, 40 ms remaining gives Task.Delay(38) followed by a 2 ms precise
                 // phase.
                 await Task.Delay(TimeSpan.FromMilliseconds(taskDelayMs));
-                remainingMs = 2; // Recalculate remaining time
+                remainingMs = targetTimeMs - GetCurrentTimeMs(); // Recalculate remaining time
             }
 
             // Use high-precision spinning for the final adjustment
@@ -180,7 +181,7 @@ namespace RC600_Editor.Classes
                 _stopwatch?.Stop();
                 
                 // Restore normal timer resolution
-                if (_highResolutionEnabled)
+                if (Interlocked.Decrement(ref _activeTimerCount) == 0)
                 {
                     timeEndPeriod(1);
                     _highResolutionEnabled = false;
