@@ -47,7 +47,7 @@ namespace RC600_Editor.Classes
             :base()
         {
             _hardwareName = CommonObjectService.ViewModel?.HardwareName ?? "RC-600";
-            _isTaskView = CommonObjectService.ViewModel.IsTaskView;
+            _isTaskView = CommonObjectService.ViewModel?.IsTaskView ?? false;
             _isStandardView = !_isTaskView;
         }
 
@@ -397,7 +397,7 @@ namespace RC600_Editor.Classes
                     {
                         if (GetSyncLocationSections() && previousSelectedSectionGroupIndex > -1)
                         {
-                            if (_selectedMemoryLocation.SectionGroups.Count > 0)
+                            if (_selectedMemoryLocation.SectionGroups.Count > previousSelectedSectionGroupIndex)
                             {
                                _selectedMemoryLocation.SelectedSectionGroup = _selectedMemoryLocation.SectionGroups[previousSelectedSectionGroupIndex];
                                if (previousSelectedSectionIndex > -1 && _selectedMemoryLocation.SelectedSectionGroup != null && previousSelectedSectionIndex <= _selectedMemoryLocation.SelectedSectionGroup.Sections.Count - 1)
@@ -1223,8 +1223,9 @@ namespace RC600_Editor.Classes
                                 SelectedMemoryLocation = currentSelected;
                         });
                     }
-                }).ContinueWith(_ =>
+                }).ContinueWith(t =>
                 {
+                    t.GetAwaiter().GetResult();
                     var strMessage = $"{droppedMemory.Name.Trim()} moved from memory location {droppedIndex + 1} to {targetIndex + 1}";
                     SendNotificationMessage(NotifyMessageLevel.Information, strMessage);
                     CommonObjectService.LogMessage(NotifyMessageLevel.Information, strMessage);
