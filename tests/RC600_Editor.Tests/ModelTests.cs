@@ -169,6 +169,17 @@ public class ModelTests : IClassFixture<ConnectedFolder>
     }
 
     [Fact]
+    public async Task AnEditorFileWithoutItsLocationsIsWrittenAgainAndTakesNotes()
+    {
+        var folder = new ConnectedFolder();
+        await folder.ConnectAsync(data => File.WriteAllText(Path.Combine(data, "EDITOR.RCE"), "<editor></editor>"));
+        var memory = folder.Select(5);
+        HostPlatform.RunOnUi(() => { memory.Track1Note = "kick on one"; return Task.CompletedTask; });
+
+        ConnectedFolder.Until(() => File.ReadAllText(Path.Combine(folder.Data, "EDITOR.RCE")).Contains("kick on one"));
+    }
+
+    [Fact]
     public void ASystemValueIsSaved()
     {
         var system = _folder.Drive.SystemFile;

@@ -128,8 +128,8 @@ public class RcEditorFile : INotifyPropertyChanged
     {
         var index = Xml.IndexOf("<locations", StringComparison.Ordinal);
 
-        // RestoreFile returns at its first await, so loading goes on before the default file is
-        // written. A file missing both tags starts two restores.
+        // RestoreFile writes the default file before it returns, so loading goes on with the
+        // restored text. A file missing both tags starts two restores.
         if (index == -1) RestoreFile();
         index = Xml.IndexOf("</locations>", StringComparison.Ordinal);
         if (index == -1) RestoreFile();
@@ -297,7 +297,7 @@ public class RcEditorFile : INotifyPropertyChanged
         var min = Math.Min(oldIndex, newIndex);
         var max = Math.Max(oldIndex, newIndex);
 
-        var keys = _locations.Keys.ToList();
+        var keys = _locations.Keys.Where(k => k != ROOTNODENAME && k != SYSTEMNODENAME).ToList();
 
         for (var i = min; i <= max; i++)
         {
@@ -322,15 +322,15 @@ public class RcEditorFile : INotifyPropertyChanged
     /// <summary>
     ///     Restores the file to the default editor XML.
     /// </summary>
-    private async void RestoreFile()
+    private void RestoreFile()
     {
         _restoreCount++;
 
         var backupFileName = FileName;
 
         // Restore the file to the original XML structure.
-        var xml = await CommonObjectService.EditorFileXml();
-        await File.WriteAllTextAsync(backupFileName, xml);
+        var xml = Task.Run(() => CommonObjectService.EditorFileXml()).GetAwaiter().GetResult();
+        File.WriteAllText(backupFileName, xml);
 
         // blank out all the internals.
         Xml = null;
@@ -418,7 +418,7 @@ public class RcEditorFile : INotifyPropertyChanged
             var location = _locations[locationName];
 
             // make sure the node name exists
-            if (!location.Descendants(nodeName).Any()) location.Add(new XElement(nodeName));
+            if (location.Element(nodeName) == null) location.Add(new XElement(nodeName));
 
             var element = location.Element(nodeName);
             var changed = true;
