@@ -146,9 +146,13 @@ public class ModelTests : IClassFixture<ConnectedFolder>
         var memory = _folder.Select(4);
         var before = File.ReadAllText(memory.FileName);
         var playLevel = ConnectedFolder.Value(memory, "TRACK1", "D");
+        var tick = memory.AllValues.First(v => v.ParentNodeName == "TRACK1" && v.IsCheckable && !v.IsChecked);
         HostPlatform.RunOnUi(() =>
         {
             playLevel.Value = 50;
+            // A step on a two-state value moves its tick.
+            tick.IndexUpCommand.Execute(null);
+            Assert.True(tick.IsChecked);
             Assert.True(memory.IsDirty);
             memory.Revert();
             return Task.CompletedTask;

@@ -631,6 +631,12 @@ public class RcValue : INotifyPropertyChanged, IDisposable
                 OnPropertyChanged();
                 OnPropertyChanged(nameof(DisplayValue));
 
+                if (_isCheckable && _isChecked != (_value == ValueDef.MaxValue))
+                {
+                    _isChecked = _value == ValueDef.MaxValue;
+                    OnPropertyChanged(nameof(IsChecked));
+                }
+
                 if (BroadcastOnChange)
                     BroadcastChange();
             }
@@ -916,7 +922,7 @@ public class RcValue : INotifyPropertyChanged, IDisposable
     }
 
     /// <summary>
-    /// Detaches the timer tick and clears NoteUpdated. Errors are kept in LastException instead of
+    /// Detaches the timer tick and the system value handler and clears NoteUpdated. Errors are kept in LastException instead of
     /// being thrown.
     /// </summary>
     public void Unhook()
@@ -924,6 +930,7 @@ public class RcValue : INotifyPropertyChanged, IDisposable
         try
         {
             if (_timer != null) _timer.Tick -= TimerOnTick;
+            if (_systemRcValue != null) _systemRcValue.PropertyChanged -= SystemRcValueOnPropertyChanged;
             NoteUpdated = null;
         }
         catch (Exception ex)
