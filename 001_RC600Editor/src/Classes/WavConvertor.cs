@@ -134,6 +134,8 @@ namespace RC600_Editor.Classes
                 // stage ran.
                 if ((!File.Exists(destinationFilePath)) && (File.Exists(tempFilePath)))
                     File.Copy(tempFilePath, destinationFilePath, true);
+                else if (string.IsNullOrEmpty(tempFilePath))
+                    File.Copy(sourceFilePath, destinationFilePath, true);
 
                 // Every possible intermediate is deleted whether or not its stage ran, so no
                 // temporary files stay next to the destination.
