@@ -60,6 +60,7 @@ namespace RC600_Editor.Classes {
                     maxPlayLevel = Math.Max(maxPlayLevel,wavFile.PlayLevel);
                 }
                 List<IWaveProvider> waveProviders = new List<IWaveProvider>();
+                List<WaveFileReader> readers = new List<WaveFileReader>();
                 try {
                     foreach (WavFile wavFile in wavFiles) {
                         if (wavFile.Exists != true)
@@ -73,6 +74,7 @@ namespace RC600_Editor.Classes {
                         }
 
                         WaveFileReader reader = new WaveFileReader(fileName);
+                        readers.Add(reader);
                         // Example: PlayLevels 50 and 100 give volumes 0.5 and 1.0. If the highest
                         // PlayLevel is 0, this divides by zero in float and yields NaN or
                         // infinity.
@@ -87,10 +89,11 @@ namespace RC600_Editor.Classes {
                 }
                 finally {
                     // Disposing the wrapped provider does not reach the WaveFileReader beneath it,
-                    // so the readers stay open until collected. Deleting the looped files may then
-                    // fail on platforms that lock open files.
+                    // so the readers are disposed directly before the looped files are deleted.
                     foreach (IWaveProvider provider in waveProviders)
                         (provider as IDisposable)?.Dispose();
+                    foreach (WaveFileReader openReader in readers)
+                        openReader.Dispose();
                     foreach (string loopedFile in loopedFiles)
                         File.Delete(loopedFile);
                 }
@@ -191,9 +194,11 @@ namespace RC600_Editor.Classes {
             WaveFileReader reader = new WaveFileReader(fileName);
             double duration = reader.TotalTime.TotalSeconds;
             // Convert.ToInt32 throws if the file holds more samples than an int can store. A file
-            // with zero samples would never reach the target, so the while loop never ends.
+            // with zero samples would never reach the target, so it is rejected.
             int sampleCount = Convert.ToInt32(reader.SampleCount);
             reader.Dispose();
+            if (sampleCount <= 0 && targetSampleCount > 0)
+                throw new InvalidDataException("The file holds no samples to loop: " + fileName);
             List<string> filesToLoop = new List<string>();
             int length = 0;
             while (length < targetSampleCount) {
@@ -315,11 +320,10 @@ namespace RC600_Editor.Classes {
                     double fromBeat = Math.Min(pItem.TargetBeatFrom, pItem.TargetBeatTo);
                     double toBeatCurated=toBeat * pItem.BeatDuration;
                     double fromBeatCurated = fromBeat * pItem.BeatDuration;
-                    // The trim target is toBeat * SamplesPerBeat, the end point measured from the
-                    // file start rather than a length. TrimSampleProvider receives it together
-                    // with the offset.
+                    // The trim target is the length from the (non-negative) start offset to the
+                    // end beat. TrimSampleProvider receives it together with the offset.
                     long offsetSamples = (long)(fromBeat * pItem.SamplesPerBeat);
-                    long subSectionLength = (long)(toBeat * pItem.SamplesPerBeat);
+                    long subSectionLength = (long)(toBeat * pItem.SamplesPerBeat) - Math.Max(offsetSamples, 0);
 
                     if (fromBeatCurated>0 || toBeatCurated<pItem.Duration) {
                         tempFile = Path.GetTempFileName();
