@@ -74,6 +74,9 @@ public class WavStudioTests
         ConnectedFolder.Until(() => session.PaletteItems.Count == 2);
         Assert.Equal(new[] { 120.0, 160.0 }, session.PaletteItems.Select(p => p.Tempo));
 
+        // A tempo of zero is refused.
+        HostPlatform.Execute("enter tempoEntry 0");
+        Assert.Equal(120, session.Tempo);
         HostPlatform.Execute("enter barsEntry 2");
         HostPlatform.Execute("enter beatsEntry 1");
         HostPlatform.Execute("drag a.wav onto Beat 1");

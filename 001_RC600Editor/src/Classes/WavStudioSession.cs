@@ -324,6 +324,8 @@ namespace RC600_Editor.Classes
         /// <param name="wavFileName"></param>
         private async void ImportFile(string wavFileName)
         {
+            try
+            {
             // convert source to WAV if not already
             bool converted = false;
             // Non-wav input is first converted to a temporary WAV, which is deleted once the
@@ -374,6 +376,11 @@ namespace RC600_Editor.Classes
             }
             // No BPM is passed, so AddPaletteItem detects it or asks the user.
             await AddPaletteItem(wavFileName);
+            }
+            catch (Exception ex)
+            {
+                CommonObjectService.ViewModel.SendNotificationMessage(NotifyMessageLevel.Error, ex.Message);
+            }
         }
 
         /// <summary>
@@ -847,9 +854,9 @@ namespace RC600_Editor.Classes
             }
             set
             {
-                // Only the upper bound is enforced, so zero or negative tempos are accepted
-                // despite the message.
-                if(value > 300)
+                // Tempos that round to zero or below, or exceed 300, are rejected; values under 40
+                // are accepted despite the message.
+                if(Math.Round(value,1) <= 0 || value > 300)
                 {
                     LastException = new ArgumentOutOfRangeException("Tempo must be between 40 and 300");
                 }
