@@ -117,6 +117,7 @@ public partial class MemoryPickerDialog : SfPopup
 
 	void listViewLocations_Loaded(object sender, ListViewLoadedEventArgs e)
 	{
+		RefreshRecents();
 		RefreshLocations();
 	}
 
