@@ -631,7 +631,19 @@ namespace RC600_Editor.RCDrummer.Classes
             get { return _notes; }
             set
             {
+                if (_notes != null)
+                {
+                    _notes.CollectionChanged -= OnNotesCollectionChanged;
+                    foreach (var oldNote in _notes)
+                        oldNote.PropertyChanged -= Note_PropertyChanged;
+                }
                 _notes = value;
+                if (_notes != null)
+                {
+                    _notes.CollectionChanged += OnNotesCollectionChanged;
+                    foreach (var newNote in _notes)
+                        newNote.PropertyChanged += Note_PropertyChanged;
+                }
                 OnPropertyChanged(nameof(Notes));
             }
         }
