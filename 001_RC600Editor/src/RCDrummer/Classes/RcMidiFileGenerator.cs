@@ -129,9 +129,8 @@ namespace RC600_Editor.RCDrummer.Classes
             // MIDI stores the denominator as a power of two, so 2 becomes 4 and 3 becomes 8. When
             // there is no event the default is 2, which gives 4/4.
             int timeSignatureDenominator = (int)Math.Pow(2, timeSignatureEvent?.Denominator ?? 2);
-            // Counts the numerator in quarter notes whatever the denominator is. In 6/8 this gives
-            // 576 ticks, not the 288 that CalculateTicksPerBar returns.
-            int ticksPerBar = rcTPQN * timeSignatureNumerator;
+            // Uses the denominator-scaled bar length, so 6/8 gives 288 ticks, matching export.
+            int ticksPerBar = CalculateTicksPerBar(timeSignatureNumerator, timeSignatureDenominator, rcTPQN);
 
             // The default note duration if EndPosition is not available
             int defaultNoteDuration = 4;
@@ -228,9 +227,9 @@ namespace RC600_Editor.RCDrummer.Classes
             for (int i = 0; i < midiNotes.Count - 1; i++)
                 midiNotes[i].Duration = (int)(midiNotes[i + 1].PlayPosition - midiNotes[i].PlayPosition);
 
-            // The last note has no successor, so it gets one 4/4 bar of 384 ticks. This sets
-            // totalTicks and lastBar.
-            midiNotes[^1].Duration = rcTPQN * 4;
+            // The last note has no successor, so it gets one bar of the file's time signature.
+            // This sets totalTicks and lastBar.
+            midiNotes[^1].Duration = ticksPerBar;
 
             long totalTicks = midiNotes[^1].PlayPosition + midiNotes[^1].Duration;
             int totalBars = (int)Math.Ceiling((double)totalTicks / ticksPerBar);
