@@ -24,6 +24,7 @@ namespace RC600_Editor.RCDrummer.Classes
 
         int _grooveTicksOffset;
         int _grooveVelocityOffset;
+        int _grooveVelocityApplied;
 
         public RcMidiNote(int note, int velocity, int duration, long playPosition, int barNumber, int beatNumber, int beatTicks)
         {
@@ -53,6 +54,7 @@ namespace RC600_Editor.RCDrummer.Classes
             BeatTicks = beatTicks;
             _grooveTicksOffset = grooveTicksOffset;
             _grooveVelocityOffset = grooveVelocityOffset;
+            _grooveVelocityApplied = grooveVelocityOffset;
         }
 
         /// <summary>
@@ -196,11 +198,11 @@ namespace RC600_Editor.RCDrummer.Classes
             set
             {
                 /* Remove the existing Velocity offset. This only required to be done if the value is non-zero (after the original value has been changed) */
-                if (_grooveVelocityOffset != 0)
+                if (_grooveVelocityApplied != 0)
                 {
-                    // The removal uses the stored velocity. If clamping cut off part of an earlier
-                    // offset, the base velocity does not come back exactly.
-                    this.velocity -= _grooveVelocityOffset;
+                    // The removal uses the change actually applied after clamping, so the base
+                    // velocity comes back exactly.
+                    this.velocity -= _grooveVelocityApplied;
                 }
 
                 // Update the Groove Velocity offset
@@ -208,7 +210,9 @@ namespace RC600_Editor.RCDrummer.Classes
                 OnPropertyChanged(nameof(GrooveVelocityOffset));
 
                 // Apply new velocity offset
+                int baseVelocity = this.velocity;
                 this.Velocity = Math.Clamp(this.velocity + _grooveVelocityOffset, 1, 127);
+                _grooveVelocityApplied = this.velocity - baseVelocity;
             }
         }
 
@@ -239,6 +243,7 @@ namespace RC600_Editor.RCDrummer.Classes
                 grooveTicksOffset: this.GrooveTicksOffset,
                 grooveVelocityOffset: this.GrooveVelocityOffset
             );
+            clone._grooveVelocityApplied = this._grooveVelocityApplied;
 
             return clone;
         }
