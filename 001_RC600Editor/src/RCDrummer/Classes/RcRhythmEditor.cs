@@ -528,7 +528,7 @@ namespace RC600_Editor.RCDrummer.Classes
 
         public async Task Load(string rhythmFile = null)
         {
-            await Task.Run(() =>
+            await MainThread.InvokeOnMainThreadAsync(() =>
             {
                 try
                 {
@@ -621,7 +621,12 @@ namespace RC600_Editor.RCDrummer.Classes
                         {
                             track.SaveRequired = false;
                             track.IsDirty = true;
+                            // SaveTrack takes its file offset from TrackNo, so it is pointed at
+                            // the slot this track was read from for this write.
+                            int listTrackNo = track.TrackNo;
+                            track.TrackNo = i + 1;
                             SaveTrack(track, warn: false);
+                            track.TrackNo = listTrackNo;
                         }
                     }
 
@@ -744,7 +749,7 @@ namespace RC600_Editor.RCDrummer.Classes
 
         private async void NewTrack()
         {
-            await Task.Run(() =>
+            await MainThread.InvokeOnMainThreadAsync(() =>
             {
                 // Past maxTrackCount, creation is refused. The usable-count check below only
                 // warns.
