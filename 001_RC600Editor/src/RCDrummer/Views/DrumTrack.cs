@@ -53,7 +53,7 @@ public class DrumTrackDrawable : IDrawable
     /// <summary>
     /// Fill colour for beats within the selection range.
     /// </summary>
-    public Color SelectedBackgroundColor = Colors.DodgerBlue;
+    public Color SelectedBackgroundColor = Colors.DodgerBlue.WithAlpha(0.3f);
 
     /// <summary>
     /// Currently selected note (highlighted with a ring), or null if none.

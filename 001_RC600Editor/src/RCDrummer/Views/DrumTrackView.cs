@@ -1009,7 +1009,7 @@ namespace RC600_Editor.RCDrummer.Views
 
         public static readonly BindableProperty SelectedBackgroundColorProperty =
             BindableProperty.Create(nameof(SelectedBackgroundColor), typeof(Color), typeof(DrumTrackView),
-                Colors.DodgerBlue, BindingMode.OneWay,
+                Colors.DodgerBlue.WithAlpha(0.3f), BindingMode.OneWay,
                 propertyChanged: (b, o, n) =>
                 {
                     var v = (DrumTrackView)b;
