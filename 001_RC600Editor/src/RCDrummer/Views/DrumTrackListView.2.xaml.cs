@@ -156,7 +156,7 @@ public partial class DrumTrackListView : ContentView
         if (_showListTrackUpDown == newPosView && isAnim == false)
             return;
 
-        if (_showListTrackUpDownEndX >= 0 && _showListTrackUpDownEndX < 43)
+        if (_showListTrackUpDownEndX < 0 || _showListTrackUpDownEndX > _showListTrackUpDownWitdh)
             return;
 
         if (_showListTrackUpDown == false)
