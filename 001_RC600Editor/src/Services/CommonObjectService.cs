@@ -322,7 +322,7 @@ internal static class CommonObjectService
             // Clear shared dictionary caches when changing hardware (e.g., switching between RC-500 and RC-600)
             // Since FactoryDefaultsCache is static and shared,
             // we must clear it when the hardware model changes to prevent stale cross-hardware defaults
-            if (_previousHardwareName is not null && _previousHardwareName != value)
+            if (_hardwareName != value)
             {
                 FactoryDefaultsCache.Clear();
                 _factoryMemoryDocument = null;
