@@ -213,7 +213,7 @@ namespace RC600_Editor.Services
                     {
                         // The new provider is wired to the output before the old one is disposed;
                         // a disposed provider's Read returns 0.
-                        var newProvider = new SynthesizerAudioProvider(synth);
+                        var newProvider = new SynthesizerAudioProvider(synth, _synthLock);
                         // A fresh device is opened on first use or when reuse is not requested. A
                         // reused WaveOutEvent keeps its original latency and buffer count.
                         if (!reuseWaveOut || _waveOut is null)
@@ -551,37 +551,37 @@ namespace RC600_Editor.Services
                         case NoteOnEvent noteOn:
                             if (noteOn.Velocity > 0)
                             {
-                                if (noteOn.Channel < 16)
-                                    _synthesizer.NoteOn(noteOn.Channel, noteOn.NoteNumber, noteOn.Velocity);
+                                if (noteOn.Channel <= 16)
+                                    _synthesizer.NoteOn(noteOn.Channel - 1, noteOn.NoteNumber, noteOn.Velocity);
                             }
                             else
                             {
                                 // NoteOn with velocity 0 is equivalent to NoteOff
-                                if (noteOn.Channel < 16)
-                                    _synthesizer.NoteOff(noteOn.Channel, noteOn.NoteNumber);
+                                if (noteOn.Channel <= 16)
+                                    _synthesizer.NoteOff(noteOn.Channel - 1, noteOn.NoteNumber);
                             }
                             break;
 
                         case NoteEvent noteEvent:
                             if (noteEvent.CommandCode == MidiCommandCode.NoteOff)
                             {
-                                if (noteEvent.Channel < 16)
-                                    _synthesizer.NoteOff(noteEvent.Channel, noteEvent.NoteNumber);
+                                if (noteEvent.Channel <= 16)
+                                    _synthesizer.NoteOff(noteEvent.Channel - 1, noteEvent.NoteNumber);
                             }
                             break;
 
                         // 176 is the MIDI control-change status (0xB0) and 192 the program-change
-                        // status (0xC0), each with the channel in the low four bits.
+                        // status (0xC0); the synthesizer takes the channel apart, counted from 0.
                         case ControlChangeEvent controlChange:
                             // Handle CC messages (volume, pan, etc.)
-                            if (controlChange.Channel < 16)
-                                _synthesizer.ProcessMidiMessage(controlChange.Channel, 176 | controlChange.Channel, (int)controlChange.Controller, controlChange.ControllerValue);
+                            if (controlChange.Channel <= 16)
+                                _synthesizer.ProcessMidiMessage(controlChange.Channel - 1, 176, (int)controlChange.Controller, controlChange.ControllerValue);
                             break;
 
                         case PatchChangeEvent patchChange:
                             // Handle program changes
-                            if (patchChange.Channel < 16)
-                                _synthesizer.ProcessMidiMessage(patchChange.Channel, 192 | patchChange.Channel, patchChange.Patch, 0);
+                            if (patchChange.Channel <= 16)
+                                _synthesizer.ProcessMidiMessage(patchChange.Channel - 1, 192, patchChange.Patch, 0);
                             break;
                     }
                 }
@@ -632,7 +632,7 @@ namespace RC600_Editor.Services
                     for (int channel = 0; channel < 16; channel++)
                     {
                         // Controller 123 is MIDI All Notes Off, sent here on all 16 channels.
-                        _synthesizer.ProcessMidiMessage(channel, 176 | channel, 123, 0);
+                        _synthesizer.ProcessMidiMessage(channel, 176, 123, 0);
                     }
                 }
             }
@@ -689,6 +689,7 @@ namespace RC600_Editor.Services
     {
         private readonly Synthesizer _synthesizer;
         private readonly WaveFormat _waveFormat;
+        private readonly object _renderLock = new();
         private bool _disposed = false;
 
         /// <summary>
@@ -710,6 +711,11 @@ namespace RC600_Editor.Services
             _waveFormat = WaveFormat.CreateIeeeFloatWaveFormat(synthesizer.SampleRate, 2);
         }
 
+        internal SynthesizerAudioProvider(Synthesizer synthesizer, object renderLock) : this(synthesizer)
+        {
+            _renderLock = renderLock ?? throw new ArgumentNullException(nameof(renderLock));
+        }
+
         /// <summary>
         /// Reads audio data from MeltySynth and converts it to the format expected by NAudio.
         /// </summary>
@@ -727,7 +733,10 @@ namespace RC600_Editor.Services
             if (_left.Length < samplePairs) _left = new float[samplePairs];
             if (_right.Length < samplePairs) _right = new float[samplePairs];
 
-            _synthesizer.Render(_left.AsSpan(0, samplePairs), _right.AsSpan(0, samplePairs));
+            lock (_renderLock)
+            {
+                _synthesizer.Render(_left.AsSpan(0, samplePairs), _right.AsSpan(0, samplePairs));
+            }
 
             // IMPORTANT: NAudio expects interleaved [L0,R0,L1,R1,...] 32‑bit float
             var dst = buffer.AsSpan(offset, samplePairs * 8);
