@@ -215,6 +215,8 @@ public partial class MemoryManagerPage : ContentView, IHostedView
         bankD.Children.Add(BoundCheckBox(nameof(MemoryManagerSettings.IFx_BankD_PedalA)));
         bankD.Children.Add(BoundCheckBox(nameof(MemoryManagerSettings.IFx_BankD_PedalB)));
         bankD.Children.Add(BoundCheckBox(nameof(MemoryManagerSettings.IFx_BankD_PedalC)));
+        bankD.Children.Add(BoundCheckBox(nameof(MemoryManagerSettings.IFx_BankD_PedalD)));
+        bankD.Children.Add(BoundButton("All", nameof(MemoryManagerSettings.ToggleAlliFxBankDCommand)));
         root.Children.Add(bankD);
 
         return root;
