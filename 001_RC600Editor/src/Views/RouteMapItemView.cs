@@ -143,12 +143,12 @@ namespace RC600_Editor.Views {
             if (item.IsVisible) ports.Add(new PortModel("FX2L", "FX 2 Left", PortLane.Middle, PortSide.Left, PortRole.Source, false));
             if (item.IsVisible) ports.Add(new PortModel("FX2R", "FX 2 Right", PortLane.Middle, PortSide.Right, PortRole.Source, false));
             // Main, submix and submix 2 rows appear only when the item shows their right channel,
-            // so a hidden right box also hides the left port.
-            if (item.ShowMainRight) ports.Add(new PortModel("MainL", "Main L", PortLane.RowMain, PortSide.Left, PortRole.Dest, item.RouteMainLeftBool));
+            // and a left port also appears whenever its own route is enabled.
+            if (item.ShowMainRight || item.RouteMainLeftBool) ports.Add(new PortModel("MainL", "Main L", PortLane.RowMain, PortSide.Left, PortRole.Dest, item.RouteMainLeftBool));
             if (item.ShowMainRight) ports.Add(new PortModel("MainR", "Main R", PortLane.RowMain, PortSide.Right, PortRole.Dest, item.RouteMainRightBool));
-            if (item.ShowSub1Right) ports.Add(new PortModel("S1L", "Submix L", PortLane.RowSub1, PortSide.Left, PortRole.Dest, item.RouteSub1LeftBool));
+            if (item.ShowSub1Right || item.RouteSub1LeftBool) ports.Add(new PortModel("S1L", "Submix L", PortLane.RowSub1, PortSide.Left, PortRole.Dest, item.RouteSub1LeftBool));
             if (item.ShowSub1Right) ports.Add(new PortModel("S1R", "Submix R", PortLane.RowSub1, PortSide.Right, PortRole.Dest, item.RouteSub1RightBool));
-            if (item.ShowSub2Right) ports.Add(new PortModel("S2L", "Submix 2 L", PortLane.RowSub2, PortSide.Left, PortRole.Dest, item.RouteSub2LeftBool));
+            if (item.ShowSub2Right || item.RouteSub2LeftBool) ports.Add(new PortModel("S2L", "Submix 2 L", PortLane.RowSub2, PortSide.Left, PortRole.Dest, item.RouteSub2LeftBool));
             if (item.ShowSub2Right) ports.Add(new PortModel("S2R", "Submix 2 R", PortLane.RowSub2, PortSide.Right, PortRole.Dest, item.RouteSub2RightBool));
             // Both phones ports carry the same flag, so left and right are always connected
             // together.
