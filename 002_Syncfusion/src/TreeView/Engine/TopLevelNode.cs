@@ -269,12 +269,11 @@ namespace Syncfusion.TreeView.Engine
                 {
                     var currentNode = rootNodesList[i];
                     // A filtered-out root takes no row, but its visible descendants are counted
-                    // even when it is collapsed; CountVisibleNodes counts them only when expanded,
-                    // so the two can disagree.
+                    // only when it is expanded, matching CountVisibleNodes.
                     if (currentNode.IsFilteredOut)
                     {
                         // For filtered out nodes, count only their visible descendants
-                        if (currentNode.ChildNodes != null && currentNode.ChildNodes.Count > 0)
+                        if (currentNode.IsExpanded && currentNode.ChildNodes != null && currentNode.ChildNodes.Count > 0)
                         {
                             index += CountVisibleNodes(currentNode.ChildNodes);
                         }
