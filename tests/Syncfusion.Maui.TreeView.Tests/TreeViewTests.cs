@@ -81,6 +81,10 @@ public class TreeViewTests
 
         tree.ExpandAll();
         Assert.Equal("Music,Rock,Jazz,Bebop,Pictures,Holiday", Rows(tree));
+
+        // A plain list that raises no changes gives its node children too.
+        var plain = Show(new SfTreeView { ChildPropertyName = "Children", ItemsSource = new[] { new { Name = "Box", Children = new List<string> { "Lid" } } } });
+        Assert.True(plain.Nodes[0].HasChildNodes);
     }
 
     [Fact]

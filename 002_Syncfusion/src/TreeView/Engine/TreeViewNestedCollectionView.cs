@@ -77,8 +77,8 @@ namespace Syncfusion.TreeView.Engine
                         if (hierarchyPropertyDescriptor == null)
                             e.ChildItems = GetChildSource(e.ParentItem, treeView?.ChildPropertyName);
                         // A child source that raises collection changes keeps the node expandable
-                        // even while empty; any other source, including null, does not.
-                        if (e.ChildItems is INotifyCollectionChanged)
+                        // even while empty; any other source does so only when it has items.
+                        if (e.ChildItems is INotifyCollectionChanged || (e.ChildItems != null && e.ChildItems.Cast<object>().Any()))
                             e.ParentNode.HasChildNodes = true;
                         else
                             e.ParentNode.HasChildNodes = false;
