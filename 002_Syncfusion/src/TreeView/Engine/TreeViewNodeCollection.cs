@@ -148,14 +148,15 @@ namespace Syncfusion.TreeView.Engine
             {
                 if (e.NewItems != null)
                 {
+                    var insertIndex = e.NewStartingIndex;
                     foreach (object item in e.NewItems)
                     {
                         // New child nodes sit one level below the parent; nodes with no parent are
                         // roots at level 0.
                         var level = ParentNode == null ? 0 : ParentNode.Level + 1;
-                        var node = new TreeViewNode(item, level, false, this.ParentNode, e.NewStartingIndex);
-                        // Every item in a multi-item add is inserted at the same starting index.
-                        this.Insert(e.NewStartingIndex, node);
+                        var node = new TreeViewNode(item, level, false, this.ParentNode, insertIndex);
+                        // Items in a multi-item add are inserted at consecutive indexes from the starting index.
+                        this.Insert(insertIndex++, node);
                     }
                 }
             }
@@ -411,6 +412,7 @@ namespace Syncfusion.TreeView.Engine
             base[index].ParentNode = this.ParentNode;
             if (this.ParentNode == null)
             {
+                UnWireEvents(item);
                 WireEvents(item);
             }
 
