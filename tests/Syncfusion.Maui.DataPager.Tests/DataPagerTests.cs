@@ -113,6 +113,10 @@ public class DataPagerTests
         Assert.Equal(new[] { (0, 10), (90, 10) }, asked);
         Assert.Equal(9, pager.PageIndex);
         Assert.Equal(90, source.CurrentPage[0]);
+
+        // A longer answer fills one page only.
+        source.LoadDynamicItems(0, Enumerable.Range(0, 50).Cast<object>());
+        Assert.Equal(10, source.CurrentPage.Count);
     }
 
     [Fact]

@@ -281,9 +281,9 @@ namespace Syncfusion.Maui.DataPager
             var enumerator = items.GetEnumerator();
             try
             {
-                // Up to MaxItemsCount - startIndex items are taken, not one page, so a longer
-                // sequence fills the page past PageSize.
-                for (int index = startIndex; index < _maxItemsCount; index++)
+                // At most one page of items is taken, and never past MaxItemsCount.
+                var endIndex = _pageSize > 0 ? (int)Math.Min((long)_maxItemsCount, (long)startIndex + _pageSize) : _maxItemsCount;
+                for (int index = startIndex; index < endIndex; index++)
                 {
                     if (!enumerator.MoveNext())
                     {
