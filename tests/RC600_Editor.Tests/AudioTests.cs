@@ -6,7 +6,7 @@ using RC600_Editor.ViewModels;
 
 namespace RC600_Editor.Tests;
 
-/// <summary>J18-J20: the audio manager on a stand-in folder (WAVs on memory 1's tracks 1 and 2), checking what it plays and writes.</summary>
+/// <summary>The audio manager on a stand-in folder (WAVs on memory 1's tracks 1 and 2), checking what it plays and writes.</summary>
 public class AudioTests : IAsyncLifetime
 {
     private readonly ConnectedFolder _folder = new();
@@ -58,7 +58,7 @@ public class AudioTests : IAsyncLifetime
     private static string Track(string xml, string parent, string name) => System.Xml.Linq.XElement.Parse(ConnectedFolder.Node(xml, parent, name)).Value;
 
     [Fact]
-    public void J18_PlayAllAndStopAllThenPlaySelectedPlaysOneTrackToItsEnd()
+    public void PlayAllAndStopAllThenPlaySelectedPlaysOneTrackToItsEnd()
     {
         var memory = Open(1);
         var (t1, t2) = (memory.WavFiles[0], memory.WavFiles[1]);
@@ -79,7 +79,7 @@ public class AudioTests : IAsyncLifetime
     }
 
     [Fact]
-    public void J19_ImportedWavOfAnotherFormatEndsInTheDevicesFormatAndLoopLengthWithTheMemoryUpdated()
+    public void ImportedWavOfAnotherFormatEndsInTheDevicesFormatAndLoopLengthWithTheMemoryUpdated()
     {
         var memory = Open(2);
         // 2.501 s: a 96 BPM measure (2.5 s = 110250 samples) and a little more.
@@ -102,7 +102,7 @@ public class AudioTests : IAsyncLifetime
     }
 
     [Fact]
-    public void J19_AWavOfAnotherTempoThanTheOtherTracksLeavesTheMasterTempo()
+    public void AWavOfAnotherTempoThanTheOtherTracksLeavesTheMasterTempo()
     {
         var memory = Open(1);
         // A 96 BPM measure (2.5 s); track 2 keeps its 120 BPM one.
@@ -140,7 +140,7 @@ public class AudioTests : IAsyncLifetime
     }
 
     [Fact]
-    public void J20_BounceMixesTheTracksIntoATrackDeleteRemovesAWavAndEditOpensOne()
+    public void BounceMixesTheTracksIntoATrackDeleteRemovesAWavAndEditOpensOne()
     {
         HostPlatform.RunOnUi(() => Task.FromResult(_folder.Services.GetRequiredService<MainViewModel>().HasAssociatedEditorWav = true));
         // The setting is read as a memory is selected, and the drive opened on memory 1.

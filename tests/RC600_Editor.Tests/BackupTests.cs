@@ -6,7 +6,7 @@ using RC600_Editor.ViewModels;
 
 namespace RC600_Editor.Tests;
 
-/// <summary>The home page's user files (J29): back up, load (restore), sync to the looper, reload.</summary>
+/// <summary>The home page's user files: back up, load (restore), sync to the looper, reload.</summary>
 public class BackupTests
 {
     private ConnectedFolder _folder;

@@ -103,7 +103,7 @@ public class DialogTests
         Assert.Equal(-1, dialog.ManualBpm);
     }
 
-    /// <summary>J3 from the home page: remove takes a path out, a row click connects to it, and the list lasts to the next start.</summary>
+    /// <summary>The connection history from the home page: remove takes a path out, a row click connects to it, and the list lasts to the next start.</summary>
     [Fact]
     public void ConnectionHistoryRowIsChosenOrRemovedAndKept()
     {

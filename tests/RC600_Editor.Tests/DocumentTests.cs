@@ -17,7 +17,7 @@ public class DocumentFolder : ConnectedFolder, IAsyncLifetime
     });
 }
 
-/// <summary>The compare (J13) and documentation (J14) workbooks, from the memory page's menu and the home page.</summary>
+/// <summary>The compare and documentation workbooks, from the memory page's menu and the home page.</summary>
 public class DocumentTests : IClassFixture<DocumentFolder>
 {
     private readonly DocumentFolder _folder;

@@ -68,7 +68,7 @@ public class DrumEditorTests
     }
 
     [Fact]
-    public void J22_TracksLoadAndAreMadeRenamedMovedCopiedDeletedAndSaved()
+    public void TracksLoadAndAreMadeRenamedMovedCopiedDeletedAndSaved()
     {
         var editor = Open();
         Assert.Equal(["ROCK BEAT", "SHUFFLE", "HALF TIME"], editor.TrackNames);
@@ -103,7 +103,7 @@ public class DrumEditorTests
     }
 
     [Fact]
-    public void J22_APickedRhythmFileLoadsAndSavingOneTrackStopsAtTheDemoGate()
+    public void APickedRhythmFileLoadsAndSavingOneTrackStopsAtTheDemoGate()
     {
         var editor = Open();
         var picked = Path.GetFullPath(Path.Combine(_roland, "..", "PICKED.RC0"));
@@ -123,7 +123,7 @@ public class DrumEditorTests
     }
 
     [Fact]
-    public void J23_ABeatToggledOnTheGridAndTheBarsAreSaved()
+    public void ABeatToggledOnTheGridAndTheBarsAreSaved()
     {
         var editor = Open();
         var part = editor.SelectedTrack.SelectedTrackPart;
@@ -144,7 +144,7 @@ public class DrumEditorTests
     }
 
     [Fact]
-    public void J23_PartEditsQuantizeCropCopyPasteAndReload()
+    public void PartEditsQuantizeCropCopyPasteAndReload()
     {
         var editor = Open();
         var part = editor.SelectedTrack.SelectedTrackPart;
@@ -168,7 +168,7 @@ public class DrumEditorTests
     }
 
     [Fact]
-    public void J23_APartPastedOnAPartWithTheSameNotesHoldsEachNoteOnce()
+    public void APartPastedOnAPartWithTheSameNotesHoldsEachNoteOnce()
     {
         var editor = Open();
         var track = editor.SelectedTrack;
@@ -185,7 +185,7 @@ public class DrumEditorTests
     }
 
     [Fact]
-    public void J24_AFileThatIsNoMidiFileIsReportedAndTheProgramGoesOn()
+    public void AFileThatIsNoMidiFileIsReportedAndTheProgramGoesOn()
     {
         var editor = Open();
         var notes = new List<string>();
@@ -202,7 +202,7 @@ public class DrumEditorTests
     }
 
     [Fact]
-    public void J24_J25_ATrackAndAPartGoOutAsMidiAndComeBackAsANewTrack()
+    public void ATrackAndAPartGoOutAsMidiAndComeBackAsANewTrack()
     {
         var editor = Open();
         var folder = Directory.CreateDirectory(Path.Combine(_roland, "..", "midi")).FullName;
@@ -230,7 +230,7 @@ public class DrumEditorTests
     }
 
     [Fact]
-    public void J26_TrackAndNotePlayOnTheChosenPortAndTheInternalSynthPlaysAPart()
+    public void TrackAndNotePlayOnTheChosenPortAndTheInternalSynthPlaysAPart()
     {
         var editor = Open();
         Run(() => editor.SelectedRhythmMidiDevice = editor.AvailableMidiDevices.First(d => d.Name == "RC-600"));
@@ -263,7 +263,7 @@ public class DrumEditorTests
     }
 
     [Fact]
-    public void J26_ThePartsStopAndAChangeOfTrackEndPlaybackOnThePort()
+    public void ThePartsStopAndAChangeOfTrackEndPlaybackOnThePort()
     {
         var editor = Open();
         Run(() => editor.SelectedRhythmMidiDevice = editor.AvailableMidiDevices.First(d => d.Name == "RC-600"));
@@ -285,7 +285,7 @@ public class DrumEditorTests
     }
 
     [Fact]
-    public void J27_RhythmFileIsPushedToAndPulledFromTheLooper()
+    public void RhythmFileIsPushedToAndPulledFromTheLooper()
     {
         var editor = Open();
         var mount = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rc600-looper-" + Guid.NewGuid().ToString("N"))).FullName;

@@ -5,7 +5,7 @@ using RC600_Editor.ViewModels;
 
 namespace RC600_Editor.Tests;
 
-/// <summary>J30: the licence on the about page; the licence server here refuses every check.</summary>
+/// <summary>The licence on the about page; the licence server here refuses every check.</summary>
 public class LicenceTests
 {
     private static string Stored(string key) => HostPlatform.RunOnUi(() => SecureStorage.Default.GetAsync(key));
@@ -100,7 +100,7 @@ public class DemoGateTests : IClassFixture<ConnectedFolder>
         settings.ActionTargets = "2";
         var target = File.ReadAllText(_folder.Memory(2).FileName);
 
-        // J15 and J16.
+        // The memory manager's update and sync push.
         Assert.Equal("Update targets is disabled when in demo mode.", Refused(() => settings.UpdateTargetsCommand.Execute(null)));
         Assert.Equal(target, File.ReadAllText(_folder.Memory(2).FileName));
         Assert.Equal("Update targets is disabled when in demo mode.", Refused(() => settings.SyncPushCommand.Execute(null), confirm: true));

@@ -8,7 +8,7 @@ using RC600_Editor.ViewModels;
 namespace RC600_Editor.Tests;
 
 /// <summary>
-/// Reorder (J8), copy and paste (J9), factory reset and delete WAVs (J10) and sync with the looper (J11), from the
+/// Reorder, copy and paste, factory reset and delete WAVs and sync with the looper, from the
 /// memory page's menu and the system page, each on a fresh stand-in folder whose memories 1 and 2 have WAVs.
 /// </summary>
 public class MemoryActionsTests : IAsyncLifetime
@@ -73,7 +73,7 @@ public class MemoryActionsTests : IAsyncLifetime
     }
 
     [Fact]
-    public void J8_ADropAsksBeforeALargeMoveThenRenumbersFilesWavsAndNotes_AShiftMovesOneWithoutAsking()
+    public void ADropAsksBeforeALargeMoveThenRenumbersFilesWavsAndNotes_AShiftMovesOneWithoutAsking()
     {
         var first = _folder.Select(1);
         var wav = File.ReadAllBytes(Wavs(1, 1)[0]);
@@ -106,7 +106,7 @@ public class MemoryActionsTests : IAsyncLifetime
     }
 
     [Fact]
-    public void J9_CopyPutsTheTickedMemoriesOnTheClipboardAndPasteReplacesMemoriesAndWavsFromTheSelectedOn()
+    public void CopyPutsTheTickedMemoriesOnTheClipboardAndPasteReplacesMemoriesAndWavsFromTheSelectedOn()
     {
         // The selected memory's row is ticked; memory 2's row is ticked by its box.
         HostPlatform.Execute("click MEMORY001");
@@ -126,7 +126,7 @@ public class MemoryActionsTests : IAsyncLifetime
     }
 
     [Fact]
-    public void J10_FactoryResetWritesTheFactoryMemoryAndDeleteRemovesTheWavsAfterAsking()
+    public void FactoryResetWritesTheFactoryMemoryAndDeleteRemovesTheWavsAfterAsking()
     {
         _folder.Select(1);
         Menu("MEMORYEDITOR_MENU_FACTORY_RESET");
@@ -145,7 +145,7 @@ public class MemoryActionsTests : IAsyncLifetime
     }
 
     [Fact]
-    public void J11_AnEditedMemoryIsSavedAndPushed_ItsNoteShowsItsText_ViewingAMemoryChangesNoValue()
+    public void AnEditedMemoryIsSavedAndPushed_ItsNoteShowsItsText_ViewingAMemoryChangesNoValue()
     {
         WithLooper(looper =>
         {
@@ -169,7 +169,7 @@ public class MemoryActionsTests : IAsyncLifetime
     }
 
     [Fact]
-    public void J11_SyncPushesAndPullsMemoriesAndTheSystemFileWithTheLooper_NotAMemoryWithUnsavedChanges()
+    public void SyncPushesAndPullsMemoriesAndTheSystemFileWithTheLooper_NotAMemoryWithUnsavedChanges()
     {
         // The looper's memory 2 has a WAV on track 3 alone, its memory 1 none.
         WithLooper(looper =>
@@ -213,7 +213,7 @@ public class MemoryActionsTests : IAsyncLifetime
     }
 
     [Fact]
-    public void J11_APulledMemoryShowsTheLoopersNameAndKeepsItThroughASave()
+    public void APulledMemoryShowsTheLoopersNameAndKeepsItThroughASave()
     {
         WithLooper(looper =>
         {
@@ -233,7 +233,7 @@ public class MemoryActionsTests : IAsyncLifetime
     }
 
     [Fact]
-    public void J7_APulledSystemFileShowsItsValuesOnTheSystemPage()
+    public void APulledSystemFileShowsItsValuesOnTheSystemPage()
     {
         WithLooper(looper =>
         {

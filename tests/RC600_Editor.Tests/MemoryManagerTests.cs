@@ -8,7 +8,7 @@ using static RC600_Editor.Tests.MemoryManagerTests;
 
 namespace RC600_Editor.Tests;
 
-/// <summary>The memory manager (J15, J16, J17) through its page, from the program's start.</summary>
+/// <summary>The memory manager through its page, from the program's start.</summary>
 public class MemoryManagerTests
 {
     internal static IServiceProvider _services;

@@ -10,7 +10,7 @@ using Syncfusion.Maui.Rotator;
 
 namespace RC600_Editor.Tests;
 
-/// <summary>The settings, log, help, what's new, community, video pages and the home page's links (J31, J33-J36).</summary>
+/// <summary>The settings, log, help, what's new, community, video pages and the home page's links.</summary>
 public class PagesTests
 {
     private static T Get<T>(Window window) => window.Handler.MauiContext.Services.GetRequiredService<T>();

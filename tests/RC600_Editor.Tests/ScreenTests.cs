@@ -24,13 +24,13 @@ public class ScreenTests
     {
         var services = StartTests.Start().Handler!.MauiContext!.Services;
         ConnectedFolder.Until(() => HostPlatform.Show().Contains("HomePage"));
-        // J1: the folder prompt is answered; the memories show.
+        // The folder prompt is answered; the memories show.
         HostPlatform.Picks.Enqueue(Rc600Device.Rc600Folder.Create(Path.Combine(Path.GetTempPath(), "rc600-views-" + Guid.NewGuid().ToString("N"))));
         HostPlatform.Execute("click browseForFolderButton");
         // The memory list, not the home page's memory pickers that show first.
         ConnectedFolder.Until(() => HostPlatform.Show() is var screen && screen.Contains("#memoryList") && screen.Contains("Label Text=\"MEMORY099\""));
 
-        // J4: selecting a memory shows its values; J5: a changed value, a new name and save rewrite its file.
+        // Selecting a memory shows its values; a changed value, a new name and save rewrite its file.
         var viewModel = services.GetRequiredService<MainViewModel>();
         // The drive opens on the memory the device had last; then one is chosen.
         ConnectedFolder.Until(() => viewModel.ConnectedDrive.SelectedMemoryLocation?.IsFullyInitialized == true);
@@ -46,11 +46,11 @@ public class ScreenTests
         var xml = File.ReadAllText(memory.FileName);
         Assert.Equal(changed, ConnectedFolder.Node(xml, tempo.ParentNodeName, tempo.Name));
         Assert.Equal("NEW NAME", memory.Name);
-        // J6: the memory's note is kept in the notes file.
+        // The memory's note is kept in the notes file.
         HostPlatform.Execute("enter memoryNotes a song note");
         ConnectedFolder.Until(() => File.ReadAllText(Path.Combine(Path.GetDirectoryName(memory.FileName)!, "EDITOR.RCE")).Contains("a song note"));
 
-        // J7: the system page, reached through NavigateCommand, saves a changed value.
+        // The system page, reached through NavigateCommand, saves a changed value.
         viewModel.NavigateCommand.Execute("SystemPage");
         ConnectedFolder.Until(() => HostPlatform.Show().Contains("SystemPage"));
         var system = viewModel.ConnectedDrive.SystemFile;

@@ -5,7 +5,7 @@ using RC600_Editor.ViewModels;
 
 namespace RC600_Editor.Tests;
 
-/// <summary>The set manager (J28): set lists kept in SETLISTn folders of the connected location, from its own menus.</summary>
+/// <summary>The set manager: set lists kept in SETLISTn folders of the connected location, from its own menus.</summary>
 public class SetListTests : IClassFixture<ConnectedFolder>
 {
     private readonly ConnectedFolder _folder;

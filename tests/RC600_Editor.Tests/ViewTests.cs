@@ -44,7 +44,7 @@ public class ViewTests
     }
 }
 
-/// <summary>The views that show a connected folder: the memory page's task views (J4), the home page's way to the memory manager.</summary>
+/// <summary>The views that show a connected folder: the memory page's task views, the home page's way to the memory manager.</summary>
 public class ConnectedViewTests(ConnectedFolder folder) : IClassFixture<ConnectedFolder>
 {
     private static T Shown<T>(View page) => page.GetVisualTreeDescendants().OfType<T>().Single();

@@ -6,7 +6,7 @@ using RC600_Editor.ViewModels;
 
 namespace RC600_Editor.Tests;
 
-/// <summary>J21: the WAV studio's actions through its page, checking the files they write.</summary>
+/// <summary>The WAV studio's actions through its page, checking the files they write.</summary>
 public class WavStudioTests
 {
     private static MainViewModel ViewModel => Application.Current!.Windows[0].Handler!.MauiContext!.Services.GetRequiredService<MainViewModel>();

@@ -77,7 +77,7 @@ public partial class MainViewModel
         else Preferences.Default.Set(key, value?.ToString());
     }
 
-    /// <summary>Asks for a folder that holds the looper's files and connects to it (J1).</summary>
+    /// <summary>Asks for a folder that holds the looper's files and connects to it.</summary>
     [RelayCommand]
     private async Task BrowseForFolder()
     {
@@ -85,7 +85,7 @@ public partial class MainViewModel
         if (!string.IsNullOrEmpty(location)) await ConnectAsync(location);
     }
 
-    /// <summary>Connects to a location chosen from the connection history (J3).</summary>
+    /// <summary>Connects to a location chosen from the connection history.</summary>
     [RelayCommand]
     private async Task SelectFromHistory()
     {
