@@ -396,7 +396,7 @@ namespace RC600_Editor.RCDrummer.Classes
         {
             // Uses the denominator-scaled bar length, so the bar offsets in multi-part output
             // follow the real time signature.
-            int ticksPerBar = CalculateTicksPerBar(trackPart.TimeSignatureBeats, trackPart.TimeSignatureBar, 96);
+            int ticksPerBar = CalculateTicksPerBar(trackPart.TimeSignatureBeats, trackPart.TimeSignatureBar, RcRhythmEditor.rhythmFileTicksPerBeat);
 
             // Apply offset for cumulative bar positions
             long offsetTicks = offsetBars * ticksPerBar;

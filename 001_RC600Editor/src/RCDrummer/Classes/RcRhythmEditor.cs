@@ -595,7 +595,7 @@ namespace RC600_Editor.RCDrummer.Classes
                             Array.Resize(ref thisTrackData, rhythmFileTrackSize);
                         }
                         byte[] nameData = new byte[rhythmFileTrackNameSize];
-                        Array.Copy(thisTrackData, 0, nameData, 0, 12);
+                        Array.Copy(thisTrackData, 0, nameData, 0, rhythmFileTrackNameSize);
                         string name = Encoding.ASCII.GetString(nameData);
                         name = Regex.Replace(name, @"[^\u0020-\u007E]", ""); // remove non-printable characters
                         // A slot whose 12-byte name is empty or holds only non-printable bytes is
@@ -1125,7 +1125,7 @@ namespace RC600_Editor.RCDrummer.Classes
                 {
                     // The output always has all 50 slots, 12 + 40184 * 50 = 2009212 bytes. Unused
                     // slots stay zero, and Load skips them because their names are empty.
-                    int fileSize = rhythmFileHeaderSize + (RcRhythmEditor.rhythmFileTrackSize * 50); // 50 = max tracks
+                    int fileSize = rhythmFileHeaderSize + (RcRhythmEditor.rhythmFileTrackSize * maxTrackCount);
                     byte[] fullFile = Array.Empty<byte>();
                     if (fullFile.Length < fileSize)
                         Array.Resize(ref fullFile, fileSize);

@@ -282,7 +282,7 @@ namespace Syncfusion.Maui.DataPager
             try
             {
                 // At most one page of items is taken, and never past MaxItemsCount.
-                var endIndex = _pageSize > 0 ? (int)Math.Min((long)_maxItemsCount, (long)startIndex + _pageSize) : _maxItemsCount;
+                var endIndex = _pageSize > 0 ? (int)Math.Min(_maxItemsCount, (long)startIndex + _pageSize) : _maxItemsCount;
                 for (int index = startIndex; index < endIndex; index++)
                 {
                     if (!enumerator.MoveNext())
