@@ -14,7 +14,6 @@ namespace RC600_Editor.Classes
     {
         private readonly Stopwatch _stopwatch;
         private static readonly long PerformanceFrequency;
-        private static bool _highResolutionEnabled = false;
         private static int _activeTimerCount = 0;
 
         // Windows API imports for high-resolution timing
@@ -51,7 +50,6 @@ namespace RC600_Editor.Classes
                 // to the requested time. Dispose pairs this with timeEndPeriod(1), and the static
                 // count of live timers limits it to one call while any timer is alive.
                 timeBeginPeriod(1); // Set timer resolution to 1ms
-                _highResolutionEnabled = true;
             }
         }
 
@@ -184,7 +182,6 @@ namespace RC600_Editor.Classes
                 if (Interlocked.Decrement(ref _activeTimerCount) == 0)
                 {
                     timeEndPeriod(1);
-                    _highResolutionEnabled = false;
                 }
             }
         }
