@@ -229,6 +229,13 @@ public class MemoryActionsTests : IAsyncLifetime
             HostPlatform.Execute("click saveButton");
             ConnectedFolder.Until(() => !third.IsDirty);
             Assert.Equal("LEMORY003", Name(third.FileName));
+
+            // A pull of a memory the looper lacks stops and logs why.
+            File.Delete(Path.Combine(looper, "DATA", "MEMORY003A.RC0"));
+            Menu("MEMORYEDITOR_MENU_SYNC_PULL");
+            var log = Path.Combine(_folder.Services.GetRequiredService<MainViewModel>().LogFolderPath, $"Log - {DateTime.Now:yyyyMMdd}.log");
+            ConnectedFolder.Until(() => File.ReadAllText(log).Contains("Error during sync pull from looper: Could not find file"));
+            Assert.Equal("LEMORY003", Name(third.FileName));
         });
     }
 

@@ -3374,7 +3374,7 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
                 var fxValue = AllValues.FirstOrDefault(rc => rc.RootNodeName.ToLowerInvariant().Equals(rootNodeName.ToLowerInvariant())
                                 && rc.ParentNodeName.ToLowerInvariant().Equals(bankDetails.ToLowerInvariant())
                                 && rc.DisplayName.Equals("Fx Type"));
-                rcValue = fxValue.ValueSection.AllValues.FirstOrDefault(rc => rc.ParentNodeName == parentNodeName && rc.Name == name);
+                rcValue = fxValue?.ValueSection.AllValues.FirstOrDefault(rc => rc.ParentNodeName == parentNodeName && rc.Name == name);
                 if (rcValue != null)
                     return rcValue;
 
@@ -3410,6 +3410,8 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
                             ;
                 rcValue.ValueSection = fxValue?.ValueSection;
                 rcValue.ValueGroup = fxValue?.ValueGroup;
+                // A reused dirty copy is already subscribed; removing first keeps one handler.
+                rcValue.PropertyChanged -= RcValue_PropertyChanged;
                 rcValue.PropertyChanged += RcValue_PropertyChanged;
                 // Values without a valueOrder attribute get 999 and sort last.
                 rcValue.Order = valueOrder ?? 999;
@@ -5531,79 +5533,79 @@ public void BackgroundConstructorStuff(bool performIntegrityChecks)
                 if (_selectedSectionGroup.SelectedSection != null)
                     selectedSectionIndex = _selectedSectionGroup.Sections.IndexOf(_selectedSectionGroup.SelectedSection);
             }
-            // if sp files or .bin exist then do the file copy bit
-            if (!string.IsNullOrWhiteSpace(FileNameA) && !string.IsNullOrWhiteSpace(FileNameB))
+            try
             {
-                var sourceFileA = Path.Combine(
-                    CommonObjectService.ViewModel.LooperDriveFolderLocation, "DATA", Path.GetFileName(FileNameA));
-                var sourceFileB = Path.Combine(
-                    CommonObjectService.ViewModel.LooperDriveFolderLocation, "DATA", Path.GetFileName(FileNameB));
-                File.Copy(sourceFileA, FileNameA, true);
-                File.Copy(sourceFileB, FileNameB, true);
-            }
-
-            // MemoryId is zero-based while device names are one-based, so id 0 searches for MEMORY001.
-            var searchString = $"MEMORY{MemoryId + 1:000}";
-            if (IsSystemFile)
-                searchString = "SYSTEM";
-
-            if (!string.IsNullOrWhiteSpace(FileName))
-            {
-                var inf = new RcFileVersionInfo();
-                inf.GetFileVersionInfo(Path.GetDirectoryName(FileName) ?? string.Empty, searchString + "*.*");
-                if (inf.SystemFileName != null)
-                    FileName = inf.SystemFileName;
-            }
-
-            if (!IsSystemFile)
-            {
-                DisconnectWavFiles();
-                var sourceWavDir = Path.Combine(
-                    CommonObjectService.ViewModel.LooperDriveFolderLocation, "WAVE");
-                for (var trackNo = 1; trackNo <= TrackCount; trackNo++)
+                // if sp files or .bin exist then do the file copy bit
+                if (!string.IsNullOrWhiteSpace(FileNameA) && !string.IsNullOrWhiteSpace(FileNameB))
                 {
-                    var wName = (MemoryId + 1).ToString().PadLeft(3, '0') + "_" + trackNo;
-                    var sPath = Path.Combine(sourceWavDir, wName);
-                    var wPath = Path.Combine(WavDir, wName);
-                    if (Directory.Exists(wPath))
-                    {
-                        // Existing wavs are deleted first so a track that is empty on the source also
-                        // ends up empty here.
-                        foreach (var filePath in Directory.EnumerateFiles(wPath, "*.WAV"))
-                            File.Delete(filePath);
-                    }
-                    else
-                        Directory.CreateDirectory(wPath);
+                    var sourceFileA = Path.Combine(
+                        CommonObjectService.ViewModel.LooperDriveFolderLocation, "DATA", Path.GetFileName(FileNameA));
+                    var sourceFileB = Path.Combine(
+                        CommonObjectService.ViewModel.LooperDriveFolderLocation, "DATA", Path.GetFileName(FileNameB));
+                    File.Copy(sourceFileA, FileNameA, true);
+                    File.Copy(sourceFileB, FileNameB, true);
+                }
 
-                    if (Directory.Exists(sPath))
+                // MemoryId is zero-based while device names are one-based, so id 0 searches for MEMORY001.
+                var searchString = $"MEMORY{MemoryId + 1:000}";
+                if (IsSystemFile)
+                    searchString = "SYSTEM";
+
+                if (!string.IsNullOrWhiteSpace(FileName))
+                {
+                    var inf = new RcFileVersionInfo();
+                    inf.GetFileVersionInfo(Path.GetDirectoryName(FileName) ?? string.Empty, searchString + "*.*");
+                    if (inf.SystemFileName != null)
+                        FileName = inf.SystemFileName;
+                }
+
+                if (!IsSystemFile)
+                {
+                    DisconnectWavFiles();
+                    var sourceWavDir = Path.Combine(
+                        CommonObjectService.ViewModel.LooperDriveFolderLocation, "WAVE");
+                    for (var trackNo = 1; trackNo <= TrackCount; trackNo++)
                     {
-                        // Hidden wavs are skipped so hidden entries on the drive are not copied as
-                        // tracks.
-                        foreach (var f in Directory.EnumerateFiles(sPath, "*.WAV")
-                            .Where(filePath =>
-                                (File.GetAttributes(filePath) & FileAttributes.Hidden) == 0))
+                        var wName = (MemoryId + 1).ToString().PadLeft(3, '0') + "_" + trackNo;
+                        var sPath = Path.Combine(sourceWavDir, wName);
+                        var wPath = Path.Combine(WavDir, wName);
+                        if (Directory.Exists(wPath))
                         {
-                            var newFileName = Path.Combine(wPath, Path.GetFileName(f));
-                            // Copy does not overwrite, which relies on the delete above having emptied
-                            // the folder.
-                            File.Copy(f, newFileName);
+                            // Existing wavs are deleted first so a track that is empty on the source also
+                            // ends up empty here.
+                            foreach (var filePath in Directory.EnumerateFiles(wPath, "*.WAV"))
+                                File.Delete(filePath);
+                        }
+                        else
+                            Directory.CreateDirectory(wPath);
+
+                        if (Directory.Exists(sPath))
+                        {
+                            // Hidden wavs are skipped so hidden entries on the drive are not copied as
+                            // tracks.
+                            foreach (var f in Directory.EnumerateFiles(sPath, "*.WAV")
+                                .Where(filePath =>
+                                    (File.GetAttributes(filePath) & FileAttributes.Hidden) == 0))
+                            {
+                                var newFileName = Path.Combine(wPath, Path.GetFileName(f));
+                                // Copy does not overwrite, which relies on the delete above having emptied
+                                // the folder.
+                                File.Copy(f, newFileName);
+                            }
                         }
                     }
                 }
-            }
 
-            SetThingsNull();
+                SetThingsNull();
 
-            if (IsMemoryFile)
-                GetName();
-            else
-                MemoryName = Path.GetFileNameWithoutExtension(FileName);
+                if (IsMemoryFile)
+                    GetName();
+                else
+                    MemoryName = Path.GetFileNameWithoutExtension(FileName);
 
-            ReLoad();
-            OnPropertyChanged(nameof(Name));
+                ReLoad();
+                OnPropertyChanged(nameof(Name));
 
-            try
-            {
                 // the observablecollection wont tell a control to redraw unless its changed,
                 // so to change it, we force it null THEN set the value;
                 if (isSelectedMemory)
