@@ -62,6 +62,13 @@ public class BackupTests
         Assert.True(File.Exists(Path.Combine(_folder.Roland, "WAVE", "001_1", "001_1.WAV")));
         Assert.NotSame(drive, _folder.Drive);
         Assert.True(_folder.Connection.IsConnected);
+
+        // A second backup into the same folder takes the changed memory over the first.
+        _viewModel.NavigateCommand.Execute("HomePage");
+        ConnectedFolder.Until(() => HostPlatform.Show().Contains("#backupUserFilesButton"));
+        HostPlatform.Picks.Enqueue(backup);
+        Run("backupUserFilesButton", _viewModel.BackupUserFilesCommand);
+        Assert.Contains("<A>955</A>", Memory(backup, 2));
     }
 
     [Fact]

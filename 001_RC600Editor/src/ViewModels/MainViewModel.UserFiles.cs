@@ -85,7 +85,7 @@ public partial class MainViewModel
 
     /// <summary>
     /// Copies the source's DATA and WAVE into the target; replace removes the target's first, else a
-    /// file the target already holds stops the copy.
+    /// file the target already holds is overwritten.
     /// </summary>
     private Task<bool> CopyUserFilesAsync(string source, string target, bool replace, string doneKey) => RunCopyAsync(() =>
     {
