@@ -97,6 +97,23 @@ public class WavStudioTests
     }
 
     [Fact]
+    public void AnEmptyFirstSlotIsSilenceInTheLoop()
+    {
+        var session = Open(out var folder);
+        Import(session, Tone(folder, "a.wav", 2));
+        HostPlatform.Execute("enter barsEntry 1");
+        HostPlatform.Execute("enter beatsEntry 0");
+        HostPlatform.Execute("drag a.wav onto Beat 2");
+
+        HostPlatform.Execute("click generateButton");
+        ConnectedFolder.Until(() => session.PaletteItems.Any(p => p.IsOutputFile));
+        var loop = Samples(session.PaletteItems.Single(p => p.IsOutputFile).FileName);
+        Assert.Equal(4 * 22050 * 2, loop.Length);
+        Assert.All(loop.Take(22050 * 2), sample => Assert.Equal(0f, sample));
+        Assert.NotEqual(0f, loop.Skip(22050 * 2).Max(Math.Abs));
+    }
+
+    [Fact]
     public void PaletteItemIsNormalizedRetunedStretchedAndRemoved()
     {
         var session = Open(out var folder);

@@ -145,15 +145,19 @@ namespace RC600_Editor.Classes {
                     foreach (WavPart wavPart in wavParts) {
                         string inputFile = wavPart.FileName;
                         long partSamples = wavPart.PartSamples;
-                        // A part with no file takes a fresh empty temp file. That file is never
-                        // deleted, and an empty file is not a valid WAV, so the reader below fails
-                        // on it.
-                        if (string.IsNullOrEmpty(inputFile))
+                        // A part with no file is silence as long as the part, in the 44.1 kHz
+                        // stereo float format that imported WAVs are converted to.
+                        if (string.IsNullOrEmpty(inputFile)) {
                             inputFile = Path.GetTempFileName();
+                            using (var silence = new WaveFileWriter(inputFile, WaveFormat.CreateIeeeFloatWaveFormat(WavPart.SampleRate, 2)))
+                                silence.WriteSamples(new float[partSamples * 2], 0, (int)partSamples * 2);
+                        }
                         string tempWavFile = Path.GetTempFileName();
                         // Works on a temp copy because trimming and looping rewrite the file in
                         // place.
                         File.Copy(inputFile, tempWavFile,true);
+                        if (inputFile != wavPart.FileName)
+                            File.Delete(inputFile);
                         TrimOrLoopWavFileBySampleLength(tempWavFile, partSamples);
                         parts.Add(tempWavFile);
                         // Example: if the first part lasts 2 s, a point at 0.5 s in the second
