@@ -490,7 +490,7 @@ public partial class MemoryPickerDialog : SfPopup
 			searchCollectionView.SetBinding(global::RC600_Editor.Controls.SearchCollectionView.SearchEntryItemPlaceholderTextProperty, new Binding("SearchEntryItemPlaceholderText", source: instance));
 			searchCollectionView.SetBinding(global::RC600_Editor.Controls.SearchCollectionView.SortingComboSelectedIndexChangedProperty, new Binding("SortingComboSelectedIndexChanged", source: instance));
 
-			return new Grid
+			var contentGrid = new Grid
 			{
 				RowDefinitions =
 				{
@@ -526,6 +526,9 @@ public partial class MemoryPickerDialog : SfPopup
 					},
 				},
 			};
+			// The search list fills the star row below the 40-pixel first row.
+			contentGrid.SetRow(contentGrid.Children[1], 1);
+			return contentGrid;
 		});
 		this.SetValue(SfPopup.ContentTemplateProperty, dataTemplate2);
 
@@ -545,11 +548,16 @@ public partial class MemoryPickerDialog : SfPopup
 			acceptChip.SetBinding(global::Syncfusion.Maui.Core.ButtonBase.TextProperty, new Binding("AcceptButtonText", converter: new StringUpperCaseConverter(), source: instance));
 			acceptChip.SetBinding(global::Syncfusion.Maui.Core.ButtonBase.CommandProperty, new Binding("AcceptCommand", source: instance));
 
-			return new Grid
+			var footerGrid = new Grid
 			{
 				RowDefinitions =
 				{
 					new RowDefinition(new GridLength(60)),
+				},
+				ColumnDefinitions =
+				{
+					new ColumnDefinition(GridLength.Star),
+					new ColumnDefinition(GridLength.Star),
 				},
 				Children =
 				{
@@ -601,6 +609,9 @@ public partial class MemoryPickerDialog : SfPopup
 					},
 				},
 			};
+			// The accept border takes the second column, beside the decline button, not over it.
+			footerGrid.SetColumn(footerGrid.Children[1], 1);
+			return footerGrid;
 		});
 		this.SetValue(SfPopup.FooterTemplateProperty, dataTemplate3);
 	}

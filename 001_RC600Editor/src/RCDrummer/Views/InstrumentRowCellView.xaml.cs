@@ -132,7 +132,7 @@ namespace RC600_Editor.RCDrummer.Views
             SfSlider velocitySlider = new SfSlider
             {
                 WidthRequest = 88,
-                Orientation = SliderOrientation.Vertical,
+                Orientation = SliderOrientation.Horizontal,
                 Minimum = 0,
                 Maximum = 127,
                 ShowTicks = false,
