@@ -100,12 +100,8 @@ namespace Syncfusion.TreeView.Engine
                 current = null;
 
                 RootNodes = null!;
-                if (next != null)
-                {
-                    // Disposes the node queued as next, which is a node in the tree.
-                    next.Dispose();
-                    next = null;
-                }
+                // The node queued as next stays in the tree, so it is only let go, not disposed.
+                next = null;
             }
         }
 
